@@ -1,0 +1,19 @@
+using UnityEngine;
+using System.Collections.Generic;
+using UnityEngine.Cloud.Analytics;
+
+/// <summary>
+/// Sends one "GameActions" custom event with SurveyEnd=1 whenever this object starts.
+/// </summary>
+public class UnityAnalitycsEvent : MonoBehaviour {
+	// Use this for initialization
+	void Start () {
+				int v = 1;
+				string CUSTOM_EVENT_NAME = "GameActions";
+				Dictionary<string,object> eventData = new Dictionary<string, object>();
+				eventData.Add("SurveyEnd",v );
+				UnityAnalytics.CustomEvent (CUSTOM_EVENT_NAME, eventData);
+	}
+
+
+}
