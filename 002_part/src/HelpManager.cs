@@ -41,7 +41,7 @@ public class HelpManager : MonoBehaviour
 
                 List<cmlData> hNext = s_lHints.DataWithField("hId", next.ToString(), true);
                 foreach (cmlData data in hNext)
-                    if (data.String("value") == "close") {
+                    if (data.String("value") == "closed") {
                         Hint h = new Hint(data);
                         h.SetStatus(Hint.Status.open);
                         s_hCurrentHints.Add(h);
@@ -67,6 +67,7 @@ public class HelpManager : MonoBehaviour
 
     static void FindCurrentHint()
     {
+        s_hCurrentHint = null;
         if (s_hCurrentHints.Count == 0) {
             List<cmlData> hOpen = s_lHints.DataWithField("value", "open", true);
             foreach (cmlData data in hOpen) s_hCurrentHints.Add(new Hint(data));
@@ -82,19 +83,20 @@ public class HelpManager : MonoBehaviour
 
                 List<cmlData> hNext = s_lHints.DataWithField("hId", next.ToString(), true);
                 foreach (cmlData data in hNext)
-                    if (data.String("value") == "close") {
+                    if (data.String("value") == "closed") {
                         Hint h = new Hint(data);
                         h.SetStatus(Hint.Status.open);
                         s_hCurrentHints.Add(h);
                     }
                 if (s_hCurrentHints.Count == 0) return;
             }
+            s_hCurrentHint = s_hCurrentHints[0];
             // A single open hint always sparkles; from several, only those whose closeup key has
             // its exact value do.
             if (s_hCurrentHints.Count == 1) s_hCurrentHints[0].Sparkle();
             else
                 foreach (Hint m in s_hCurrentHints)
-                    if (SYLADOR.GameKeys.HasExactly(m.closeup.key, float.Parse(m.closeup.value), "value")) m.Sparkle();
+                    if (UDEA.GameKeys.HasExactly(m.closeup.key, float.Parse(m.closeup.value), "value")) m.Sparkle();
         }
     }
 

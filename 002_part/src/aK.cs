@@ -262,7 +262,7 @@ public class aK : MonoBehaviour {
                                 {
                                     case "clue": 
                                         {
-                                            sC.mM.mGetin(int.Parse(execs[2]));
+                                            sC.mM.mGetin(int.Parse(execs[2]), true);
                                             break;
                                         }
                                     

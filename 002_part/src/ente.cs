@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using dt;
-using SYLADOR;
+using static UDEA;
 
 public class ente : MonoBehaviour {
 
@@ -95,14 +95,14 @@ public class ente : MonoBehaviour {
 	void indicateMeDelayed() {
 		indicateMe(true, null);
 	}
-	public void OnLeaveScene(object source, SYLADOREvent e) {
+	public void OnLeaveScene(object source, UDEAEvent e) {
 		gC.gControl.AbbandonaScena -= OnLeaveScene;
 		gC.gControl.showEnte -= indicateMe;
 		if (tipo == tp.zz_pila) {
 			resetPila();
 		}
 	}
-	public void indicateMe(object source, SYLADOREvent e) {
+	public void indicateMe(object source, UDEAEvent e) {
 		// No hint ring while the current scene has an "ho" value set.
 		if (GameKeys.Value(Application.loadedLevelName, "ho") != string.Empty) {
 			return;
@@ -354,7 +354,7 @@ public class ente : MonoBehaviour {
 		}
 		CancelInvoke("closeLastCloseUp");
 	}
-	public void externalCloseLastCloseUp(float tm) {
+	public void externalCloseLastCloseUp(float tm = 0) {
 		Invoke("closeLastCloseUp", tm);
 	}
 	public void dragIn(sC scrCtrl) {

@@ -12,11 +12,11 @@ public class gC : MonoBehaviour
 	public static bool guiOps = false;
 	public static bool cmbpaneOp = false;
 	public static bool overlayOps = false;
-	public static bool surveyPellaRa = false;
+	public static bool surveyBigFish = false;
 	public static slotComb[] combSlots;
 	public static standOutP partHere;
 	public static standOutP partHere2;
-	public static string pellaRalink;
+	public static string bigFishlink;
 
 	// oggetti nella schermata
 	public dfButton invbtn;
@@ -971,7 +971,7 @@ public class gC : MonoBehaviour
 		partHere2 = standPart2;
 
 		invOpen = (UDEA.GameKeys.Valuei("invpanel", "value") == 0) ? false : true;
-		invOpen = (UDEA.GameKeys.Valuei("combpanel", "value") == 0) ? false : true;
+		cmbOpen = (UDEA.GameKeys.Valuei("combpanel", "value") == 0) ? false : true;
 		
 		//REMOVE LISTENERS
 		invbtn.Click 		-= OnInvClick;
@@ -2278,9 +2278,9 @@ public class gC : MonoBehaviour
 
 	void OnApplicationQuit()
 	{
-		if(surveyPellaRa)
+		if(surveyBigFish)
 		{
-			Application.OpenURL(pellaRalink);
+			Application.OpenURL(bigFishlink);
 		}
 		PlayerPrefs.DeleteAll();
 	}
@@ -2543,7 +2543,7 @@ public class gC : MonoBehaviour
 
 		if(tutGruppo02[0].gameObject.activeInHierarchy == true)
 		{
-			tutGruppo01[0].setOff(); //metodo spegni
+			tutGruppo02[0].setOff(); //metodo spegni
 		}
 
 		cmbIn.Play();
@@ -2877,7 +2877,7 @@ public class gC : MonoBehaviour
 		if(norm)
 		{
 			// Slots from limbo (norm false) get ZOrder 100 instead of their stored order.
-			tempSlot.GetComponent<dfPanel>().ZOrder = item.Int("zorder");
+			tempSlot.GetComponent<dfPanel>().ZOrder = item.Int("zord");
 		}else{
 			tempSlot.GetComponent<dfPanel>().ZOrder = 100;
 		}
@@ -2964,7 +2964,7 @@ public class gC : MonoBehaviour
 
 	void savemeSetup()
 	{
-		saveme.SetKey("REPLACE_WITH_32_CHARACTER_KEY___"); // 32 character key
+		saveme.SetKey("REPLACE_WITH_32_CHAR_SAVE_KEY_00"); // 32 character key
 		saveme.SetFileExtension(myex);
 		setDataPath();
 	}

@@ -806,7 +806,7 @@ public class mainTitle : MonoBehaviour {
 
 	void savemeSetup()
 	{
-		saveme.SetKey("YOUR_SAVEME_KEY_HERE");
+		saveme.SetKey("REPLACE_WITH_32_CHAR_SAVE_KEY_00");
 		saveme.SetFileExtension(myex);
 		setDataPath();
 	}

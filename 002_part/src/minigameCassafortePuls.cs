@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using SYLADOR;
+using static UDEA;
 
 /// <summary>
 /// One dial of the safe: taps turn it a step, dragging its lever past the limit enters the current
@@ -288,7 +288,7 @@ public class minigameCassafortePuls : MonoBehaviour {
 	/// Unsubscribes from the shared recognizers so a destroyed dial receives no gestures in the
 	/// next scene.
 	/// </summary>
-	public void OnLeaveScene(object source, SYLADOREvent e){
+	public void OnLeaveScene(object source, UDEAEvent e){
 		sC.cameraMain.GetComponent<TapRecognizer>().OnGesture -= OnTap;
 		sC.cameraMain.GetComponent<DragRecognizer>().OnGesture -= OnDrag;
 		gC.gControl.AbbandonaScena -= OnLeaveScene;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using SYLADOR;
+using static UDEA;
 
 /// <summary>
 /// Reset button of the safe; works only while the setup token is 1 and the puzzle token is still 0.
@@ -53,7 +53,7 @@ public class minigameCassaforteReset : MonoBehaviour {
 	}
 
 
-	public void OnLeaveScene(object source, SYLADOREvent e){
+	public void OnLeaveScene(object source, UDEAEvent e){
 		sC.cameraMain.GetComponent<TapRecognizer>().OnGesture -= OnTap;
 		gC.gControl.AbbandonaScena -= OnLeaveScene;
 	}

@@ -1,5 +1,5 @@
 using UnityEngine;
-using SYLADOR;
+using static UDEA;
 
 /// <summary>
 /// Skip button of the safe; ignored while sC.noMiniSkip is set.
@@ -51,7 +51,7 @@ public class minigameCassaforteSkip : MonoBehaviour {
 	}
 	
 	
-	public void OnLeaveScene(object source, SYLADOREvent e){
+	public void OnLeaveScene(object source, UDEAEvent e){
 		sC.cameraMain.GetComponent<TapRecognizer>().OnGesture -= OnTap;
 		gC.gControl.AbbandonaScena -= OnLeaveScene;
 	}

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.Cloud.Analytics;
-using SYLADOR;
+using static UDEA;
 
 /// <summary>
 /// Tap target that writes a list of game keys, optionally marking its own token, after a delay; it
@@ -90,7 +90,7 @@ public class minigameGenericButton : MonoBehaviour {
 		return false;
 	}
 	
-	public void OnLeaveScene(object source, SYLADOREvent e){
+	public void OnLeaveScene(object source, UDEAEvent e){
 		sC.cameraMain.GetComponent<TapRecognizer>().OnGesture -= OnTap;
 		gC.gControl.AbbandonaScena -= OnLeaveScene;
 	}

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using SYLADOR;
+using static UDEA;
 
 /// <summary>
 /// Memory game: tracks face-up tiles, takes matching pairs, hides mismatches, and sets the token

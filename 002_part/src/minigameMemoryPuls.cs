@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using SYLADOR;
+using static UDEA;
 
 /// <summary>
 /// A single memory tile; the parent sprite is the cover, the child sprite is the face beneath it.
@@ -150,7 +150,7 @@ public class minigameMemoryPuls : MonoBehaviour {
 	}
 
 
-	public void OnLeaveScene(object source, SYLADOREvent e){
+	public void OnLeaveScene(object source, UDEAEvent e){
 		sC.cameraMain.GetComponent<TapRecognizer>().OnGesture -= OnTap;
 		gC.gControl.AbbandonaScena -= OnLeaveScene;
 	}

@@ -22,7 +22,7 @@ public class minigameMemoryReset : MonoBehaviour
 		
 		// Listeners are attached only when the puzzle is not yet solved, so a solved puzzle never
 		// reacts to taps.
-		if(SYLADOR.GameKeys.Valuei(master.token, "value")==0){
+		if(UDEA.GameKeys.Valuei(master.token, "value")==0){
 			myinst = transform.GetInstanceID();
 			sC.cameraMain.GetComponent<TapRecognizer>().OnGesture += OnTap;
 			gC.gControl.AbbandonaScena += OnLeaveScene;
@@ -47,7 +47,7 @@ public class minigameMemoryReset : MonoBehaviour
 		}
 		hitMe = hitter.transform.GetComponent<minigameMemoryReset>();
 		
-		if(hitMe is minigameMemoryReset && hitMe.transform.GetInstanceID()==myinst && SYLADOR.GameKeys.Valuei(master.token, "value")==0){
+		if(hitMe is minigameMemoryReset && hitMe.transform.GetInstanceID()==myinst && UDEA.GameKeys.Valuei(master.token, "value")==0){
 			// Blocks repeat taps until clicked() runs 0.1 s later.
 			nomore = true;
 			master.popped();
@@ -64,7 +64,7 @@ public class minigameMemoryReset : MonoBehaviour
 	/// <summary>
 	/// Detaches both handlers so the camera recognizer holds no reference after the scene is left.
 	/// </summary>
-	public void OnLeaveScene(System.Object source, SYLADOREvent e){
+	public void OnLeaveScene(System.Object source, UDEAEvent e){
 		sC.cameraMain.GetComponent<TapRecognizer>().OnGesture -= OnTap;
 		gC.gControl.AbbandonaScena -= OnLeaveScene;
 	}

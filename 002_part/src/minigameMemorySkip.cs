@@ -20,7 +20,7 @@ public class minigameMemorySkip : MonoBehaviour
 		rende = GetComponent<SpriteRenderer>();
 		rende.enabled = false;
 		
-		if(SYLADOR.GameKeys.Valuei(master.token, "value")==0){
+		if(UDEA.GameKeys.Valuei(master.token, "value")==0){
 			myinst = transform.GetInstanceID();
 			sC.cameraMain.GetComponent<TapRecognizer>().OnGesture += OnTap;
 			gC.gControl.AbbandonaScena += OnLeaveScene;
@@ -44,7 +44,7 @@ public class minigameMemorySkip : MonoBehaviour
 		hitMe = hitter.transform.GetComponent<minigameMemorySkip>();
 		
 		// The instance check keeps each copy of the button reacting only to its own collider.
-		if(hitMe is minigameMemorySkip && hitMe.transform.GetInstanceID()==myinst && SYLADOR.GameKeys.Valuei(master.token, "value")==0){
+		if(hitMe is minigameMemorySkip && hitMe.transform.GetInstanceID()==myinst && UDEA.GameKeys.Valuei(master.token, "value")==0){
 			// Unlike the reset button, clicked() never clears this flag, so the skip works once
 			// per scene.
 			nomore = true;
@@ -58,7 +58,7 @@ public class minigameMemorySkip : MonoBehaviour
 		rende.enabled = false;
 	}
 	
-	public void OnLeaveScene(System.Object source, SYLADOREvent e){
+	public void OnLeaveScene(System.Object source, UDEAEvent e){
 		sC.cameraMain.GetComponent<TapRecognizer>().OnGesture -= OnTap;
 		gC.gControl.AbbandonaScena -= OnLeaveScene;
 	}

@@ -30,13 +30,13 @@ public class minigamePiramide : MonoBehaviour
 		foreach(ente ent in arrayEnti){
 			// Only rotswap entities count as pegs; their starting local positions are saved under
 			// "rswppos" so goHome can restore them.
-			if(ent.tipo==dt.tp.rotswap)pioliAll.Add(ent);
+			if(ent.tipo==dt.tp.the_rotswap)pioliAll.Add(ent);
 		}
 		
 		pioliAll.ForEach(delegate (ente val) {
 			// The "f10" format keeps ten decimals so the restored position matches the start
 			// closely.
-			SYLADOR.GameKeys.Set(val.id, val.transform.localPosition.ToString("f10"), "rswppos");
+			UDEA.GameKeys.Set(val.id, val.transform.localPosition.ToString("f10"), "rswppos");
 		});
 		
 		buchiPos.Clear();
@@ -79,7 +79,7 @@ public class minigamePiramide : MonoBehaviour
 
 	public void checkROTSWAP(ente ent)
 	{
-		cmlData snode = SYLADOR.GameKeys.GetFirstNodeOfType(ent.id);
+		cmlData snode = UDEA.GameKeys.GetFirstNodeOfType(ent.id);
 		ent.transform.localPosition = snode.Vector("opos");
 	}
 	
@@ -106,7 +106,7 @@ public class minigamePiramide : MonoBehaviour
 	public void giocoCompletato(){
 		// Empty token or valore means the result is not saved.
 		if(token!=string.Empty && valore!=string.Empty){
-			SYLADOR.GameKeys.Set(token,valore);
+			UDEA.GameKeys.Set(token,valore);
 		}
 		CancelInvoke("giocoCompletato");
 	}
@@ -119,7 +119,7 @@ public class minigamePiramide : MonoBehaviour
 		foreach(ente posi in mossi){
 			// The saved start position is copied to "opos" before posBack(), which reads it
 			// through checkROTSWAP.
-			SYLADOR.GameKeys.Set(posi.id, SYLADOR.GameKeys.Value(posi.id, "rswppos"), "opos");
+			UDEA.GameKeys.Set(posi.id, UDEA.GameKeys.Value(posi.id, "rswppos"), "opos");
 			posi.posBack();
 			// One peg per frame, so each posBack() runs in its own frame.
 			yield return new WaitForEndOfFrame();

@@ -21,7 +21,7 @@ public class minigamePiramideReset : MonoBehaviour
 		rende.enabled = false;
 		
 		// Once the puzzle holds its solved value, the button never subscribes to taps.
-		if(SYLADOR.GameKeys.Value(master.token, "value")!=master.valore){
+		if(UDEA.GameKeys.Value(master.token, "value")!=master.valore){
 			myinst = transform.GetInstanceID();
 			sC.cameraMain.GetComponent<TapRecognizer>().OnGesture += OnTap;
 			gC.gControl.AbbandonaScena += OnLeaveScene;
@@ -45,7 +45,7 @@ public class minigamePiramideReset : MonoBehaviour
 		}
 		hitMe = hitter.transform.GetComponent<minigamePiramideReset>();
 		
-		if(hitMe is minigamePiramideReset && hitMe.transform.GetInstanceID()==myinst && SYLADOR.GameKeys.Value(master.token, "value")!=master.valore){
+		if(hitMe is minigamePiramideReset && hitMe.transform.GetInstanceID()==myinst && UDEA.GameKeys.Value(master.token, "value")!=master.valore){
 			// Cleared after 0.1 s by clicked(), so the button can be tapped again.
 			nomore = true;
 			master.resetGame();
@@ -62,7 +62,7 @@ public class minigamePiramideReset : MonoBehaviour
 	/// <summary>
 	/// Unsubscribes so no tap handler outlives the scene.
 	/// </summary>
-	public void OnLeaveScene(System.Object source, SYLADOREvent e){
+	public void OnLeaveScene(System.Object source, UDEAEvent e){
 		sC.cameraMain.GetComponent<TapRecognizer>().OnGesture -= OnTap;
 		gC.gControl.AbbandonaScena -= OnLeaveScene;
 	}

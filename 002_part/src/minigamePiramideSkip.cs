@@ -20,7 +20,7 @@ public class minigamePiramideSkip : MonoBehaviour
 		rende = GetComponent<SpriteRenderer>();
 		rende.enabled = false;
 		
-		if(SYLADOR.GameKeys.Value(master.token, "value")!=master.valore){
+		if(UDEA.GameKeys.Value(master.token, "value")!=master.valore){
 			myinst = transform.GetInstanceID();
 			sC.cameraMain.GetComponent<TapRecognizer>().OnGesture += OnTap;
 			gC.gControl.AbbandonaScena += OnLeaveScene;
@@ -44,7 +44,7 @@ public class minigamePiramideSkip : MonoBehaviour
 		}
 		hitMe = hitter.transform.GetComponent<minigamePiramideSkip>();
 		
-		if(hitMe is minigamePiramideSkip && hitMe.transform.GetInstanceID()==myinst && SYLADOR.GameKeys.Value(master.token, "value")!=master.valore){
+		if(hitMe is minigamePiramideSkip && hitMe.transform.GetInstanceID()==myinst && UDEA.GameKeys.Value(master.token, "value")!=master.valore){
 			// Never cleared again, so the skip fires at most once per scene.
 			nomore = true;
 			master.giocoCompletato();
@@ -60,7 +60,7 @@ public class minigamePiramideSkip : MonoBehaviour
 	/// <summary>
 	/// Removes both handlers when the scene is left.
 	/// </summary>
-	public void OnLeaveScene(System.Object source, SYLADOREvent e){
+	public void OnLeaveScene(System.Object source, UDEAEvent e){
 		sC.cameraMain.GetComponent<TapRecognizer>().OnGesture -= OnTap;
 		gC.gControl.AbbandonaScena -= OnLeaveScene;
 	}

@@ -48,14 +48,14 @@ public class noteDispatcher : MonoBehaviour {
 		complete = true;
 		lastReceiver = null;
 		
-		if(SYLADOR.GameKeys.Valuei(gameComplete, "value")==0){
+		if(UDEA.GameKeys.Valuei(gameComplete, "value")==0){
 			sC.cameraMain.GetComponent<FingerUpDetector>().OnFingerUp += OnFingerUp;
 			gC.gControl.AbbandonaScena += OnLeaveScene;
 			CMLGameKeys.OnKeyEvent += OnKeyEventHappened;
 		}
 		
 		// Input stays locked until the key at starterId equals starterValue.
-		if(SYLADOR.GameKeys.Valuei(starterId, "value")!=starterValue)blocco = true;
+		if(UDEA.GameKeys.Valuei(starterId, "value")!=starterValue)blocco = true;
 		else blocco = false;
 	}
 	
@@ -174,19 +174,19 @@ public class noteDispatcher : MonoBehaviour {
 	
 	public void GameCompleted(){
 		// Guards against writing the completion key twice.
-		if(SYLADOR.GameKeys.Valuei(gameComplete, "value")==1)return;
+		if(UDEA.GameKeys.Valuei(gameComplete, "value")==1)return;
 		blocco = true;
-		SYLADOR.GameKeys.Seti(gameComplete, 1);
+		UDEA.GameKeys.Seti(gameComplete, 1);
 	}
 	
 	private void letSkipButtonActive(){
-		SYLADOR.GameKeys.Seti(tokenSkipButtonActive, 1);
+		UDEA.GameKeys.Seti(tokenSkipButtonActive, 1);
 	}
 	
-	private void OnKeyEventHappened(System.Object source, SYLADOREvent e){
+	private void OnKeyEventHappened(System.Object source, UDEAEvent e){
 		cmlData sNode = source as cmlData;
 		// Unlocks the game when the starter key gets its value during the scene.
-		if(sNode.data_type == starterId && SYLADOR.GameKeys.Valuei(starterId, "value")==starterValue){
+		if(sNode.data_type == starterId && UDEA.GameKeys.Valuei(starterId, "value")==starterValue){
 			letSkipButtonActive();
 			blocco = false;
 			StartCoroutine("attendiPausa");
@@ -201,15 +201,15 @@ public class noteDispatcher : MonoBehaviour {
 	}
 	private void popUpIn(){
 		// Entry into the close-up restarts the tune only when unlocked and not yet completed.
-		if(SYLADOR.GameKeys.Valuei(starterId, "value")!=starterValue)blocco = true;
-		else if(SYLADOR.GameKeys.Valuei(gameComplete, "value")==0){
+		if(UDEA.GameKeys.Valuei(starterId, "value")!=starterValue)blocco = true;
+		else if(UDEA.GameKeys.Valuei(gameComplete, "value")==0){
 			letSkipButtonActive();
 			blocco = false;
 			StartCoroutine("attendiPausa");
 		}
 	}
 	
-	private void OnLeaveScene(System.Object source, SYLADOREvent e){
+	private void OnLeaveScene(System.Object source, UDEAEvent e){
 		sC.cameraMain.GetComponent<FingerUpDetector>().OnFingerUp -= OnFingerUp;
 		CMLGameKeys.OnKeyEvent -= OnKeyEventHappened;
 		gC.gControl.AbbandonaScena -= OnLeaveScene;

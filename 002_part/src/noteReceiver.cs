@@ -28,7 +28,7 @@ public class noteReceiver : MonoBehaviour {
 	void Start () {
 		master = transform.GetComponentInParent<noteDispatcher>();
 		
-		if(SYLADOR.GameKeys.Valuei(master.gameComplete, "value")==0){
+		if(UDEA.GameKeys.Valuei(master.gameComplete, "value")==0){
 			sC.cameraMain.GetComponent<FingerDownDetector>().OnFingerDown += OnFingerDown;
 			sC.cameraMain.GetComponent<PinchRecognizer>().OnGesture += OnPinch;
 			master.noteEvent += OnEsegui;
@@ -72,7 +72,7 @@ public class noteReceiver : MonoBehaviour {
 		}
 	}
 	
-	public void OnLeaveScene(System.Object source, SYLADOREvent e){
+	public void OnLeaveScene(System.Object source, UDEAEvent e){
 		sC.cameraMain.GetComponent<FingerDownDetector>().OnFingerDown -= OnFingerDown;
 		sC.cameraMain.GetComponent<PinchRecognizer>().OnGesture -= OnPinch;
 		gC.gControl.AbbandonaScena -= OnLeaveScene;

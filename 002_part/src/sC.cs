@@ -554,7 +554,7 @@ public class sC : MonoBehaviour {
 					previousSelection = currentSelection;
 					currentSelection = hitter.transform.GetComponent<ente>();
 					//se la sessione non e' in pinch ha un nuovo enteDropped e quest'ultimo e' una destinazione valida
-					if(!pinching && currentSelection != null && (currentSelection.tipo == dt.tp.slot || currentSelection.tipo == dt.tp.slotsuggerimento || currentSelection.tipo == dt.tp.inventario || currentSelection.tipo == dt.tp.carrierWear || currentSelection.tipo == dt.tp.carrierOpenla)){
+					if(!pinching && currentSelection != null && (currentSelection.tipo == dt.tp.the_rotswap || currentSelection.tipo == dt.tp.the_lock || currentSelection.tipo == dt.tp.zz_dropper || currentSelection.tipo == dt.tp.the_container || currentSelection.tipo == dt.tp.zz_pila)){
 						currentSelection.dragIn(this);
 					}
 					else{

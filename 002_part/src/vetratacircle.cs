@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using sC = GameScenesC;
-using gC = SYLADORGameC;
 
 
 /// <summary>
@@ -32,7 +30,7 @@ public class vetratacircle : MonoBehaviour {
 		trn = transform;
 		// Input is wired only while the puzzle is unsolved, so a completed puzzle never hooks the
 		// tap recognizer.
-		if(SYLADOR.GameKeys.Valuei("minigame_vetrata_completato","value") == 0){
+		if(UDEA.GameKeys.Valuei("minigame_vetrata_completato","value") == 0){
 			nomore = false;
 			ruota = false;
 			sC.cameraMain.GetComponent<TapRecognizer>().OnGesture += OnTap;
@@ -109,14 +107,14 @@ public class vetratacircle : MonoBehaviour {
 			// The ring's key is 1 only while the final angle matches solution, and it is reset to
 			// 0 on any other angle.
 			if(Mathf.Approximately(trn.eulerAngles.z,solution)){
-				SYLADOR.GameKeys.Seti(id,1);
+				UDEA.GameKeys.Seti(id,1);
 				yield break;
 			}
 		}
-		SYLADOR.GameKeys.Seti(id,0);
+		UDEA.GameKeys.Seti(id,0);
 	}
 
-	public void OnLeaveScene (object source, SYLADOREvent e){
+	public void OnLeaveScene (object source, UDEAEvent e){
 		sC.cameraMain.GetComponent<TapRecognizer>().OnGesture -= OnTap;
 		gC.gControl.AbbandonaScena -= OnLeaveScene;
 	}

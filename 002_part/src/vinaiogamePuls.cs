@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using sC = GameScenesC;
-using gC = SYLADORGameC;
 using System;
 
 /// <summary>
@@ -66,7 +64,7 @@ public class vinaiogamePuls : MonoBehaviour {
 	Color newColor;
 	
 	void Start () {
-		if(SYLADOR.GameKeys.Valuei(token,"value") == 0){
+		if(UDEA.GameKeys.Valuei(token,"value") == 0){
 			notap = false;
 			myente = this.GetComponent<ente>();
 			// The instance id is kept so the tap handler can tell whether the topmost hit is this
@@ -292,7 +290,7 @@ public class vinaiogamePuls : MonoBehaviour {
 		StopAllCoroutines();
 		suonoComplete.slPlay();
 		partCompletato.Play(true);
-		SYLADOR.GameKeys.Seti(token,1);
+		UDEA.GameKeys.Seti(token,1);
 		// After completion the object's type changes, so from then on it acts as a game carrier.
 		myente.tipo = dt.tp.portagioco;
 	}
@@ -345,7 +343,7 @@ public class vinaiogamePuls : MonoBehaviour {
 		spinaC.enabled = false;
 	}
 
-	public void OnLeaveScene (object source, SYLADOREvent e){
+	public void OnLeaveScene (object source, UDEAEvent e){
 		sC.cameraMain.GetComponent<TapRecognizer>().OnGesture -= OnTap;
 		sC.cameraMain.GetComponent<DragRecognizer>().OnGesture -= OnDrag;
 		gC.gControl.AbbandonaScena -= OnLeaveScene;

@@ -1,6 +1,4 @@
 using UnityEngine;
-using gC = SYLADORGameC;
-using sC = GameScenesC;
 
 /// <summary>
 /// Reset button. A tap drains the master tank, and the button sprite flashes for 0.1 s.
@@ -17,7 +15,7 @@ public class vinaiogameReset : MonoBehaviour {
 	void Start () {
 		rende = this.GetComponent<SpriteRenderer>();
 		rende.enabled = false;
-		if(SYLADOR.GameKeys.Valuei(master.token,"value") == 0){
+		if(UDEA.GameKeys.Valuei(master.token,"value") == 0){
 			myinst = transform.GetInstanceID();
 			sC.cameraMain.GetComponent<TapRecognizer>().OnGesture += OnTap;
 			gC.gControl.AbbandonaScena += OnLeaveScene;
@@ -42,7 +40,7 @@ public class vinaiogameReset : MonoBehaviour {
 		hitMe = hitter.transform.GetComponent<vinaiogameReset>();
 		// The saved key is checked again on each tap, so the button stops working once the game is
 		// complete.
-		if(hitMe is vinaiogameReset && hitMe.transform.GetInstanceID() == myinst && SYLADOR.GameKeys.Valuei(master.token,"value") == 0){
+		if(hitMe is vinaiogameReset && hitMe.transform.GetInstanceID() == myinst && UDEA.GameKeys.Valuei(master.token,"value") == 0){
 			// The nomore flag is cleared again in clicked, so the button can be used more than
 			// once.
 			nomore = true;
@@ -57,7 +55,7 @@ public class vinaiogameReset : MonoBehaviour {
 		rende.enabled = false;
 	}
 	
-	public void OnLeaveScene (object source, SYLADOREvent e){
+	public void OnLeaveScene (object source, UDEAEvent e){
 		sC.cameraMain.GetComponent<TapRecognizer>().OnGesture -= OnTap;
 		gC.gControl.AbbandonaScena -= OnLeaveScene;
 	}

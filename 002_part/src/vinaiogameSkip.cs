@@ -1,6 +1,4 @@
 using UnityEngine;
-using gC = SYLADORGameC;
-using sC = GameScenesC;
 
 /// <summary>
 /// Skip button. A tap jumps the master tank to its solved state.
@@ -17,7 +15,7 @@ public class vinaiogameSkip : MonoBehaviour {
 	void Start () {
 		rende = this.GetComponent<SpriteRenderer>();
 		rende.enabled = false;
-		if(SYLADOR.GameKeys.Valuei(master.token,"value") == 0){
+		if(UDEA.GameKeys.Valuei(master.token,"value") == 0){
 			myinst = transform.GetInstanceID();
 			sC.cameraMain.GetComponent<TapRecognizer>().OnGesture += OnTap;
 			gC.gControl.AbbandonaScena += OnLeaveScene;
@@ -40,7 +38,7 @@ public class vinaiogameSkip : MonoBehaviour {
 			}
 		}
 		hitMe = hitter.transform.GetComponent<vinaiogameSkip>();
-		if(hitMe is vinaiogameSkip && hitMe.transform.GetInstanceID() == myinst && SYLADOR.GameKeys.Valuei(master.token,"value") == 0){
+		if(hitMe is vinaiogameSkip && hitMe.transform.GetInstanceID() == myinst && UDEA.GameKeys.Valuei(master.token,"value") == 0){
 			// The nomore flag is never cleared, so the skip button works at most once per scene.
 			nomore = true;
 			master.skipGame();
@@ -53,7 +51,7 @@ public class vinaiogameSkip : MonoBehaviour {
 		rende.enabled = false;
 	}
 
-	public void OnLeaveScene (object source, SYLADOREvent e){
+	public void OnLeaveScene (object source, UDEAEvent e){
 		sC.cameraMain.GetComponent<TapRecognizer>().OnGesture -= OnTap;
 		gC.gControl.AbbandonaScena -= OnLeaveScene;
 	}

@@ -23,7 +23,7 @@ public class vucciriaFontanaGameMaster : MonoBehaviour {
 	vucciriaFontanaGamePuls[] tutti;
 
 	void Start () {
-		if(SYLADOR.GameKeys.Valuei(token,"value") == 0){
+		if(UDEA.GameKeys.Valuei(token,"value") == 0){
 			tutti = transform.GetComponentsInChildren<vucciriaFontanaGamePuls>();
 			elementi = new vucciriaFontanaGamePuls[linee.Length][];
 			for(ix=0;ix<linee.Length;ix++){
@@ -70,7 +70,7 @@ public class vucciriaFontanaGameMaster : MonoBehaviour {
 			}
 		}
 		if(completo){
-			SYLADOR.GameKeys.Seti(token,1);
+			UDEA.GameKeys.Seti(token,1);
 		}else{
 			noclick = false;
 		}

@@ -1,6 +1,4 @@
 using UnityEngine;
-using sC = GameScenesC;
-using gC = SYLADORGameC;
 
 /// <summary>
 /// One fountain tile. Its state lives in the game key named by id, so it survives scene reloads.
@@ -18,7 +16,7 @@ public class vucciriaFontanaGamePuls : MonoBehaviour {
 	vucciriaFontanaGamePuls hitMe;
 	
 	void Start () {
-		if(SYLADOR.GameKeys.Valuei(master.token,"value") == 0){
+		if(UDEA.GameKeys.Valuei(master.token,"value") == 0){
 			rende = this.GetComponent<SpriteRenderer>();
 			// On start the tile shows the state saved in its key, so the flip sound also plays at
 			// scene load.
@@ -32,7 +30,7 @@ public class vucciriaFontanaGamePuls : MonoBehaviour {
 	void setState(){
 		// The pitch is picked between 0.9 and 1.1 so repeated flips do not sound the same.
 		master.suonoFlip.slPlay(0.9f,1.1f);
-		if(SYLADOR.GameKeys.Valuei(id,"value") == 0){
+		if(UDEA.GameKeys.Valuei(id,"value") == 0){
 			rende.sprite = falseState;
 			stato = false;
 		}else{
@@ -44,10 +42,10 @@ public class vucciriaFontanaGamePuls : MonoBehaviour {
 	void switchState(){
 		// The key is toggled first, then the sprite and stato are read back from it, so display
 		// and save cannot differ.
-		if(SYLADOR.GameKeys.Valuei(id,"value") == 0){
-			SYLADOR.GameKeys.Seti(id,1);
+		if(UDEA.GameKeys.Valuei(id,"value") == 0){
+			UDEA.GameKeys.Seti(id,1);
 		}else{
-			SYLADOR.GameKeys.Seti(id,0);
+			UDEA.GameKeys.Seti(id,0);
 		}
 		setState();
 	}
@@ -74,7 +72,7 @@ public class vucciriaFontanaGamePuls : MonoBehaviour {
 		}
 	}
 
-	public void OnLeaveScene (object source, SYLADOREvent e){
+	public void OnLeaveScene (object source, UDEAEvent e){
 		sC.cameraMain.GetComponent<TapRecognizer>().OnGesture -= OnTap;
 		gC.gControl.AbbandonaScena -= OnLeaveScene;
 	}

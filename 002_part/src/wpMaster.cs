@@ -77,7 +77,7 @@ public class wpMaster : MonoBehaviour {
     public void gameCompletato()
     {
         completo.slPlay();
-        SYLADOR.GameKeys.Set("minigame_altare_completato", "1", "value");
+        UDEA.GameKeys.Set("minigame_altare_completato", "1", "value");
     }
 
     /// <summary>

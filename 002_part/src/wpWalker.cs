@@ -39,7 +39,7 @@ public class wpWalker : MonoBehaviour {
         accendiSemafori();
         // Gesture and scene handlers are attached only while the puzzle is unsolved; otherwise trn
         // and master stay unset.
-        if (SYLADOR.GameKeys.Valuei("minigame_altare_completato", "value") == 0) {
+        if (UDEA.GameKeys.Valuei("minigame_altare_completato", "value") == 0) {
             sC.cameraMain.GetComponent<DragRecognizer>().OnGesture += OnDrag;
             gC.gControl.AbbandonaScena += OnLeaveScene;
             trn = transform;
@@ -245,7 +245,7 @@ public class wpWalker : MonoBehaviour {
     /// <summary>
     /// Handlers are detached on leaving so they do not fire on a later scene.
     /// </summary>
-    public void OnLeaveScene(object source, SYLADOREvent e)
+    public void OnLeaveScene(object source, UDEAEvent e)
     {
         sC.cameraMain.GetComponent<DragRecognizer>().OnGesture -= OnDrag;
         gC.gControl.AbbandonaScena -= OnLeaveScene;

@@ -15,7 +15,7 @@ public class wpreset : MonoBehaviour {
     
     void Start()
     {
-        if (SYLADOR.GameKeys.Valuei("minigame_altare_completato", "value") == 0) {
+        if (UDEA.GameKeys.Valuei("minigame_altare_completato", "value") == 0) {
             myinst = transform.GetInstanceID();
             sC.cameraMain.GetComponent<TapRecognizer>().OnGesture += OnTap;
             gC.gControl.AbbandonaScena += OnLeaveScene;
@@ -51,7 +51,7 @@ public class wpreset : MonoBehaviour {
         }
         hitMe = hitter.transform.GetComponent<wpreset>();
         // The saved completion key is rechecked so a solved puzzle ignores the button.
-        if (hitMe is wpreset && hitMe.transform.GetInstanceID() == myinst && (SYLADOR.GameKeys.Valuei("minigame_altare_completato", "value") == 0)) {
+        if (hitMe is wpreset && hitMe.transform.GetInstanceID() == myinst && (UDEA.GameKeys.Valuei("minigame_altare_completato", "value") == 0)) {
             rende.enabled = true;
             // The pressed sprite shows for 0.1 s before callBack hides it.
             Invoke("callBack", 0.1f);
@@ -64,7 +64,7 @@ public class wpreset : MonoBehaviour {
         rende.enabled = false;
     }
 
-    public void OnLeaveScene(object source, SYLADOREvent e)
+    public void OnLeaveScene(object source, UDEAEvent e)
     {
         sC.cameraMain.GetComponent<TapRecognizer>().OnGesture -= OnTap;
         gC.gControl.AbbandonaScena -= OnLeaveScene;

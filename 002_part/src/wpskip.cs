@@ -16,7 +16,7 @@ public class wpskip : MonoBehaviour {
 
     void Start()
     {
-        if (SYLADOR.GameKeys.Valuei("minigame_altare_completato", "value") == 0) {
+        if (UDEA.GameKeys.Valuei("minigame_altare_completato", "value") == 0) {
             myinst = transform.GetInstanceID();
             sC.cameraMain.GetComponent<TapRecognizer>().OnGesture += OnTap;
             gC.gControl.AbbandonaScena += OnLeaveScene;
@@ -64,7 +64,7 @@ public class wpskip : MonoBehaviour {
         rende.enabled = false;
     }
 
-    public void OnLeaveScene(object source, SYLADOREvent e)
+    public void OnLeaveScene(object source, UDEAEvent e)
     {
         sC.cameraMain.GetComponent<TapRecognizer>().OnGesture -= OnTap;
         gC.gControl.AbbandonaScena -= OnLeaveScene;

@@ -16,7 +16,7 @@ public class wpstarter : MonoBehaviour {
     
     void Start()
     {
-        if (SYLADOR.GameKeys.Valuei("minigame_altare_completato", "value") == 0) {
+        if (UDEA.GameKeys.Valuei("minigame_altare_completato", "value") == 0) {
             myinst = transform.GetInstanceID();
             sC.cameraMain.GetComponent<TapRecognizer>().OnGesture += OnTap;
             gC.gControl.AbbandonaScena += OnLeaveScene;
@@ -59,7 +59,7 @@ public class wpstarter : MonoBehaviour {
         }
     }
 
-    public void OnLeaveScene(object source, SYLADOREvent e)
+    public void OnLeaveScene(object source, UDEAEvent e)
     {
         sC.cameraMain.GetComponent<TapRecognizer>().OnGesture -= OnTap;
         gC.gControl.AbbandonaScena -= OnLeaveScene;

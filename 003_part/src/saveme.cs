@@ -241,7 +241,7 @@ public partial class saveme : MonoBehaviour
         sv_webDataReady = true;
     }
 
-    public static void AddData<T>(T data, string tag, int row)
+    public static void AddData<T>(T data, string tag, int row = 0)
     {
         StringWriter stringWriter = new StringWriter();
         if (data.GetType() == typeof(Texture2D))
