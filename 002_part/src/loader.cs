@@ -132,7 +132,7 @@ public class loader : MonoBehaviour
             {
 				foreach(cmlData c in sC.inventory)
 				{
-					gC.gControl.inventoryCreate(c,true);
+					if(c.Int("value") != 0) gC.gControl.inventoryCreate(c,true);
 				}
 			}
 			

@@ -1,0 +1,87 @@
+// Stand-in for the Daikon Forge GUI library's tweens and dfSpriteAnimation (written for this project from the game's calls).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+// The member of a component that a tween or an animation drives (a property or a field, by name).
+public class dfComponentMemberInfo {
+	public Component Component;
+	public string MemberName;
+	public dfComponentMemberInfo() {}
+	public dfComponentMemberInfo(Component component, string memberName) { Component = component; MemberName = memberName; }
+
+	public void SetValue(object value) {
+		if (Component == null) return;
+		const BindingFlags f = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+		Type t = Component.GetType();
+		PropertyInfo p = t.GetProperty(MemberName, f);
+		if (p != null) { p.SetValue(Component, value); return; }
+		FieldInfo fi = t.GetField(MemberName, f);
+		if (fi == null) throw new MissingMemberException(t.Name, MemberName);
+		fi.SetValue(Component, value);
+	}
+}
+
+// Plays over Length seconds of stand-in time, advanced once a frame while its object is active.
+public abstract class dfTweenPlayableBase : MonoBehaviour {
+	public float Length = 1f;
+	float elapsed;
+	bool playing;
+	public bool IsPlaying { get { return playing; } }
+
+	public void Play() { elapsed = 0f; playing = true; Apply(0f); }
+	public void Stop() { playing = false; }
+
+	protected override void OnEngineFrame() {
+		if (!playing) return;
+		elapsed += Time.deltaTime;
+		float t = Length > 0f ? Math.Min(1f, elapsed / Length) : 1f;
+		Apply(t);
+		if (t >= 1f) { playing = false; Completed(); }
+	}
+	protected abstract void Apply(float t);
+	protected abstract void Completed();
+}
+
+public abstract class dfTweenComponent<T> : dfTweenPlayableBase {
+	public dfComponentMemberInfo Target;
+	public T StartValue, EndValue;
+	public event Action TweenCompleted;
+
+	// Stops and puts the target back to StartValue.
+	public void Reset() { Stop(); if (Target != null) Target.SetValue(StartValue); }
+	protected override void Apply(float t) { if (Target != null) Target.SetValue(t >= 1f ? EndValue : Lerp(StartValue, EndValue, t)); }
+	protected override void Completed() { if (TweenCompleted != null) TweenCompleted(); }
+	protected abstract T Lerp(T a, T b, float t);
+}
+
+public class dfTweenFloat : dfTweenComponent<float> {
+	protected override float Lerp(float a, float b, float t) { return a + (b - a) * t; }
+}
+
+public class dfTweenVector2 : dfTweenComponent<Vector2> {
+	protected override Vector2 Lerp(Vector2 a, Vector2 b, float t) { return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
+}
+
+public class dfTweenVector3 : dfTweenComponent<Vector3> {
+	protected override Vector3 Lerp(Vector3 a, Vector3 b, float t) {
+		return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
+	}
+}
+
+// Shows Frames (sprite names) one after the other on Target (e.g. a dfSprite's SpriteName), in Direction.
+public class dfSpriteAnimation : dfTweenPlayableBase {
+	public enum PlayDirection { Forward, Reverse }
+	public PlayDirection Direction;
+	public dfComponentMemberInfo Target;
+	public List<string> Frames = new List<string>();
+	public event Action AnimationCompleted;
+
+	protected override void Apply(float t) {
+		if (Target == null || Frames.Count == 0) return;
+		int i = Math.Min((int)(t * Frames.Count), Frames.Count - 1);
+		Target.SetValue(Frames[Direction == PlayDirection.Forward ? i : Frames.Count - 1 - i]);
+	}
+	protected override void Completed() { if (AnimationCompleted != null) AnimationCompleted(); }
+}

@@ -1,0 +1,82 @@
+// Stand-in for the Unity 4 engine's legacy Animation, AnimationClip and AnimationEvent (written for this project from the game's calls).
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine {
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
+
+	public class AnimationEvent {
+		public float time, floatParameter;
+		public string functionName, stringParameter;
+		public int intParameter;
+		public Object objectReferenceParameter;
+	}
+
+	public class AnimationClip : Object {
+		readonly List<AnimationEvent> evs = new List<AnimationEvent>();
+		public float length;
+		public WrapMode wrapMode;
+		public AnimationEvent[] events { get { return evs.ToArray(); } }
+		public void AddEvent(AnimationEvent evt) {
+			evs.Add(evt);
+			evs.Sort((a, b) => a.time.CompareTo(b.time));
+		}
+	}
+
+	public class Animation : Behaviour {
+		public AnimationClip clip;
+		public WrapMode wrapMode;
+		List<KeyValuePair<string, AnimationClip>> clips = new List<KeyValuePair<string, AnimationClip>>();
+		int next;
+		AnimationClip cur;
+		float t;
+
+		public bool isPlaying { get { return cur != null; } }
+		public int GetClipCount() { return clips.Count; }
+		// adds a clip under a name; the first clip added becomes the default clip if there is none
+		public void AddClip(AnimationClip c, string newName) {
+			clips.RemoveAll(p => p.Key == newName);
+			clips.Add(new KeyValuePair<string, AnimationClip>(newName, c));
+			if(clip == null) clip = c;
+		}
+		public bool Play() { return Begin(clip); }
+		public bool Play(string animation) { return Begin(clips.Find(p => p.Key == animation).Value); }
+		public void Stop() { cur = null; t = 0f; }
+		bool Begin(AnimationClip c) {
+			if(c == null) return false;
+			cur = c; t = 0f; next = 0;
+			return true;
+		}
+
+		// advances the playing clip, sending each event whose time is reached; stops at the end unless looping
+		protected internal override void OnEngineFrame() {
+			AnimationClip c = cur;
+			if(c == null) return;
+			AnimationEvent[] ev = c.events;
+			bool loop = (c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode) == WrapMode.Loop && c.length > 0f;
+			float end = t + Time.deltaTime;
+			while(cur == c) {
+				float stop = Mathf.Min(end, c.length);
+				while(next < ev.Length && ev[next].time <= stop && cur == c) Fire(ev[next++]);
+				if(cur != c) return;
+				if(end < c.length) { t = end; return; }
+				if(!loop) { cur = null; t = 0f; return; }
+				end -= c.length; t = 0f; next = 0;
+			}
+		}
+		void Fire(AnimationEvent e) {
+			foreach(MonoBehaviour m in GetComponents<MonoBehaviour>())
+				for(System.Type ty = m.GetType(); ty != null && ty != typeof(MonoBehaviour); ty = ty.BaseType)
+					foreach(MethodInfo mi in ty.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+						ParameterInfo[] ps = mi.GetParameters();
+						if(mi.Name != e.functionName || ps.Length > 1) continue;
+						System.Type p = ps.Length == 0 ? null : ps[0].ParameterType;
+						object arg = p == null ? null : p == typeof(string) ? e.stringParameter : p == typeof(int) ? e.intParameter
+							: p == typeof(float) ? e.floatParameter : p == typeof(AnimationEvent) ? e : (object)e.objectReferenceParameter;
+						SendMessage(e.functionName, arg, SendMessageOptions.DontRequireReceiver);
+						return;
+					}
+			Debug.LogError("AnimationEvent '" + e.functionName + "' has no receiver!");
+		}
+	}
+}
