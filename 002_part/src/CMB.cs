@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 
-/// <summary>
-/// The combinations table (CombinerList, saved with the game, ids kept). A combination node has "rqr" (the items
-/// that make it, separated by commas or spaces, in any order), "dest" (the item it gives) and "sts" ("open" while it
-/// can be made, "complete" once made).
-/// </summary>
+// The combinations table (CombinerList, saved with the game, ids kept). A combination node has "rqr" (the items
+// that make it, separated by commas or spaces, in any order), "dest" (the item it gives) and "sts" ("open" while it
+// can be made, "complete" once made).
 public static class CMB {
 
 	public static CML Combiner;

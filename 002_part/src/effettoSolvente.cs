@@ -1,11 +1,9 @@
 using UnityEngine;
 using System.IO;
 
-/// <summary>
-/// The solvent minigame's picture: dragging over it dissolves its top layer (pixels turn transparent within
-/// raggio). salvaPic keeps the picture in its own saveme file before each save; when the scene starts again the
-/// picture is restored from it.
-/// </summary>
+// The solvent minigame's picture: dragging over it dissolves its top layer (pixels turn transparent within
+// raggio). salvaPic keeps the picture in its own saveme file before each save; when the scene starts again the
+// picture is restored from it.
 public class effettoSolvente : MonoBehaviour {
 
 	public Texture2D pic;

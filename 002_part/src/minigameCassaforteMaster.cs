@@ -2,10 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 using static UDEA;
 
-/// <summary>
-/// The safe: its dials (minigameCassafortePuls) register here; when every dial is open the safe plays its sound
-/// and sets its token to 1. Reset turns the unfinished dials back, skip opens them all.
-/// </summary>
+// The safe: its dials (minigameCassafortePuls) register here; when every dial is open the safe plays its sound
+// and sets its token to 1. Reset turns the unfinished dials back, skip opens them all.
 public class minigameCassaforteMaster : MonoBehaviour {
 
 	public string token;

@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections;
 
-/// <summary>
-/// The particle that flies from a found hidden object to its label in the list (gC.pTravel); on arrival the
-/// controller updates the label (caller.partBack).
-/// </summary>
+// The particle that flies from a found hidden object to its label in the list (gC.pTravel); on arrival the
+// controller updates the label (caller.partBack).
 public class partTravel : MonoBehaviour {
 
 	public float tempoViaggio = 0.75f;

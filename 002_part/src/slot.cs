@@ -1,11 +1,9 @@
 using UnityEngine;
 using System.Collections;
 
-/// <summary>
-/// An item in the inventory (the gC.slotBase prefab): its panel "me" and the icon "icona" showing the item key's
-/// "icon". Dragged onto the scene it is handed to the entity under the finger (sC); dropped on a combiner slot it
-/// lies there; a click zooms it.
-/// </summary>
+// An item in the inventory (the gC.slotBase prefab): its panel "me" and the icon "icona" showing the item key's
+// "icon". Dragged onto the scene it is handed to the entity under the finger (sC); dropped on a combiner slot it
+// lies there; a click zooms it.
 public class slot : MonoBehaviour {
 
 	[HideInInspector]

@@ -1,9 +1,7 @@
 using UnityEngine;
 
-/// <summary>
-/// A place of the combiner bar (with its dfPanel, index idx): holds the slot dropped on it until the items are
-/// combined or sent back to the inventory.
-/// </summary>
+// A place of the combiner bar (with its dfPanel, index idx): holds the slot dropped on it until the items are
+// combined or sent back to the inventory.
 public class slotComb : MonoBehaviour {
 
 	[HideInInspector]

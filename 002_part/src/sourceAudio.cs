@@ -1,9 +1,7 @@
 using UnityEngine;
 
-/// <summary>
-/// A scene sound that follows the player's SFX volume (key audioSFXvolume): taken when it starts, and from the
-/// options panel through setVol.
-/// </summary>
+// A scene sound that follows the player's SFX volume (key audioSFXvolume): taken when it starts, and from the
+// options panel through setVol.
 public class sourceAudio : MonoBehaviour {
 
 	private AudioSource suono;

@@ -2,11 +2,9 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-/// <summary>
-/// A help highlight (the gC.partHere/partHere2 prefabs, copied by ente.standOut...): its particles shine at an
-/// entity or a point, or travel from a slot or an entity to an entity, a slot or the combiner, then it removes
-/// itself.
-/// </summary>
+// A help highlight (the gC.partHere/partHere2 prefabs, copied by ente.standOut...): its particles shine at an
+// entity or a point, or travel from a slot or an entity to an entity, a slot or the combiner, then it removes
+// itself.
 public class standOutP : MonoBehaviour {
 
 	public float tempoViaggio = 1f;

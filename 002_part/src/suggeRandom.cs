@@ -1,9 +1,7 @@
 using UnityEngine;
 
-/// <summary>
-/// Random persistent hints (on the main camera, beside sC): after the difficulty's time with nothing interactive
-/// under the pointer, one persistent object is asked to show its hint ring (gC.randomPersistent).
-/// </summary>
+// Random persistent hints (on the main camera, beside sC): after the difficulty's time with nothing interactive
+// under the pointer, one persistent object is asked to show its hint ring (gC.randomPersistent).
 public class suggeRandom : MonoBehaviour {
 
 	// The difficulty node's field holding the wait for each level ("helpcooldown_" + level); 0 or less: no hints.
