@@ -128,6 +128,8 @@ public class loader : MonoBehaviour
 			
 			//pules inventario
 			sC.inventory = UDEA.GameKeys.DataWithField("type","item");	
+			// inventoryCreate counts each slot it makes, so the count starts again from 0
+			UDEA.GameKeys.Seti("inventory",0);
             if(sC.inventory != null)
             {
 				foreach(cmlData c in sC.inventory)

@@ -95,8 +95,9 @@ public class musicManager : MonoBehaviour
 		musVol = volnew;
 
 		// Applies the new volume to the playing channel right away, scaled by the track's own
-		// percentage.
-		sorgenti[sorgAtt].volume = musVol * clips[clipAtt].percVolume; //riproducendo aggiusto
+		// percentage; before the music has begun playSorg applies it.
+		if(sorgAtt >= 0)
+			sorgenti[sorgAtt].volume = musVol * clips[clipAtt].percVolume; //riproducendo aggiusto
 	}
 	
 	public float getMusicVolume()   //ritorna dato memo volume generale musica
@@ -174,7 +175,8 @@ public class musicManager : MonoBehaviour
 			yield return new WaitForEndOfFrame();
 		}
 		
-		
+		// The loop stops just short of 1, so the full volume is set at the end.
+		sorgenti[sorgAtt].volume = clips[clipAtt].percVolume * musVol;
 		canFade = true;
 		
 		StopCoroutine("doMContinue");

@@ -54,7 +54,8 @@ namespace UnityEngine {
 		public static void Destroy(Object obj, float t) { EngineHost.QueueDestroy(obj, t); }
 		public static void DontDestroyOnLoad(Object target) {
 			GameObject g = target as GameObject ?? (target as Component)?.go;
-			if(g != null) g.transform.root.gameObject.keep = true;
+			// every object of the hierarchy is marked, so one later detached from it (to the root) is kept too
+			if(g != null) foreach(Transform t in g.transform.root.GetComponentsInChildren<Transform>(true)) t.gameObject.keep = true;
 		}
 		public static Object Instantiate(Object original) { return EngineHost.Clone(original, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return EngineHost.Clone(original, position, rotation); }

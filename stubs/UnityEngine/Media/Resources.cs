@@ -18,7 +18,7 @@ namespace UnityEngine {
 	public static class Resources {
 		// the resource folder (set by the host); Load("a/b") reads <folder>/a/b.<ext>
 		public static string folder = Path.GetFullPath("Resources");
-		static readonly string[] exts = { ".txt", ".bytes", ".xml", ".json", ".csv", ".png", ".jpg" };
+		static string[] exts = { ".txt", ".bytes", ".xml", ".json", ".csv", ".png", ".jpg" };
 		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
