@@ -190,6 +190,7 @@ public class gC : MonoBehaviour
 	private int diaryNotif;
 	private cmlData datoEvent;
 	private bool backblock = false;
+	private int chiesti = 0;
 	private List<string> specialHOitems = new List<string>();
 	private dfTextureSprite maskCongiuDF;
 	private dfTweenFloat maskCongiuTween;
@@ -1046,6 +1047,7 @@ public class gC : MonoBehaviour
 
 		menuIn.TweenCompleted += onMenuCompleted;
 		exitBtn.Click 		+= OnExitButton;
+		exitNoSave.Click 	+= OnExitButtonNoSave;
 		resumeBtn.Click 	+= OnResumeButton;
 		menuPanel.Click		+= OnPanelMenu;
 		diaryNext.Click		+= OnDiaryNext;
@@ -1940,8 +1942,11 @@ public class gC : MonoBehaviour
 		if(showEnte != null)
 		{
 			Delegate[] lai = showEnte.GetInvocationList();
-			if(lai.Length > 0)
+			// A ring that falls off screen asks again from inside this call; the asks in a row are
+			// bounded by the subscriber count, so a scene with every ring off screen stops asking.
+			if(lai.Length > 0 && chiesti < lai.Length)
 			{
+				chiesti++;
 				// Picks one subscriber at random and invokes only that one, with true as the
 				// source.
 				int n = UnityEngine.Random.Range(0, lai.Length);
@@ -1951,7 +1956,7 @@ public class gC : MonoBehaviour
 				{
 					if(i == n)
 					{
-						lo(true, null);
+						try { lo(true, null); } finally { chiesti--; }
 					}
 					i++;
 				}

@@ -26,17 +26,19 @@ public class dfComponentMemberInfo {
 // Plays over Length seconds of stand-in time, advanced once a frame while its object is active.
 public abstract class dfTweenPlayableBase : MonoBehaviour {
 	public float Length = 1f;
-	float elapsed;
+	float elapsed, length;
 	bool playing;
 	public bool IsPlaying { get { return playing; } }
 
-	public void Play() { elapsed = 0f; playing = true; Apply(0f); }
+	// A play runs with the Length and values it started with; changes made meanwhile are for the next play.
+	public void Play() { elapsed = 0f; length = Length; playing = true; Begin(); Apply(0f); }
+	protected virtual void Begin() {}
 	public void Stop() { playing = false; }
 
 	protected override void OnEngineFrame() {
 		if (!playing) return;
 		elapsed += Time.deltaTime;
-		float t = Length > 0f ? Math.Min(1f, elapsed / Length) : 1f;
+		float t = length > 0f ? Math.Min(1f, elapsed / length) : 1f;
 		Apply(t);
 		if (t >= 1f) { playing = false; Completed(); }
 	}
@@ -48,10 +50,12 @@ public abstract class dfTweenComponent<T> : dfTweenPlayableBase {
 	public dfComponentMemberInfo Target;
 	public T StartValue, EndValue;
 	public event Action TweenCompleted;
+	T from, to;
 
 	// Stops and puts the target back to StartValue.
 	public void Reset() { Stop(); if (Target != null) Target.SetValue(StartValue); }
-	protected override void Apply(float t) { if (Target != null) Target.SetValue(t >= 1f ? EndValue : Lerp(StartValue, EndValue, t)); }
+	protected override void Begin() { from = StartValue; to = EndValue; }
+	protected override void Apply(float t) { if (Target != null) Target.SetValue(t >= 1f ? to : Lerp(from, to, t)); }
 	protected override void Completed() { if (TweenCompleted != null) TweenCompleted(); }
 	protected abstract T Lerp(T a, T b, float t);
 }
