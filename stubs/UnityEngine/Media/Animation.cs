@@ -71,7 +71,7 @@ namespace UnityEngine {
 						ParameterInfo[] ps = mi.GetParameters();
 						if(mi.Name != e.functionName || ps.Length > 1) continue;
 						System.Type p = ps.Length == 0 ? null : ps[0].ParameterType;
-						object arg = p == null ? null : p == typeof(string) ? e.stringParameter : p == typeof(int) ? e.intParameter
+						object arg = p == null ? null : p == typeof(string) ? e.stringParameter : p == typeof(int) ? e.intParameter : p.IsEnum ? System.Enum.ToObject(p, e.intParameter)
 							: p == typeof(float) ? e.floatParameter : p == typeof(AnimationEvent) ? e : (object)e.objectReferenceParameter;
 						SendMessage(e.functionName, arg, SendMessageOptions.DontRequireReceiver);
 						return;
