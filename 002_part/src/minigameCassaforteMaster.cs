@@ -11,7 +11,6 @@ public class minigameCassaforteMaster : MonoBehaviour {
 	public AudioSource suonoStart;
 	public AudioSource suonoLoop;
 	public AudioSource suonoBad;
-	public AudioSource suonoFine;
 
 	private List<minigameCassafortePuls> rotelle = new List<minigameCassafortePuls>();
 	private List<minigameCassafortePuls> complete = new List<minigameCassafortePuls>();
@@ -23,7 +22,7 @@ public class minigameCassaforteMaster : MonoBehaviour {
 	public void completed(minigameCassafortePuls obj){
 		if(!complete.Contains(obj)) complete.Add(obj);
 		if(complete.Count == rotelle.Count && GameKeys.Valuei(token, "value") == 0){
-			if(suonoFine != null) suonoFine.slPlay();
+			suonoStart.slPlay();
 			GameKeys.Seti(token, 1, "value");
 		}
 	}

@@ -32,10 +32,8 @@ public class ControlTests : GameTest {
 			plane = p.transform;
 			own?.Invoke();
 		});
-		Application.LoadLevel("title");
-		Assert.True(RunUntil(() => Object.FindObjectOfType<musicManager>()?.hasBegun == true, 20));
-		Application.LoadLevel("loader");
-		Assert.True(RunUntil(() => Application.loadedLevelName == "Due_Canti_01" && sC.started && !G.black.IsPlaying, 20));
+		GameTest.Boot();
+		Assert.True(RunUntil(() => !G.black.IsPlaying, 20));
 	}
 
 	static ente Ent(string id, tp tipo, float x, float y, int order = 1) {

@@ -16,9 +16,14 @@ public abstract class GameTest : IDisposable {
 	protected readonly string SaveDir;
 
 	protected GameTest() {
+		SaveDir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+		Restart();
+	}
+
+	// A new start of the program: a fresh engine and the game's statics as at start-up.
+	protected void Restart() {
 		EngineHost.Reset();
 		ResetStatics();
-		SaveDir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
 		Scenes.Settings(SaveDir, Scenes.DefaultResources);
 		Scenes.Register();
 	}
@@ -53,6 +58,32 @@ public abstract class GameTest : IDisposable {
 		if (v is Array a) return a.Clone();
 		if (v is IList || v is IDictionary) return Activator.CreateInstance(v.GetType(), v);
 		return v;
+	}
+
+	protected const string Key = "REPLACE_WITH_32_CHAR_SAVE_KEY_00";
+
+	protected void Saveme() { saveme.SetKey(Key); saveme.SetFileExtension(".dat"); saveme.SetPath(SaveDir + "/"); saveme.ClearAll(); }
+
+	// The player's prefs as the title writes them.
+	protected void Prefs(float music = 0.5f, float sfx = 1f, int tut = 1, int diff = 0, string lang = "English", bool options = true, bool intro = true) {
+		Saveme();
+		saveme.AddData<float>(music, "musicvolume", 0);
+		saveme.AddData<float>(sfx, "sfxvolume", 0);
+		saveme.AddData<int>(tut, "playtutorial", 0);
+		saveme.AddData<int>(diff, "difficulty", 0);
+		saveme.AddData<string>(lang, "language", 0);
+		saveme.AddData<bool>(options, "options", 0);
+		saveme.AddData<bool>(intro, "introvista", 0);
+		saveme.SaveFile("userprefsurvey", true);
+	}
+
+	// Boots as the player does: the title until its music has begun, then the loader into the start scene.
+	protected static void Boot() {
+		Application.LoadLevel("title");
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<musicManager>()?.hasBegun == true, 20));
+		Application.LoadLevel("loader");
+		Assert.True(RunUntil(() => Application.loadedLevelName == "Due_Canti_01" && sC.started, 20));
+		EngineHost.Run(1);
 	}
 
 	// Runs frames until the condition holds or the stand-in clock has run `seconds` more.

@@ -8,14 +8,6 @@ using Object = UnityEngine.Object;
 // J20, J21, J30-J33: music, texts, the generic minigame button and the scene helpers, on the booted game.
 public class HelperTests : GameTest {
 	// Title (the music manager begins as the title does), loader, start scene.
-	static void Boot() {
-		Application.LoadLevel("title");
-		EngineHost.Run(0.2f);
-		Object.FindObjectOfType<musicManager>().beginPlay();
-		Application.LoadLevel("loader");
-		Assert.True(RunUntil(() => Application.loadedLevelName == "Due_Canti_01" && sC.started, 20));
-		EngineHost.Run(1);
-	}
 	// A helper on its own object in the live scene; init runs before Awake.
 	static T New<T>(string name, Action<T> init = null, params Type[] with) where T : Component {
 		T c = null;

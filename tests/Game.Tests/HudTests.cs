@@ -13,17 +13,9 @@ public class HudTests : GameTest {
 	readonly List<string> seen = new List<string>();
 
 	// Prefs with the difficulty, title, loader, start scene.
-	void Boot(int diff = 0) {
-		saveme.SetKey("REPLACE_WITH_32_CHAR_SAVE_KEY_00"); saveme.SetFileExtension(".dat"); saveme.SetPath(SaveDir + "/"); saveme.ClearAll();
-		saveme.AddData<float>(0.5f, "musicvolume", 0); saveme.AddData<float>(1f, "sfxvolume", 0); saveme.AddData<int>(1, "playtutorial", 0);
-		saveme.AddData<int>(diff, "difficulty", 0); saveme.AddData<string>("English", "language", 0);
-		saveme.SaveFile("userprefsurvey", true);
-		Application.LoadLevel("title");
-		EngineHost.Run(0.2f);
-		Obj.FindObjectOfType<musicManager>().beginPlay();
-		Application.LoadLevel("loader");
-		Assert.True(RunUntil(() => Application.loadedLevelName == "Due_Canti_01" && sC.started, 20));
-		EngineHost.Run(1);
+	void Enter(int diff = 0) {
+		Prefs(diff: diff);
+		Boot();
 		EngineHost.LevelLoaded += seen.Add;
 	}
 
@@ -63,7 +55,7 @@ public class HudTests : GameTest {
 
 	void Newspaper() {
 		Scene("Due_Canti_01", 2, p => { Ent(p, "giornaleparte1_item", dt.tp.the_alenabled, -3); Ent(p, "giornaleparte2_item", dt.tp.the_alenabled, 3); });
-		Boot();
+		Enter();
 	}
 
 	[Fact] // J13: the help button shows the open hint's text at its location and sparkles its items.
@@ -91,7 +83,7 @@ public class HudTests : GameTest {
 	[InlineData(2, 0f)]
 	public void J13_CooldownByDifficulty(int diff, float secs) {
 		Scene("Due_Canti_01", 2, p => Ent(p, "giornaleparte1_item", dt.tp.the_alenabled, 0));
-		Boot(diff);
+		Enter(diff);
 		Assert.Equal(secs > 0, G.helpBtn.IsEnabled);
 		if (secs == 0) return;
 		Click("helpBtn");
@@ -109,7 +101,7 @@ public class HudTests : GameTest {
 	[InlineData("back_btn")]
 	public void J13_HintChainAndGates(string at) {
 		Scene("Due_Canti_01", 2, p => { if (at == "gate") Ent(p, "Orologiaio_01", dt.tp.the_pass, 4, 2); });
-		Boot();
+		Enter();
 		if (at == "clock_btn") K.Set("Due_Canti_01", "Orologiaio_01", "clock");
 		Transform t = at == "gate" ? sC.enti[0].transform : GameObject.Find(at).transform;
 		if (at != "gate") t.position = new Vector3(at == "back_btn" ? -5 : 5, 3, 0);
@@ -127,7 +119,7 @@ public class HudTests : GameTest {
 	// A hidden-object scene: two coins to find (hoA, hoB), hoC not shown, help pairs from "hlp".
 	void HiddenObjects(string hlp) {
 		Scene("Antiquario_ho1", 3, p => { foreach (string h in new[] { "hoA", "hoB", "hoC" }) Ent(p, h, dt.tp.the_hitem, h[2] * 3 - 200); });
-		Boot();
+		Enter();
 		K.Set("Antiquario_ho1", "coins", "ho"); K.Set("Antiquario_ho1", hlp, "hlp");
 		K.Set("coin", "coins", "type"); K.Set("coin", "l000604", "name"); K.Seti("coin", 2, "max"); K.Seti("coin", 0);
 		K.Seti("hoA", 1); K.Seti("hoB", 1); K.Seti("hoC", 0); K.Set("hoA", "coin", "dest"); K.Set("hoB", "coin", "dest");
@@ -175,7 +167,7 @@ public class HudTests : GameTest {
 	public void J13_RandomPersistentHints(string kind, int diff, bool ring) {
 		Component c = null;
 		Scene("Antiquario_01", 4, p => c = kind == "me" ? Put<persistentMe>(p, "pers", 0, 0) : Ent(p, "pers", dt.tp.oggetto, kind == "off" ? 60 : 0, 0, true));
-		Boot(diff);
+		Enter(diff);
 		K.Seti("pers", 1);
 		if (kind == "ho") K.Set("Antiquario_01", "x", "ho");
 		if (kind == "on") K.Seti("persistentHelp", 1);
@@ -192,7 +184,7 @@ public class HudTests : GameTest {
 			diaryByToken d = new GameObject("dbt").AddComponent<diaryByToken>();
 			d.chiave = d.chiaveControllo = "letto"; d.campo = "value"; d.valore = "1"; d.campoControllo = "fatto"; d.pagDiarioA = "pag02"; d.pagDiarioB = ""; d.delay = 1f;
 		});
-		Boot();
+		Enter();
 		K.Seti("letto", 1); K.Seti("letto", 0, "fatto");
 		Go("Antiquario_01");
 		Assert.Equal("blank,pag01", K.Value("diaryelems"));
@@ -222,7 +214,7 @@ public class HudTests : GameTest {
 	[InlineData(2, 2)]
 	[InlineData(3, 4)]
 	public void J14_OpensOnTheLastSpread(int added, int poz) {
-		Boot();
+		Enter();
 		for (int i = 0; i < added; i++) G.addToDiary("p" + i);
 		EngineHost.Run(4);
 		Click("diaryBtn");
@@ -231,7 +223,7 @@ public class HudTests : GameTest {
 
 	[Fact] // J15: a task key set to 1 adds the task with its notice, 0 removes it; the list opens from the map button and closes on a tap.
 	public void J15_Tasks() {
-		Boot();
+		Enter();
 		K.Seti("task_incontranonno", 1);
 		Assert.Equal("task_incontranonno", K.Value("taskelems"));
 		Assert.Equal("- Meet grandfather", G.taskListElenco.Text);
@@ -264,7 +256,7 @@ public class HudTests : GameTest {
 		string gs = Path.Combine(res, "GameState.txt");
 		File.WriteAllText(gs, File.ReadAllText(gs).Replace("<taskelems>; value=", "<taskelems>; value=task_incontranonno"));
 		Scenes.Settings(SaveDir, res);
-		Boot();
+		Enter();
 		Assert.Equal("- Meet grandfather", G.taskListElenco.Text);
 		K.Seti("task_incontranonno", 1);
 		EngineHost.Run(2.5f);
@@ -274,7 +266,7 @@ public class HudTests : GameTest {
 
 	[Fact] // J16: back goes to the scene's day destination through "vuota".
 	public void J16_Back() {
-		Boot();
+		Enter();
 		K.Set("noback", "");
 		K.Seti("noinput", 0);
 		Click("back_btn");
@@ -289,7 +281,7 @@ public class HudTests : GameTest {
 	[InlineData(1, 1, "Sagrato_giorno_02", "tunnel")]
 	[InlineData(0, 0, "", "Due_Canti_01")]
 	public void J16_BackByDayAndNight(int day, int g3d, string dest, string scene) {
-		Boot();
+		Enter();
 		K.Set("noback", ""); K.Set("Due_Canti_01", day == 0 ? dest : "Sagrato_giorno_02", "destn"); K.Seti("Due_Canti_01", g3d, "3dg");
 		K.Seti("daystate", day);
 		K.Seti("noinput", 0);
@@ -305,7 +297,7 @@ public class HudTests : GameTest {
 	[InlineData(1, 1, 0, "night", "Orologiaio_01")]
 	[InlineData(1, 0, 1, "day", "Orologiaio_01")]
 	public void J16_Clock(int lit, int day, int dayAfter, string face, string scene) {
-		Boot();
+		Enter();
 		K.Seti("orologio_completo", 1); K.Set("Due_Canti_01", "Orologiaio_01", "clock"); K.Seti("daystate", day); K.Seti("lanterna_accesa", lit);
 		Application.LoadLevel("Due_Canti_01");
 		Assert.True(RunUntil(() => sC.started && G.clockBtn.IsVisible, 5));

@@ -12,12 +12,8 @@ public class MenuTests : GameTest {
 	string Dat(string n) { return Path.Combine(SaveDir, n + ".dat"); }
 
 	// Player prefs as the title writes them, then the title and the loader's boot into the start scene.
-	void Boot(int diff = 1, int tut = 1, float music = 0.5f, float sfx = 1f) {
-		saveme.SetKey("REPLACE_WITH_32_CHAR_SAVE_KEY_00"); saveme.SetFileExtension(".dat"); saveme.SetPath(SaveDir + "/"); saveme.ClearAll();
-		saveme.AddData<float>(music, "musicvolume", 0); saveme.AddData<float>(sfx, "sfxvolume", 0);
-		saveme.AddData<int>(tut, "playtutorial", 0); saveme.AddData<int>(diff, "difficulty", 0);
-		saveme.AddData<string>("English", "language", 0); saveme.AddData<bool>(true, "options", 0); saveme.AddData<bool>(true, "introvista", 0);
-		saveme.SaveFile("userprefsurvey", true);
+	void Enter(int diff = 1, int tut = 1, float music = 0.5f, float sfx = 1f) {
+		Prefs(music, sfx, tut, diff);
 		Application.LoadLevel("title");
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<mainTitle>() is mainTitle t && !t.noclick && t.mainSceen.activeSelf, 20));
 		EngineHost.Run(0.5f);
@@ -43,7 +39,7 @@ public class MenuTests : GameTest {
 
 	[Fact] // J17: the menu opens and locks input; options step music and SFX (with the scene's sourceAudio), OK writes the prefs; Save writes the game; Resume closes it.
 	public void J17_MenuOptionsSaveResume() {
-		Boot();
+		Enter();
 		AudioSource fx = null;
 		EngineHost.Build(() => fx = new GameObject("fx", typeof(AudioSource), typeof(sourceAudio)).GetComponent<AudioSource>());
 		Click(G.menuBtn);
@@ -70,7 +66,7 @@ public class MenuTests : GameTest {
 	[InlineData(true)]
 	[InlineData(false)]
 	public void J17_Exit(bool save) {
-		Boot();
+		Enter();
 		Click(G.menuBtn);
 		Click(save ? G.exitBtn : G.exitNoSave);
 		Assert.True(EngineHost.QuitRequested);
@@ -83,7 +79,7 @@ public class MenuTests : GameTest {
 	[InlineData(false, 0.95f, true, 1f)]
 	[InlineData(false, 0.05f, false, 0f)]
 	public void J17_VolumeClamps(bool music, float start, bool plus, float end) {
-		Boot(music: music ? start : 0.5f, sfx: music ? 1f : start);
+		Enter(music: music ? start : 0.5f, sfx: music ? 1f : start);
 		Click(G.menuBtn); Click(G.optionsBtn);
 		Click(music ? (plus ? G.musicPlusBtn : G.musicMinusBtn) : (plus ? G.sfxPlusBtn : G.sfxMinusBtn));
 		Assert.Equal(end, music ? sC.mM.getMusicVolume() : UDEA.GameKeys.Valuef("audioSFXvolume", "value"), 3);
@@ -91,7 +87,7 @@ public class MenuTests : GameTest {
 
 	[Fact] // J18: labels follow tutStep0 and tutStep2; skip asks, yes finishes the tutorial keys, removes its items and hides the skip button.
 	public void J18_TutorialLabelsAndSkip() {
-		Boot();
+		Enter();
 		Assert.All(G.tutGruppo01, l => Assert.True(l.gameObject.activeSelf));
 		Assert.False(G.tutGruppo02[0].gameObject.activeSelf);
 		UDEA.GameKeys.Seti("tutStep0", 0); UDEA.GameKeys.Seti("tutStep2", 1);
@@ -113,7 +109,7 @@ public class MenuTests : GameTest {
 
 	[Fact] // J18: No closes the question and changes no tutorial key.
 	public void J18_SkipNo() {
-		Boot();
+		Enter();
 		Click(G.skipTutBtn); Click(G.skipNoBtn);
 		Assert.False(G.panTutorial.gameObject.activeSelf || sC.noInput);
 		Assert.True(G.skipTutBtn.gameObject.activeSelf);
@@ -124,7 +120,7 @@ public class MenuTests : GameTest {
 	[InlineData(1, false)]
 	[InlineData(2, true)]
 	public void J18_Step0LabelsInstantWithoutHelp(int diff, bool insta) {
-		Boot(diff);
+		Enter(diff);
 		UDEA.GameKeys.Seti("tutStep0", 0); UDEA.GameKeys.Seti("tutStep0", 1);
 		Assert.Equal(insta, G.tutGruppo01[0].GetComponent<dfControl>().Opacity == 1f);
 	}
@@ -136,7 +132,7 @@ public class MenuTests : GameTest {
 	[InlineData("tutStep6", "Sagrato_giorno_02", 1, true)]
 	[InlineData("tutStep6", "Sagrato_giorno_02", 0, false)]
 	public void J18_StepLabelsOnTheirScenes(string step, string scene, int clock, bool on) {
-		Boot();
+		Enter();
 		UDEA.GameKeys.Seti(step, 1); UDEA.GameKeys.Seti("orologio_completo", clock);
 		Go(scene);
 		GameObject l = (step == "tutStep5" ? G.tutGruppo03 : G.tutGruppo04)[0].gameObject;
@@ -147,7 +143,7 @@ public class MenuTests : GameTest {
 
 	[Fact] // J19: the third tap on an antiTap cracks the screen and locks input for its time; the skip button fades in and raises skipEvent; the arm fades in.
 	public void J19_HudEffects() {
-		Boot();
+		Enter();
 		antiTap a = Thing<antiTap>("vetro");
 		a.durataPenale = 2;
 		EngineHost.Frame();
@@ -179,7 +175,7 @@ public class MenuTests : GameTest {
 	[InlineData(0, false, false)]
 	[InlineData(1, true, false)]
 	public void J19_AntiTapCount(int diff, bool keyBetween, bool cracks) {
-		Boot(diff);
+		Enter(diff);
 		antiTap a = Thing<antiTap>("vetro");
 		EngineHost.Frame();
 		Tap(a); Tap(a);
@@ -194,7 +190,7 @@ public class MenuTests : GameTest {
 	[InlineData(800, 768, false)]
 	[InlineData(1024, 600, false)]
 	public void J19_WindowedNotice(int w, int h, bool notice) {
-		Boot();
+		Enter();
 		Screen.currentResolution = new Resolution { width = w, height = h, refreshRate = 60 };
 		Screen.fullScreen = false;
 		EngineHost.Frame();
@@ -207,7 +203,7 @@ public class MenuTests : GameTest {
 
 	[Fact] // J19: the mask only on its two scenes: at once on entering with its token, fading in when the token is set there, fading out after leaving.
 	public void J19_ConspiratorMask() {
-		Boot();
+		Enter();
 		G.scenaPreMaskCongiurato = "Antiquario_01"; G.scenaMaskCongiurato = "Orologiaio_01"; G.tokenMascheraAttiva = "maschera";
 		GameObject m = G.maskCongiuObj;
 		dfTextureSprite ms = m.GetComponent<dfTextureSprite>();
@@ -233,7 +229,7 @@ public class MenuTests : GameTest {
 
 	[Fact] // J34: StartSDK, then SurveyEnd, TutorialSkipped and SkipMinis reach the analytics stand-in with their data.
 	public void J34_AnalyticsEvents() {
-		Boot();
+		Enter();
 		EngineHost.Build(() => new GameObject("analytics", typeof(UnityAnalyticsIntegration), typeof(UnityAnalitycsEvent)));
 		EngineHost.Frame();
 		Assert.Equal("YOUR_UNITY_ANALYTICS_APP_ID", UnityAnalytics.AppId);

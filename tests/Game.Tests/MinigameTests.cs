@@ -10,11 +10,7 @@ public class MinigameTests : GameTest {
 	static void Set(string k, object v, string f = "value") { UDEA.GameKeys.Set(k, v.ToString(), f); }
 
 	static void Boot(Action<Transform> build) {
-		Application.LoadLevel("title");
-		EngineHost.Run(0.2f);
-		UnityEngine.Object.FindObjectOfType<musicManager>().beginPlay();
-		Application.LoadLevel("loader");
-		Assert.True(RunUntil(() => Application.loadedLevelName == "Due_Canti_01" && sC.started, 20));
+		Boot();
 		EngineHost.RegisterScene("mini", 20, () => {
 			GameObject p = new GameObject("plane") { tag = "plane" };
 			p.AddComponent<SpriteRenderer>().sprite = Sprite.Create("mini", 20f, 15f);

@@ -14,14 +14,6 @@ public class SceneTests : GameTest {
 	static Vector3 Pos(string n) { return GameObject.Find(n).transform.localPosition; }
 	static Vector2 At(string n) { return Camera.main.WorldToScreenPoint(GameObject.Find(n).transform.position); }
 
-	static void Boot() {
-		Application.LoadLevel("title");
-		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<musicManager>()?.hasBegun == true, 10));
-		Application.LoadLevel("loader");
-		Assert.True(RunUntil(() => Application.loadedLevelName == "Due_Canti_01" && sC.started, 20));
-		EngineHost.Run(1);
-	}
-
 	static void K(string text) {
 		foreach (string l in text.Split('\n', StringSplitOptions.RemoveEmptyEntries)) {
 			string[] p = l.Split(';');

@@ -7,7 +7,6 @@ using Xunit;
 
 // J1-J5: the title, its options, Play, the loader's boot, save and resume, played through the host's scenes.
 public class StartTests : GameTest {
-	const string Key = "REPLACE_WITH_32_CHAR_SAVE_KEY_00";
 	static mainTitle T { get { return Object.FindObjectOfType<mainTitle>(); } }
 	static dfControl Ctl(string name) { return GameObject.Find(name).GetComponent<dfControl>(); }
 	static void Click(params string[] names) {
@@ -20,14 +19,6 @@ public class StartTests : GameTest {
 	static string[] Slots() { return Object.FindObjectsOfType<slot>().Select(s => s.id).OrderBy(s => s).ToArray(); }
 	static int Key_(string k, string f = "value") { return UDEA.GameKeys.Valuei(k, f); }
 
-	// A new start of the program: a fresh engine and the game's statics as at start-up.
-	protected void Restart() {
-		EngineHost.Reset();
-		typeof(GameTest).GetMethod("ResetStatics", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
-		Scenes.Settings(SaveDir, Scenes.DefaultResources);
-		Scenes.Register();
-	}
-
 	// Starts at the title and waits for the menu the logos' intro ends with.
 	static mainTitle Title() {
 		Application.LoadLevel("title");
@@ -37,25 +28,11 @@ public class StartTests : GameTest {
 	}
 
 	// Title, Play, and on to the start scene (options done, intro seen).
-	static void Boot(string scene = "Due_Canti_01") {
+	static void Play(string scene = "Due_Canti_01") {
 		Title();
 		Click("btnPlay");
 		Assert.True(RunUntil(() => Application.loadedLevelName == scene, 20));
 		EngineHost.Run(2);
-	}
-
-	void Saveme() { saveme.SetKey(Key); saveme.SetFileExtension(".dat"); saveme.SetPath(SaveDir + "/"); saveme.ClearAll(); }
-
-	void Prefs(float music = 0.5f, float sfx = 1f, int tut = 1, int diff = 0, string lang = "English", bool options = true, bool intro = true) {
-		Saveme();
-		saveme.AddData<float>(music, "musicvolume", 0);
-		saveme.AddData<float>(sfx, "sfxvolume", 0);
-		saveme.AddData<int>(tut, "playtutorial", 0);
-		saveme.AddData<int>(diff, "difficulty", 0);
-		saveme.AddData<string>(lang, "language", 0);
-		saveme.AddData<bool>(options, "options", 0);
-		saveme.AddData<bool>(intro, "introvista", 0);
-		saveme.SaveFile("userprefsurvey", true);
 	}
 
 	T Pref<T>(string tag) { Saveme(); saveme.LoadFile("userprefsurvey", true); return saveme.GetData<T>(tag, 0); }
@@ -174,7 +151,7 @@ public class StartTests : GameTest {
 	[Fact] // J4: the loader reads the prefs and the default tables, drops the headers, rebuilds the inventory and diary, resumes the music and loads the start scene.
 	public void J4_LoaderBootsTheStartScene() {
 		Prefs(sfx: 0.6f, diff: 2);
-		Boot();
+		Play();
 		Assert.DoesNotContain(new CML[] { UDEA.GameKeys, aK.Actions, CMB.Combiner, HelpManager.Hints }, c => c.ContainsANodeOfType("CML Header"));
 		Assert.Equal(2, Key_("difficulty"));
 		Assert.Equal(0.6f, UDEA.GameKeys.Valuef("audioSFXvolume", "value"), 4);
@@ -190,7 +167,7 @@ public class StartTests : GameTest {
 	[InlineData(1, 0, 1)]
 	public void J4_TutorialPrefAppliedToKeys(int tut, int done, int item) {
 		Prefs(tut: tut);
-		Boot();
+		Play();
 		Assert.Equal(new[] { tut, done, done, item }, new[] { Key_("playtutorial"), Key_("tutCompleto"), Key_("giornalecombinato_inserito"), Key_("giornaleparte1_item") });
 	}
 
@@ -205,7 +182,7 @@ public class StartTests : GameTest {
 		saveme.AddData<string>("<action>; id=a009; sts=open; stp=; rqr=x=1; act=+ y 1", "actionlist");
 		saveme.AddData<string>("<comb>; id=c009; rqr=a,b; dest=c; sts=complete", "combinerlist");
 		saveme.SaveFile("gamedatasurvey", true);
-		Boot("Biblioteca_01");
+		Play("Biblioteca_01");
 		Assert.Equal(new[] { "giornaleparte2", "lanterna_accesa" }, Slots());
 		Assert.Equal("a009", aK.Actions[0].String("id"));
 		Assert.Equal("c009", CMB.Combiner[0].String("id"));
@@ -214,7 +191,7 @@ public class StartTests : GameTest {
 	[Fact] // J5: the menu's Save writes gamedatasurvey.dat (limbo items into the inventory); the next start resumes keys, actions, combinations and inventory.
 	public void J5_SaveAndResume() {
 		Prefs();
-		Boot();
+		Play();
 		UDEA.GameKeys.Seti("giornaleparte1_preso", 1);
 		UDEA.GameKeys.Seti("giornaleparte2_preso", 1);
 		UDEA.GameKeys.Seti("giornaleparte1", 1, "limbo");
@@ -224,7 +201,7 @@ public class StartTests : GameTest {
 		Assert.Equal(new[] { "giornaleparte1", "lanterna_accesa" }, Slots());
 		Assert.DoesNotContain("giornaleparte", File.ReadAllText(File_("gamedatasurvey")));
 		Restart();
-		Boot();
+		Play();
 		Assert.Equal(new[] { 1, 0, 1, 0 }, new[] { Key_("giornaleparte2_preso"), Key_("giornaleparte2_grafica"), Key_("giornaleparte1"), Key_("giornaleparte1", "limbo") });
 		Assert.Equal(new[] { "complete", "locked" }, aK.Actions.Select(a => a.String("sts")));
 		Assert.Equal("complete", CMB.Combiner[0].String("sts"));
@@ -234,7 +211,7 @@ public class StartTests : GameTest {
 	[Fact] // J5: Exit saves and quits.
 	public void J5_ExitSaves() {
 		Prefs();
-		Boot();
+		Play();
 		Click("menuBtn", "exitBtn");
 		Assert.True(EngineHost.QuitRequested);
 		Assert.True(File.Exists(File_("gamedatasurvey")));
