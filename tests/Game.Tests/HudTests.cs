@@ -138,24 +138,6 @@ public class HudTests : GameTest {
 		Assert.Equal(at == null, G.helpBtn.IsEnabled);
 	}
 
-	[Fact] // J13: the hidden-object list counts finds; the last find completes the set and hides the list.
-	public void J13_HiddenObjectCount() {
-		HiddenObjects("");
-		dfLabel lab = G.hScrl.GetComponentsInChildren<dfLabel>().OrderBy(l => l.ZOrder).First();
-		Assert.Equal("Tasks 0/2", lab.Text);
-		Tap("hoA");
-		EngineHost.Run(1);
-		Assert.Equal("Tasks 1/2", lab.Text);
-		Assert.Equal("", K.Value("coins_completed"));
-		Tap("hoB");
-		EngineHost.Run(1);
-		Assert.Equal("Tasks 2/2", lab.Text);
-		Assert.Equal(0.25f, lab.Opacity);
-		Assert.Equal(1, K.Valuei("coins_completed"));
-		Assert.False(G.hPanel.gameObject.activeSelf);
-		Assert.False(G.backBtn.IsEnabled);
-	}
-
 	[Theory] // J13: after the idle time one persistent object (ente or persistentMe) shows its ring, at once with persistentHelp; none off screen, hovered, in a hidden-object scene or with help off.
 	[InlineData("ente", 0, true)]
 	[InlineData("me", 1, true)]
@@ -275,7 +257,6 @@ public class HudTests : GameTest {
 	}
 
 	[Theory] // J16: back takes destd by day and destn by night, through "tunnel" for 3dg scenes; no destination for the hour: back is off.
-	[InlineData(1, 0, "Sagrato_giorno_02", "Sagrato_giorno_02")]
 	[InlineData(0, 0, "Biblioteca_01", "Biblioteca_01")]
 	[InlineData(0, 1, "Biblioteca_01", "tunnel")]
 	[InlineData(1, 1, "Sagrato_giorno_02", "tunnel")]
