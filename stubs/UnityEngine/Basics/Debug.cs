@@ -5,7 +5,6 @@ namespace UnityEngine {
 	public static class Debug {
 		static string Text(object m) { return m == null ? "Null" : m.ToString(); }
 		public static void Log(object message) { Console.Out.WriteLine(Text(message)); }
-		public static void LogWarning(object message) { Console.Out.WriteLine("Warning: " + Text(message)); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + Text(message)); }
 	}
 }

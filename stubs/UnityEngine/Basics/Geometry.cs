@@ -31,9 +31,5 @@ namespace UnityEngine {
 			Vector3 a = min, b = max;
 			return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z;
 		}
-		public bool Intersects(Bounds o) {
-			Vector3 a = min, b = max, oa = o.min, ob = o.max;
-			return a.x <= ob.x && b.x >= oa.x && a.y <= ob.y && b.y >= oa.y && a.z <= ob.z && b.z >= oa.z;
-		}
 	}
 }

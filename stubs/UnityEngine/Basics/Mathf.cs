@@ -6,7 +6,6 @@ namespace UnityEngine {
 		public const float PI = (float)Math.PI;
 		public const float Infinity = float.PositiveInfinity;
 		public const float Deg2Rad = PI / 180f;
-		public const float Rad2Deg = 180f / PI;
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static int Abs(int i) { return Math.Abs(i); }
 		public static float Min(float a, float b) { return a < b ? a : b; }
@@ -47,8 +46,6 @@ namespace UnityEngine {
 
 	public static class Random {
 		static System.Random rng = new System.Random();
-		public static int seed { set { rng = new System.Random(value); } }
-		public static float value { get { return (float)rng.NextDouble(); } }
 		public static float Range(float min, float max) { return min + (max - min) * (rng.Next(16777217) / 16777216f); }
 		public static int Range(int min, int max) { return max > min ? rng.Next(min, max) : min; }
 	}

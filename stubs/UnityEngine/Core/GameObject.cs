@@ -74,7 +74,6 @@ namespace UnityEngine {
 			return null;
 		}
 		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return EngineHost.objects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
 	}
 }

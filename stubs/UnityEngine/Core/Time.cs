@@ -8,7 +8,6 @@ namespace UnityEngine {
 		public static float time { get { return (float)clock; } }
 		public static float fixedTime { get { return (float)clock; } }
 		public static float deltaTime { get; private set; }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }

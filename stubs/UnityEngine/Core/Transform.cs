@@ -30,7 +30,6 @@ namespace UnityEngine {
 			lscale = p == null ? ws : Div(ws, p.lossyScale);
 		}
 		public Transform root { get { Transform t = this; while(t.par != null) t = t.par; return t; } }
-		public int childCount { get { return kids.Count; } }
 		public Transform GetChild(int index) { return kids[index]; }
 		public Transform Find(string name) {
 			Transform t = this;

@@ -12,8 +12,6 @@ namespace UnityEngine {
 			}
 		}
 		public float aspect { get { return Screen.width / (float)Screen.height; } }
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
 
 		public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z); }
 		public Vector3 ViewportToWorldPoint(Vector3 v) {

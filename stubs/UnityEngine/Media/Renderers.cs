@@ -75,7 +75,6 @@ namespace UnityEngine {
 			if(index < 0 || index >= points.Length) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }
 			points[index] = position;
 		}
-		public Vector3 GetPosition(int index) { return points[index]; }
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
 	}
 

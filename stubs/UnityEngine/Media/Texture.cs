@@ -37,11 +37,6 @@ namespace UnityEngine {
 		}
 
 		public Color GetPixel(int x, int y) { return px[Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)]; }
-		public void SetPixel(int x, int y, Color color) {
-			if(x < 0 || y < 0 || x >= w || y >= h) return;
-			px[y * w + x] = Fix(color);
-			dirty = true;
-		}
 		public Color[] GetPixels(int miplevel = 0) { return (Color[])px.Clone(); }
 		public void SetPixels(Color[] colors, int miplevel = 0) {
 			if(colors == null || colors.Length != px.Length) throw new System.ArgumentException("SetPixels: the array must hold width*height colours");

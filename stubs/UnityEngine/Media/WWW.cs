@@ -62,7 +62,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public bool isDone { get { return done; } }
 		public float progress { get { return done ? 1f : total > 0 ? (float)got / total : 0f; } }
 		public string error { get { return done ? err : null; } }
 		public byte[] bytes { get { return done && body != null ? body : new byte[0]; } }
