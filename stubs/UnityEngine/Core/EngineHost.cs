@@ -183,6 +183,16 @@ namespace UnityEngine {
 			return true;
 		}
 
+		// Whether a script of g receives the message, and the parameter type of its first receiver (null: none).
+		internal static bool Receiver(GameObject g, string name, out Type arg) {
+			foreach(MonoBehaviour m in g.GetComponents<MonoBehaviour>()) {
+				Handler[] hs = Handlers(m.GetType(), name);
+				if(hs.Length > 0) { arg = hs[0].arg; return true; }
+			}
+			arg = null;
+			return false;
+		}
+
 		internal static void Send(GameObject g, string name, object arg, SendMessageOptions options, int mode) {
 			List<GameObject> targets = new List<GameObject> { g };
 			if(mode == 1) for(Transform t = g.transform.par; t != null; t = t.par) targets.Add(t.go);

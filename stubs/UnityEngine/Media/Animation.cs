@@ -1,6 +1,5 @@
 // Stand-in for the Unity 4 engine's legacy Animation, AnimationClip and AnimationEvent (written for this project from the game's calls).
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine {
 	public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
@@ -65,18 +64,11 @@ namespace UnityEngine {
 			}
 		}
 		void Fire(AnimationEvent e) {
-			foreach(MonoBehaviour m in GetComponents<MonoBehaviour>())
-				for(System.Type ty = m.GetType(); ty != null && ty != typeof(MonoBehaviour); ty = ty.BaseType)
-					foreach(MethodInfo mi in ty.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-						ParameterInfo[] ps = mi.GetParameters();
-						if(mi.Name != e.functionName || ps.Length > 1) continue;
-						System.Type p = ps.Length == 0 ? null : ps[0].ParameterType;
-						object arg = p == null ? null : p == typeof(string) ? e.stringParameter : p == typeof(int) ? e.intParameter : p.IsEnum ? System.Enum.ToObject(p, e.intParameter)
-							: p == typeof(float) ? e.floatParameter : p == typeof(AnimationEvent) ? e : (object)e.objectReferenceParameter;
-						SendMessage(e.functionName, arg, SendMessageOptions.DontRequireReceiver);
-						return;
-					}
-			Debug.LogError("AnimationEvent '" + e.functionName + "' has no receiver!");
+			System.Type p;
+			if(!EngineHost.Receiver(gameObject, e.functionName, out p)) { Debug.LogError("AnimationEvent '" + e.functionName + "' has no receiver!"); return; }
+			object arg = p == null ? null : p == typeof(string) ? e.stringParameter : p == typeof(int) ? e.intParameter : p.IsEnum ? System.Enum.ToObject(p, e.intParameter)
+				: p == typeof(float) ? e.floatParameter : p == typeof(AnimationEvent) ? e : (object)e.objectReferenceParameter;
+			SendMessage(e.functionName, arg, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }
