@@ -51,7 +51,6 @@ public class ControlTests : GameTest {
 	}
 
 	static Vector2 Scr(Component c) { return sC.cameraMain.WorldToScreenPoint(c.transform.position); }
-	static void Tap(Component c) { dfGUIManager.ActiveControl = null; FingerGestures.Tap(Scr(c)); EngineHost.Frame(); }
 	static void Click(dfControl c, float wait = 0.5f) { dfGUIManager.Click(c); FingerGestures.Tap(Vector2.zero); EngineHost.Run(wait); }
 	static void Pinch(float cm) { Vector2 c = new Vector2(512, 384); FingerGestures.PinchStart(c, cm); EngineHost.Frame(); FingerGestures.PinchMove(c, cm); FingerGestures.PinchEnd(c); EngineHost.Run(1f); }
 	static int V(string k, string f = "value") { return UDEA.GameKeys.Valuei(k, f); }

@@ -86,6 +86,13 @@ public abstract class GameTest : IDisposable {
 		EngineHost.Run(1);
 	}
 
+	// A tap on the scene at the object (a press on no control drops the GUI focus), and a frame.
+	protected static void Tap(Component c) {
+		dfGUIManager.ActiveControl = null;
+		FingerGestures.Tap(sC.cameraMain.WorldToScreenPoint(c.transform.position));
+		EngineHost.Frame();
+	}
+
 	// Runs frames until the condition holds or the stand-in clock has run `seconds` more.
 	protected static bool RunUntil(Func<bool> done, float seconds = 30f) {
 		float end = Time.time + seconds;

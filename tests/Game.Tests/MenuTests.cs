@@ -22,7 +22,6 @@ public class MenuTests : GameTest {
 		EngineHost.Run(1);
 	}
 	static void Click(dfControl c, float wait = 0.5f) { dfGUIManager.Click(c); EngineHost.Run(wait); }
-	static void Tap(Component c) { dfGUIManager.ActiveControl = null; FingerGestures.Tap(sC.cameraMain.WorldToScreenPoint(c.transform.position)); EngineHost.Frame(); }
 	static void Go(string scene) { Application.LoadLevel(scene); Assert.True(RunUntil(() => Application.loadedLevelName == scene, 5)); }
 	// An object of the live scene on its plane, with its sprite and collider.
 	static T Thing<T>(string name) where T : Component {
