@@ -39,8 +39,14 @@ public static partial class Scenes {
 			EngineHost.RegisterScene(n, i + 2, () => Plane(n));
 		}
 		EngineHost.RegisterScene("vuota", 9, () => { Plane("vuota"); new GameObject("loadavuoto", typeof(loadavuoto)); });
-		EngineHost.RegisterScene("tunnel", 10, () => { Plane("tunnel"); new GameObject("newCamera", typeof(Camera), typeof(AudioListener)); });
-		EngineHost.RegisterScene("testa", 77, () => { Plane("testa"); new GameObject("intro", typeof(introTesta)); });
+		EngineHost.RegisterScene("tunnel", 10, () => {
+			Plane("tunnel");
+			new GameObject("newCamera", typeof(Camera), typeof(AudioListener));
+			passaggio p = new GameObject("tunnel").AddComponent<passaggio>();
+			p.durata = 2f;
+			p.chiave = "tunneldest";
+		});
+		EngineHost.RegisterScene("testa", 77, () => { Plane("testa"); new GameObject("intro", typeof(passaggio)); });
 		EngineHost.RegisterScene("coda", 78, () => Plane("coda"));
 	}
 
@@ -102,9 +108,11 @@ public static partial class Scenes {
 	}
 }
 
-// The intro scene's own content (not among the game's scripts): after the intro it goes on to the loader.
-public class introTesta : MonoBehaviour {
+// The intro and tunnel scenes' own content (not among the game's scripts): after its run it goes on to the loader
+// (the intro), or to the scene that the game key chiave names (the tunnel: "tunneldest").
+public class passaggio : MonoBehaviour {
 	public float durata = 5f;
+	public string chiave;
 	void Start() { Invoke("fine", durata); }
-	void fine() { Application.LoadLevel("loader"); }
+	void fine() { Application.LoadLevel(chiave == null ? "loader" : UDEA.GameKeys.Value(chiave)); }
 }

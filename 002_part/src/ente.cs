@@ -98,7 +98,7 @@ public class ente : MonoBehaviour {
 	public void OnLeaveScene(object source, UDEAEvent e) {
 		gC.gControl.AbbandonaScena -= OnLeaveScene;
 		gC.gControl.showEnte -= indicateMe;
-		if (tipo == tp.zz_pila) {
+		if (tipo == tp.zz_pila && GameKeys.Value(GameKeys.Value(id, "compltok"), "value") == "0") {
 			resetPila();
 		}
 	}
@@ -542,6 +542,9 @@ public class ente : MonoBehaviour {
 							otherEnte.posBack();
 						}
 					}
+				} else if (otherEnte != null) {
+					GameKeys.Set("carrier", string.Empty, "value");
+					otherEnte.posBack();
 				}
 				break;
 			case tp.zz_pila :

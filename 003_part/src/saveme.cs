@@ -543,7 +543,7 @@ public partial class saveme : MonoBehaviour
                 StreamReader reader = new StreamReader(fs);
                 string alltxt = reader.ReadToEnd();
 
-                if (alltxt.Contains(searchTxt))
+                if (alltxt.ToLower().Contains(searchTxt))
                 {
                     string filename = filePaths[i].ToString();
 

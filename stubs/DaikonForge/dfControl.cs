@@ -1,5 +1,6 @@
 // Stand-in for the Daikon Forge GUI library's dfControl and its event arguments (written for this project from the game's calls).
 using System;
+using System.Reflection;
 using UnityEngine;
 
 public class dfControlEventArgs {
@@ -88,20 +89,32 @@ public class dfControl : MonoBehaviour {
 	}
 
 	// A drag from this control dropped on target (null: dropped on nothing). DragStart and DragDrop go up
-	// the controls until a handler uses them; DragStart must set the state Dragging, and a DragDrop that is
+	// the controls until a handler uses them (on each control: its object's scripts' OnDragStart or OnDragDrop
+	// methods first, then the event's handlers); DragStart must set the state Dragging, and a DragDrop that is
 	// not used, or leaves the state Dragging, cancels the drop. DragEnd is raised on this control.
 	internal dfDragEventArgs RunDragDrop(dfControl target) {
 		dfDragEventArgs args = new dfDragEventArgs(this) { Position = Input.mousePosition };
 		if (!CanReceiveInput) return args;
-		for (dfControl c = this; c != null && !args.Used; c = c.Parent) if (c.DragStart != null) c.DragStart(c, args);
+		for (dfControl c = this; c != null && !args.Used; c = c.Parent) Raise(c, "OnDragStart", c.DragStart, args);
 		if (args.State != dfDragDropState.Dragging) return args;
 		args.Used = false;
 		args.Target = target;
 		if (target != null && target.CanReceiveInput)
-			for (dfControl c = target; c != null && !args.Used; c = c.Parent) if (c.DragDrop != null) c.DragDrop(c, args);
+			for (dfControl c = target; c != null && !args.Used; c = c.Parent) Raise(c, "OnDragDrop", c.DragDrop, args);
 		if (!args.Used || args.State == dfDragDropState.Dragging) args.State = dfDragDropState.Cancelled;
 		args.Used = false;
 		if (DragEnd != null) DragEnd(this, args);
 		return args;
+	}
+
+	// A script whose method is among the event's handlers too is called once, as a handler.
+	static void Raise(dfControl c, string method, Action<dfControl, dfDragEventArgs> handlers, dfDragEventArgs args) {
+		Type[] sig = { typeof(dfControl), typeof(dfDragEventArgs) };
+		foreach (MonoBehaviour m in c.GetComponents<MonoBehaviour>()) {
+			MethodInfo mi = m.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, sig, null);
+			if (args.Used) return;
+			if (mi != null && (handlers == null || !Array.Exists(handlers.GetInvocationList(), d => d.Target == m && d.Method == mi))) mi.Invoke(m, new object[] { c, args });
+		}
+		if (!args.Used && handlers != null) handlers(c, args);
 	}
 }

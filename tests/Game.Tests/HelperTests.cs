@@ -325,10 +325,9 @@ public class HelperTests : GameTest {
 		sp.SendMessage("stopSound");
 		Assert.False(snd.isPlaying);
 		dragTest from = New<dragTest>("da", x => x.Number = 7, typeof(dfButton)), to = New<dragTest>("a", null, typeof(dfPanel));
-		from.GetComponent<dfControl>().DragStart += from.OnDragStart;
-		to.GetComponent<dfControl>().DragDrop += to.OnDragDrop;
 		dfDragEventArgs d = dfGUIManager.DoDragDrop(from.GetComponent<dfControl>(), to.GetComponent<dfControl>());
 		Assert.True(d.State == dfDragDropState.Dropped && (int)d.Data == 7);
+		Assert.Equal(dfDragDropState.Cancelled, dfGUIManager.DoDragDrop(from.GetComponent<dfControl>(), New<dfPanel>("b")).State);
 		GameObject keep = New<noDestrpy>("tieni").gameObject, drop = New<noDestrpy>("lascia", x => x.attivo = false).gameObject;
 		Application.LoadLevel("Orologiaio_01");
 		EngineHost.Frame();

@@ -258,8 +258,8 @@ public class HudTests : GameTest {
 
 	[Theory] // J16: back takes destd by day and destn by night, through "tunnel" for 3dg scenes; no destination for the hour: back is off.
 	[InlineData(0, 0, "Biblioteca_01", "Biblioteca_01")]
-	[InlineData(0, 1, "Biblioteca_01", "tunnel")]
-	[InlineData(1, 1, "Sagrato_giorno_02", "tunnel")]
+	[InlineData(0, 1, "Biblioteca_01", "tunnel,Biblioteca_01")]
+	[InlineData(1, 1, "Sagrato_giorno_02", "tunnel,Sagrato_giorno_02")]
 	[InlineData(0, 0, "", "Due_Canti_01")]
 	public void J16_BackByDayAndNight(int day, int g3d, string dest, string scene) {
 		Enter();
@@ -268,9 +268,9 @@ public class HudTests : GameTest {
 		K.Seti("noinput", 0);
 		Assert.Equal(dest != "", G.backBtn.IsEnabled);
 		Click("back_btn");
-		EngineHost.Run(3);
-		Assert.Equal(scene, Application.loadedLevelName);
-		if (g3d == 1) Assert.Equal(dest, K.Value("tunneldest"));
+		EngineHost.Run(5);
+		Assert.Equal(scene, g3d == 1 ? string.Join(",", seen) : Application.loadedLevelName);
+		if (g3d == 1) Assert.True(sC.started && sC.cameraMain.enabled);
 	}
 
 	[Theory] // J16: the clock needs the lit lantern; it turns day to night and back and goes to the scene's clock destination.

@@ -19,13 +19,13 @@ public class SavemeTests : GameTest {
 		saveme.SetFileExtension(".dat");
 		saveme.ClearAll();
 		saveme.AddData<int>(7, "count");
-		saveme.AddData<string>("two words;\nand a line", "text");
+		saveme.AddData<string>("Two Words;\nand a line", "text");
 		saveme.AddData<float>(0.25f, "vol", 1);
 	}
 
 	void AssertFilled() {
 		Assert.Equal(7, saveme.GetData<int>("count", 0));
-		Assert.Equal("two words;\nand a line", saveme.GetData<string>("text", 0));
+		Assert.Equal("Two Words;\nand a line", saveme.GetData<string>("text", 0));
 		Assert.Equal(0.25f, saveme.GetData<float>("vol", 1));
 	}
 

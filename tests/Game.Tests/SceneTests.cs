@@ -156,7 +156,7 @@ public class SceneTests : GameTest {
 
 	[Theory] // J8: a gate runs its act and goes through "vuota" on to its dest, or through "tunnel" (3D gate).
 	[InlineData(false, "vuota,Orologiaio_01", "vuotadest")]
-	[InlineData(true, "tunnel", "tunneldest")]
+	[InlineData(true, "tunnel,Orologiaio_01", "tunneldest")]
 	public void J8_Gate(bool is3D, string levels, string destKey) {
 		Scene("porta; value=1; dest=Orologiaio_01; act=+ passato 1", () => E("porta", tp.the_pass).isGate3D = is3D);
 		List<string> seen = new List<string>();
@@ -235,10 +235,13 @@ public class SceneTests : GameTest {
 		Assert.Equal("", UDEA.GameKeys.Value("carrier"));
 	}
 
-	[Fact] // J9: a container takes an item that has a crd (it lies there, the container holds its crd); a second item goes back.
+	[Fact] // J9: a container takes an item that has a crd (it lies there, the container holds its crd); a second item, or one with no crd, goes back.
 	public void J9_Container() {
-		Scene("scrigno; value=1\nmoneta; value=1; crd=oro\ngemma; value=1; crd=blu",
-			() => { E("scrigno", tp.the_container, 3, order: 2); E("moneta", tp.oggetto, -3, 0, true); E("gemma", tp.oggetto, -3, -4, true); });
+		Scene("scrigno; value=1\nmoneta; value=1; crd=oro\ngemma; value=1; crd=blu\nsasso; value=1",
+			() => { E("scrigno", tp.the_container, 3, order: 2); E("moneta", tp.oggetto, -3, 0, true); E("gemma", tp.oggetto, -3, -4, true); E("sasso", tp.oggetto, -3, 4, true); });
+		Drag(At("sasso"), At("scrigno"));
+		Assert.Equal(new Vector2(-3, 4), (Vector2)Pos("sasso"));
+		Assert.Equal("", UDEA.GameKeys.Value("carrier"));
 		Drag(At("moneta"), At("scrigno"));
 		Assert.Equal(Pos("scrigno").x, Pos("moneta").x, 3);
 		Assert.Equal(new[] { "oro", "moneta", "scrigno_contained" },
@@ -248,7 +251,7 @@ public class SceneTests : GameTest {
 		Assert.Equal("oro", UDEA.GameKeys.Value("scrigno_contained"));
 	}
 
-	[Theory] // J9: a pile takes pieces in order; full in the right order it completes, in another it resets and the pieces come back.
+	[Theory] // J9: a pile takes pieces in order; full in the right order it completes (and stays so after the scene), in another it resets and the pieces come back.
 	[InlineData(true)]
 	[InlineData(false)]
 	public void J9_Pile(bool right) {
@@ -262,6 +265,9 @@ public class SceneTests : GameTest {
 		int k = right ? 1 : 0;
 		Assert.Equal(new[] { k, k, 1 - k, 1 - k, k, right ? 1 : -1, k }, new[] { V("fatta"), V("ok"), V("p0"), V("p1"), V("d0"), V("pila", "poc"), V("cima") });
 		if (!right) Assert.Equal(-3f, Pos("p0").x, 3);
+		G.load("Orologiaio_01");
+		Assert.True(RunUntil(() => Application.loadedLevelName == "Orologiaio_01", 10));
+		Assert.Equal(new[] { k, k, k, 1 - k }, new[] { V("fatta"), V("ok"), V("cima"), V("p0") });
 	}
 
 	[Theory] // J9: rotswap: a piece dropped on a partner that lists it swaps places with it; one it does not list goes back.
