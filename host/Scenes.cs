@@ -50,10 +50,15 @@ public static partial class Scenes {
 		EngineHost.RegisterScene("coda", 78, () => Plane("coda"));
 	}
 
-	// The scene's background, fitted by sC; the scene's objects go under it.
-	static void Plane(string scene) {
+	// The scene's background, fitted by sC; the scene's objects go under it. Its collider of its size, below every
+	// object, takes the taps and drops that meet nothing else.
+	public static Transform Plane(string scene) {
 		GameObject p = new GameObject("plane") { tag = "plane" };
-		p.AddComponent<SpriteRenderer>().sprite = Sprite.Create(scene, 20f, 15f);
+		SpriteRenderer r = p.AddComponent<SpriteRenderer>();
+		r.sprite = Sprite.Create(scene, 20f, 15f);
+		r.sortingOrder = -1;
+		p.AddComponent<BoxCollider2D>().size = r.sprite.size;
+		return p.transform;
 	}
 
 	static T Ctl<T>(string name, Transform parent) where T : Component {

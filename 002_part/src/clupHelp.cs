@@ -47,11 +47,8 @@ public class clupHelp : MonoBehaviour
             return;
         }
         hit = Physics2D.RaycastAll(sC.cameraMain.ScreenToWorldPoint (gesture.Position), Vector2.zero);
-        // A tap on nothing ends here; hitter would still hold the previous tap's hit.
         if(hit.Length>0){
             hitter = hit[0];
-        } else {
-            return;
         }
         foreach (RaycastHit2D ht in hit) {
             if (ht.collider.renderer.sortingOrder > hitter.collider.renderer.sortingOrder) {

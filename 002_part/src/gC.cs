@@ -1003,6 +1003,7 @@ public class gC : MonoBehaviour
 
 		menuIn.TweenCompleted -= onMenuCompleted;
 		exitBtn.Click 		-= OnExitButton;
+		exitNoSave.Click 	-= OnExitButtonNoSave;
 		resumeBtn.Click 	-= OnResumeButton;
 		menuPanel.Click		-= OnPanelMenu;
 		diaryNext.Click		-= OnDiaryNext;
@@ -1946,7 +1947,6 @@ public class gC : MonoBehaviour
 			// bounded by the subscriber count, so a scene with every ring off screen stops asking.
 			if(lai.Length > 0 && chiesti < lai.Length)
 			{
-				chiesti++;
 				// Picks one subscriber at random and invokes only that one, with true as the
 				// source.
 				int n = UnityEngine.Random.Range(0, lai.Length);
@@ -1956,7 +1956,9 @@ public class gC : MonoBehaviour
 				{
 					if(i == n)
 					{
-						try { lo(true, null); } finally { chiesti--; }
+						chiesti++;
+						lo(true, null);
+						chiesti--;
 					}
 					i++;
 				}
@@ -3052,6 +3054,7 @@ public class gC : MonoBehaviour
 		
 		menuIn.TweenCompleted -= onMenuCompleted;
 		exitBtn.Click 		-= OnExitButton;
+		exitNoSave.Click 	-= OnExitButtonNoSave;
 		resumeBtn.Click 	-= OnResumeButton;
 		menuPanel.Click		-= OnPanelMenu;
 		diaryNext.Click		-= OnDiaryNext;

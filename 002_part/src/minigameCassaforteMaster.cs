@@ -2,8 +2,10 @@ using UnityEngine;
 using System.Collections.Generic;
 using static UDEA;
 
-// The safe: its dials (minigameCassafortePuls) register here; when every dial is open the safe plays its sound
-// and sets its token to 1. Reset turns the unfinished dials back, skip opens them all.
+/// <summary>
+/// The safe: its dials (minigameCassafortePuls) register here; when every dial is open it sets its token to 1.
+/// Reset turns the unfinished dials back, skip opens them all.
+/// </summary>
 public class minigameCassaforteMaster : MonoBehaviour {
 
 	public string token;
@@ -22,7 +24,6 @@ public class minigameCassaforteMaster : MonoBehaviour {
 	public void completed(minigameCassafortePuls obj){
 		if(!complete.Contains(obj)) complete.Add(obj);
 		if(complete.Count == rotelle.Count && GameKeys.Valuei(token, "value") == 0){
-			suonoStart.slPlay();
 			GameKeys.Seti(token, 1, "value");
 		}
 	}
@@ -33,6 +34,5 @@ public class minigameCassaforteMaster : MonoBehaviour {
 
 	public void completali(){
 		rotelle.FindAll(obj => !complete.Contains(obj)).ForEach(obj => obj.gameComplete());
-		if(GameKeys.Valuei(token, "value") == 0) GameKeys.Seti(token, 1, "value");
 	}
 }

@@ -516,19 +516,11 @@ public class sC : MonoBehaviour {
 				}
 			}
 			else if(gesture.Phase == ContinuousGesturePhase.Ended){
-				// Set first, so the drops that return early end the drag too.
-				CancelInvoke("dragEnd");
-				Invoke("dragEnd", 0.1f);
-				// Resetting this index makes later phases of the old finger ignored until a new
-				// Started.
-				dragFingerIndex = -1;
 				// Divides by (current scale - maxscale), which is zero when fully zoomed.
 				inputPos = -1 * scrToWptn(gesture.Position) * 1 / (scenaBase.localScale.x - (maxscale));
 				oldInputPos = scenaBase.position + inputPos * (currentSceneScale - scenaScale);
 				
 				if(!UDEA.GameKeys.isStringEmpty("carrier", "value")){
-					// A dragged entity dropped where nothing else lies goes back too.
-					if(!isGuiDrag) previousSelection = currentSelection;
 					// Hit test at the item's drawn position plus the icon pivot, not at the
 					// finger.
 					hit = Physics2D.RaycastAll(scrToWptn(gesture.Position) + toccoOff + (iconaOff * (currentSlot != null ? 1 : currentSceneScaleFactor)) + (iconaPivotOff * (currentSlot != null ? 1 : currentSceneScaleFactor)), Vector2.zero);
@@ -572,6 +564,11 @@ public class sC : MonoBehaviour {
 				else{
 					currentSlotBack();
 				}
+				CancelInvoke("dragEnd");
+				Invoke("dragEnd", 0.1f);
+				// Resetting this index makes later phases of the old finger ignored until a new
+				// Started.
+				dragFingerIndex = -1;
 			}
 		}
 	}

@@ -31,8 +31,6 @@ public class vinaiogameSkip : MonoBehaviour {
 		hit = Physics2D.RaycastAll(sC.cameraMain.ScreenToWorldPoint(gesture.Position),Vector2.zero);
 		if(hit.Length > 0){
 			hitter = hit[0];
-		}else{
-			return;
 		}
 		foreach(RaycastHit2D rh2 in hit){
 			if(rh2.collider.renderer.sortingOrder > hitter.collider.renderer.sortingOrder){

@@ -12,24 +12,16 @@ public class ControlTests : GameTest {
 	static gC G { get { return gC.gControl; } }
 
 	void Data(string keys, string actions = "", string combs = "") {
-		string res = Scenes.DefaultResources, dir = Path.Combine(SaveDir, "res");
-		foreach (string f in Directory.GetFiles(res, "*", SearchOption.AllDirectories)) {
-			string to = Path.Combine(dir, Path.GetRelativePath(res, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
+		string dir = CopyResources();
 		string gs = Path.Combine(dir, "GameState.txt");
 		File.WriteAllText(gs, File.ReadAllText(gs).Replace("clock=;", "clock=Orologiaio_01;").Replace("<CML Header>", "<CML Header>\n" + keys));
 		File.AppendAllText(Path.Combine(dir, "ActionList.txt"), "\n" + actions);
 		File.AppendAllText(Path.Combine(dir, "CombinerList.txt"), "\n" + combs);
-		Scenes.Settings(SaveDir, dir);
 	}
 
 	static void Boot(Action own = null) {
 		EngineHost.RegisterScene("Due_Canti_01", 2, () => {
-			GameObject p = new GameObject("plane") { tag = "plane" };
-			p.AddComponent<SpriteRenderer>().sprite = Sprite.Create("Due_Canti_01", 20f, 15f);
-			plane = p.transform;
+			plane = Scenes.Plane("Due_Canti_01");
 			own?.Invoke();
 		});
 		GameTest.Boot();

@@ -60,6 +60,18 @@ public abstract class GameTest : IDisposable {
 		return v;
 	}
 
+	// A copy of the game's data in the test's folder, used from then on; returns its folder, for the test to change.
+	protected string CopyResources() {
+		string res = Scenes.DefaultResources, dir = Path.Combine(SaveDir, "res");
+		foreach (string f in Directory.GetFiles(res, "*", SearchOption.AllDirectories)) {
+			string to = Path.Combine(dir, Path.GetRelativePath(res, f));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(f, to);
+		}
+		Scenes.Settings(SaveDir, dir);
+		return dir;
+	}
+
 	protected const string Key = "REPLACE_WITH_32_CHAR_SAVE_KEY_00";
 
 	protected void Saveme() { saveme.SetKey(Key); saveme.SetFileExtension(".dat"); saveme.SetPath(SaveDir + "/"); saveme.ClearAll(); }

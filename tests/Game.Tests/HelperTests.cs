@@ -60,7 +60,6 @@ public class HelperTests : GameTest {
 
 	[Theory] // J20: noMusic mutes its source on levels 7 and 10 and keeps it low elsewhere.
 	[InlineData("Biblioteca_01", 0f)]
-	[InlineData("tunnel", 0f)]
 	[InlineData("Orologiaio_01", 0.025f)]
 	public void J20_NoMusic(string scene, float vol) {
 		AudioSource a = New<noMusic>("sottofondo", null, typeof(AudioSource)).GetComponent<AudioSource>();

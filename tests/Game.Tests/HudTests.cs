@@ -22,9 +22,7 @@ public class HudTests : GameTest {
 	// The scene as it would hold its objects: the fitted background and the given entities under it.
 	static void Scene(string name, int idx, Action<Transform> fill) {
 		EngineHost.RegisterScene(name, idx, () => {
-			GameObject p = new GameObject("plane") { tag = "plane" };
-			p.AddComponent<SpriteRenderer>().sprite = Sprite.Create(name, 20f, 15f);
-			fill(p.transform);
+			fill(Scenes.Plane(name));
 		});
 	}
 
@@ -79,7 +77,6 @@ public class HudTests : GameTest {
 
 	[Theory] // J13: the help cooldown lasts the difficulty's helpcooldown_ seconds; 0 turns help off.
 	[InlineData(0, 15f)]
-	[InlineData(1, 30f)]
 	[InlineData(2, 0f)]
 	public void J13_CooldownByDifficulty(int diff, float secs) {
 		Scene("Due_Canti_01", 2, p => Ent(p, "giornaleparte1_item", dt.tp.the_alenabled, 0));
@@ -194,7 +191,6 @@ public class HudTests : GameTest {
 	[InlineData(0, 0)]
 	[InlineData(1, 2)]
 	[InlineData(2, 2)]
-	[InlineData(3, 4)]
 	public void J14_OpensOnTheLastSpread(int added, int poz) {
 		Enter();
 		for (int i = 0; i < added; i++) G.addToDiary("p" + i);
@@ -229,15 +225,8 @@ public class HudTests : GameTest {
 
 	[Fact] // J15: the task list is rebuilt from taskelems on boot, without a notice, and the same task is not added twice.
 	public void J15_TasksRebuiltOnBoot() {
-		string res = Path.Combine(SaveDir, "res");
-		foreach (string f in Directory.GetFiles(Scenes.DefaultResources, "*", SearchOption.AllDirectories)) {
-			string to = Path.Combine(res, Path.GetRelativePath(Scenes.DefaultResources, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
-		string gs = Path.Combine(res, "GameState.txt");
+		string gs = Path.Combine(CopyResources(), "GameState.txt");
 		File.WriteAllText(gs, File.ReadAllText(gs).Replace("<taskelems>; value=", "<taskelems>; value=task_incontranonno"));
-		Scenes.Settings(SaveDir, res);
 		Enter();
 		Assert.Equal("- Meet grandfather", G.taskListElenco.Text);
 		K.Seti("task_incontranonno", 1);

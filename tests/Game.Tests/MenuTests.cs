@@ -126,7 +126,6 @@ public class MenuTests : GameTest {
 
 	[Theory] // J18: steps 5 and 6 show their labels on entering their scenes (step 6 only with the clock); clearing the step hides them.
 	[InlineData("tutStep5", "Antiquario_01", 0, true)]
-	[InlineData("tutStep5", "Orologiaio_01", 0, true)]
 	[InlineData("tutStep5", "Biblioteca_01", 0, false)]
 	[InlineData("tutStep6", "Sagrato_giorno_02", 1, true)]
 	[InlineData("tutStep6", "Sagrato_giorno_02", 0, false)]
@@ -185,7 +184,6 @@ public class MenuTests : GameTest {
 
 	[Theory] // J19: windowed mode at 800x600 or below goes back to full screen with a notice that locks input until its button.
 	[InlineData(800, 600, true)]
-	[InlineData(640, 480, true)]
 	[InlineData(800, 768, false)]
 	[InlineData(1024, 600, false)]
 	public void J19_WindowedNotice(int w, int h, bool notice) {

@@ -25,7 +25,7 @@ public class SceneTests : GameTest {
 		Boot();
 		K(keys);
 		EngineHost.RegisterScene("Antiquario_01", 4, () => {
-			new GameObject("plane") { tag = "plane" }.AddComponent<SpriteRenderer>().sprite = Sprite.Create("s", 20, 15);
+			Scenes.Plane("s");
 			objs();
 		});
 		G.load("Antiquario_01");

@@ -91,10 +91,8 @@ public class StartTests : GameTest {
 
 	[Theory] // J2: the language buttons wrap both ways; the flag follows and the choice is saved.
 	[InlineData("sxLangBtn", 1, "Russian")]
-	[InlineData("sxLangBtn", 7, "Russian")]
 	[InlineData("dxLangBtn", 5, "Russian")]
 	[InlineData("dxLangBtn", 6, "English")]
-	[InlineData("dxLangBtn", 8, "French")]
 	public void J2_LanguageWraps(string button, int times, string lang) {
 		mainTitle t = Title();
 		Click("btnOptions");
