@@ -1,15 +1,19 @@
 using System;
 using System.Collections.Generic;
 
-// The combinations table (CombinerList, saved with the game, ids kept). A combination node has "rqr" (the items
-// that make it, separated by commas or spaces, in any order), "dest" (the item it gives) and "sts" ("open" while it
-// can be made, "complete" once made).
+/// <summary>
+/// The combinations table (CombinerList, saved with the game, ids kept). A combination node has "rqr" (the items
+/// that make it, separated by commas or spaces, in any order), "dest" (the item it gives) and "sts" ("open" while it
+/// can be made, "complete" once made).
+/// </summary>
 public static class CMB {
 
 	public static CML Combiner;
 
-	// The combine button: the items lying in the combiner make an open combination and give its item, or they
-	// all go back to the inventory.
+	/// <summary>
+	/// The combine button: the items lying in the combiner make an open combination and give its item, or they
+	/// all go back to the inventory.
+	/// </summary>
 	public static void doCombineAll(){
 		List<slot> dentro = new List<slot>();
 		foreach(slotComb sc in gC.combSlots){

@@ -1,8 +1,10 @@
 using UnityEngine;
 using System.Collections;
 
-// A tutorial label (gC.tutGruppo..): on when its tutorial step is, fading in or at once; whether it is on is
-// read through gameObject.activeInHierarchy and status.
+/// <summary>
+/// A tutorial label (gC.tutGruppo..): on when its tutorial step is, fading in or at once; whether it is on is
+/// read through gameObject.activeInHierarchy and status.
+/// </summary>
 public class autoLabel : MonoBehaviour {
 
 	public float tempoFade = 1f;

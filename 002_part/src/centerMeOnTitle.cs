@@ -1,7 +1,9 @@
 using UnityEngine;
 
-// A logo of the title intro: centres itself on the screen (a GUI control in the GUI, an object on the camera's
-// centre) and tells the title it is ready; the intro starts once every logo is.
+/// <summary>
+/// A logo of the title intro: centres itself on the screen (a GUI control in the GUI, an object on the camera's
+/// centre) and tells the title it is ready; the intro starts once every logo is.
+/// </summary>
 public class centerMeOnTitle : MonoBehaviour {
 
 	void Start(){

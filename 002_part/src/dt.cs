@@ -6,7 +6,9 @@ namespace dt {
 		menuTrn, slot, persistente, oggetto, trigger, button, firestarter, standalone, puzzle, portagioco
 	}
 
-	// Notes 0-16 are semitones up from Do and are cast from ints; Stop and Play are commands, outside that range.
+	/// <summary>
+	/// Notes 0-16 are semitones up from Do and are cast from ints; Stop and Play are commands, outside that range.
+	/// </summary>
 	public enum nota {
 		Play = -2, Stop = -1,
 		Do = 0, DoD, Re, ReD, Mi, Fa, FaD, Sol, SolD, La, LaD, Si, Do2, DoD2, Re2, ReD2, Mi2

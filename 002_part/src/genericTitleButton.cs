@@ -1,7 +1,9 @@
 using UnityEngine;
 
-// An entry of the title menu (id 0 play, 1 quit, 2 options, 3 credits) on its dfButton: a click while the title
-// takes clicks (mainTitle.noclick false) selects it; options and credits show it pressed until their panel closes.
+/// <summary>
+/// An entry of the title menu (id 0 play, 1 quit, 2 options, 3 credits) on its dfButton: a click while the title
+/// takes clicks (mainTitle.noclick false) selects it; options and credits show it pressed until their panel closes.
+/// </summary>
 public class genericTitleButton : MonoBehaviour {
 
 	public int id;

@@ -1,13 +1,17 @@
 using UnityEngine;
 using System.Collections;
 
-// The particle that flies from a found hidden object to its label in the list (gC.pTravel); on arrival the
-// controller updates the label (caller.partBack).
+/// <summary>
+/// The particle that flies from a found hidden object to its label in the list (gC.pTravel); on arrival the
+/// controller updates the label (caller.partBack).
+/// </summary>
 public class partTravel : MonoBehaviour {
 
 	public float tempoViaggio = 0.75f;
 
-	// Each find flies its own copy, so several finds can travel at once.
+	/// <summary>
+	/// Each find flies its own copy, so several finds can travel at once.
+	/// </summary>
 	public void travel(Vector3 da, Vector3 a, gC caller, string dest, int vatt, int vmax, dfLabel lab){
 		partTravel p = Instantiate(this) as partTravel;
 		p.StartCoroutine(p.vola(da, a, caller, dest, vatt, vmax, lab));

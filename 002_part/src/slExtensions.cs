@@ -1,8 +1,12 @@
 using UnityEngine;
 
-// Shortcuts used all over the game: sounds at the player's SFX volume, colours with another alpha.
+/// <summary>
+/// Shortcuts used all over the game: sounds at the player's SFX volume, colours with another alpha.
+/// </summary>
 public static class slExtensions {
-	// The SFX volume the player chose (key audioSFXvolume); before the keys exist the source keeps its own.
+	/// <summary>
+	/// The SFX volume the player chose (key audioSFXvolume); before the keys exist the source keeps its own.
+	/// </summary>
 	static float sfx(AudioSource s) {
 		return UDEA.GameKeys != null ? UDEA.GameKeys.Valuef("audioSFXvolume", "value") : s.volume;
 	}
@@ -13,7 +17,9 @@ public static class slExtensions {
 		s.Play();
 	}
 
-	// Pitch picked at random between min and max, so repeated sounds do not all sound the same.
+	/// <summary>
+	/// Pitch picked at random between min and max, so repeated sounds do not all sound the same.
+	/// </summary>
 	public static void slPlay(this AudioSource s, float min, float max) {
 		s.volume = sfx(s);
 		s.pitch = Random.Range(min, max);

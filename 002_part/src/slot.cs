@@ -1,9 +1,11 @@
 using UnityEngine;
 using System.Collections;
 
-// An item in the inventory (the gC.slotBase prefab): its panel "me" and the icon "icona" showing the item key's
-// "icon". Dragged onto the scene it is handed to the entity under the finger (sC); dropped on a combiner slot it
-// lies there; a click zooms it.
+/// <summary>
+/// An item in the inventory (the gC.slotBase prefab): its panel "me" and the icon "icona" showing the item key's
+/// "icon". Dragged onto the scene it is handed to the entity under the finger (sC); dropped on a combiner slot it
+/// lies there; a click zooms it.
+/// </summary>
 public class slot : MonoBehaviour {
 
 	[HideInInspector]
@@ -38,7 +40,9 @@ public class slot : MonoBehaviour {
 		}
 	}
 
-	// Appears at once in its place.
+	/// <summary>
+	/// Appears at once in its place.
+	/// </summary>
 	public void coldStart(){
 		StopAllCoroutines();
 		icona.SpriteName = UDEA.GameKeys.Value(id, "icon");
@@ -47,7 +51,9 @@ public class slot : MonoBehaviour {
 		setUsability(sC.noInput);
 	}
 
-	// Flies from the point where the item was taken (screen position, on the scene's plane) into its place.
+	/// <summary>
+	/// Flies from the point where the item was taken (screen position, on the scene's plane) into its place.
+	/// </summary>
 	public void canStart(Vector2 scrPos, Vector3 scnPos){
 		icona.SpriteName = UDEA.GameKeys.Value(id, "icon");
 		Vector3 da = guiPunto(new Vector3(scrPos.x, scrPos.y, scnPos.z - sC.cameraMain.transform.position.z)) - origine();
@@ -64,13 +70,17 @@ public class slot : MonoBehaviour {
 		if(poiMostra) coldStart();
 	}
 
-	// true locks it against dragging and dims it (input locked), false unlocks it.
+	/// <summary>
+	/// true locks it against dragging and dims it (input locked), false unlocks it.
+	/// </summary>
 	public void setUsability(bool blocca){
 		bloccato = blocca;
 		me.Opacity = blocca ? 0.5f : 1f;
 	}
 
-	// Toggles the enlarged view; only one slot is zoomed at a time.
+	/// <summary>
+	/// Toggles the enlarged view; only one slot is zoomed at a time.
+	/// </summary>
 	public void startZoomOp(){
 		if(!zoomed) gC.gControl.otherSlotDezoom(this);
 		zoomed = !zoomed;
@@ -81,7 +91,9 @@ public class slot : MonoBehaviour {
 		if(!bloccato && !inTrascino) startZoomOp();
 	}
 
-	// The item is used up: its key goes to 0 and it leaves the inventory (and the combiner, and the drag).
+	/// <summary>
+	/// The item is used up: its key goes to 0 and it leaves the inventory (and the combiner, and the drag).
+	/// </summary>
 	public void taken(){
 		lascia();
 		UDEA.GameKeys.Seti(id, 0, "value");
@@ -96,7 +108,9 @@ public class slot : MonoBehaviour {
 		Destroy(gameObject);
 	}
 
-	// Drag out of the inventory: sC's drop hands the carried item (key "carrier") to the entity under the finger.
+	/// <summary>
+	/// Drag out of the inventory: sC's drop hands the carried item (key "carrier") to the entity under the finger.
+	/// </summary>
 	public void OnDragStart(dfControl control, dfDragEventArgs args){
 		if(bloccato || inTrascino || sC.noInput) return;
 		args.State = dfDragDropState.Dragging;
@@ -114,7 +128,9 @@ public class slot : MonoBehaviour {
 		UDEA.GameKeys.Set("carrier", id, "value");
 	}
 
-	// Not dropped on the GUI: the scene's drop (sC) decides; if nothing has by then, it goes back.
+	/// <summary>
+	/// Not dropped on the GUI: the scene's drop (sC) decides; if nothing has by then, it goes back.
+	/// </summary>
 	public void OnDragEnd(dfControl control, dfDragEventArgs args){
 		if(inTrascino && args.State != dfDragDropState.Dropped){
 			Invoke("fineTrascino", 0.25f);
@@ -125,7 +141,9 @@ public class slot : MonoBehaviour {
 		if(inTrascino || sC.currentSlot == this) OnDragEnded(-1);
 	}
 
-	// End of a drag: -1 puts it back where it was, an index puts it on that combiner slot.
+	/// <summary>
+	/// End of a drag: -1 puts it back where it was, an index puts it on that combiner slot.
+	/// </summary>
 	public void OnDragEnded(int idx){
 		lascia();
 		if(idx >= 0 && gC.combSlots != null && idx < gC.combSlots.Length){
@@ -143,7 +161,9 @@ public class slot : MonoBehaviour {
 		StartCoroutine(vaiA(icona.RelativePosition, false));
 	}
 
-	// Back from the combiner to its place in the inventory.
+	/// <summary>
+	/// Back from the combiner to its place in the inventory.
+	/// </summary>
 	public void rientra(){
 		comb = null;
 		transform.parent = gC.gControl.invScrl.transform;
@@ -160,13 +180,17 @@ public class slot : MonoBehaviour {
 		if(UDEA.GameKeys.Value("carrier", "value") == id) UDEA.GameKeys.Set("carrier", string.Empty, "value");
 	}
 
-	// A screen point in GUI coordinates (pixels from the GUI's top-left corner).
+	/// <summary>
+	/// A screen point in GUI coordinates (pixels from the GUI's top-left corner).
+	/// </summary>
 	Vector3 guiPunto(Vector3 scr){
 		dfGUIManager m = me.GetManager();
 		return m != null ? (Vector3) m.WorldPointToGUI(sC.cameraMain.ScreenToWorldPoint(scr)) : new Vector3(scr.x, Screen.height - scr.y, 0f);
 	}
 
-	// The panel's top-left corner in GUI coordinates.
+	/// <summary>
+	/// The panel's top-left corner in GUI coordinates.
+	/// </summary>
 	Vector3 origine(){
 		Vector3 p = Vector3.zero;
 		for(dfControl c = me; c != null; c = c.Parent) p += c.RelativePosition;

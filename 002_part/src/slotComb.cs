@@ -1,7 +1,9 @@
 using UnityEngine;
 
-// A place of the combiner bar (with its dfPanel, index idx): holds the slot dropped on it until the items are
-// combined or sent back to the inventory.
+/// <summary>
+/// A place of the combiner bar (with its dfPanel, index idx): holds the slot dropped on it until the items are
+/// combined or sent back to the inventory.
+/// </summary>
 public class slotComb : MonoBehaviour {
 
 	[HideInInspector]
@@ -13,7 +15,9 @@ public class slotComb : MonoBehaviour {
 		GetComponent<dfPanel>().DragDrop += OnDragDrop;
 	}
 
-	// Takes a slot dragged from the inventory or from another place of the combiner.
+	/// <summary>
+	/// Takes a slot dragged from the inventory or from another place of the combiner.
+	/// </summary>
 	public void OnDragDrop(dfControl control, dfDragEventArgs args){
 		slot s = args.Data as slot;
 		if(s == null || s == droppedSlot) return;
@@ -22,7 +26,9 @@ public class slotComb : MonoBehaviour {
 		s.OnDragEnded(idx);
 	}
 
-	// Returns the slot lying here to the inventory.
+	/// <summary>
+	/// Returns the slot lying here to the inventory.
+	/// </summary>
 	public void backMe(){
 		if(droppedSlot == null) return;
 		slot s = droppedSlot;
@@ -31,7 +37,9 @@ public class slotComb : MonoBehaviour {
 		gC.gControl.combRefresh();
 	}
 
-	// Empties it after a combination: what still lies here is used up.
+	/// <summary>
+	/// Empties it after a combination: what still lies here is used up.
+	/// </summary>
 	public void purge(){
 		slot s = droppedSlot;
 		droppedSlot = null;

@@ -1,7 +1,9 @@
 using UnityEngine;
 
-// A scene sound that follows the player's SFX volume (key audioSFXvolume): taken when it starts, and from the
-// options panel through setVol.
+/// <summary>
+/// A scene sound that follows the player's SFX volume (key audioSFXvolume): taken when it starts, and from the
+/// options panel through setVol.
+/// </summary>
 public class sourceAudio : MonoBehaviour {
 
 	private AudioSource suono;

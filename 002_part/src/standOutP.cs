@@ -2,9 +2,11 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-// A help highlight (the gC.partHere/partHere2 prefabs, copied by ente.standOut...): its particles shine at an
-// entity or a point, or travel from a slot or an entity to an entity, a slot or the combiner, then it removes
-// itself.
+/// <summary>
+/// A help highlight (the gC.partHere/partHere2 prefabs, copied by ente.standOut...): its particles shine at an
+/// entity or a point, or travel from a slot or an entity to an entity, a slot or the combiner, then it removes
+/// itself.
+/// </summary>
 public class standOutP : MonoBehaviour {
 
 	public float tempoViaggio = 1f;
@@ -36,7 +38,9 @@ public class standOutP : MonoBehaviour {
 		StartCoroutine(brilla(punto(da.icona), punto(gC.gControl.combBase)));
 	}
 
-	// Removes every highlight still shining (leaving the game controller).
+	/// <summary>
+	/// Removes every highlight still shining (leaving the game controller).
+	/// </summary>
 	public void eliminaTutto(){
 		foreach(standOutP s in vivi.ToArray()){
 			if(s != null) Destroy(s.gameObject);
@@ -67,7 +71,9 @@ public class standOutP : MonoBehaviour {
 		vivi.Remove(this);
 	}
 
-	// Where a GUI control (or any object) shows on the scene: through the screen from the GUI's camera.
+	/// <summary>
+	/// Where a GUI control (or any object) shows on the scene: through the screen from the GUI's camera.
+	/// </summary>
 	Vector3 punto(Component c){
 		dfControl d = c.GetComponent<dfControl>();
 		dfGUIManager m = d != null ? d.GetManager() : null;

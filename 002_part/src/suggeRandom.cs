@@ -1,22 +1,30 @@
 using UnityEngine;
 
-// Random persistent hints (on the main camera, beside sC): after the difficulty's time with nothing interactive
-// under the pointer, one persistent object is asked to show its hint ring (gC.randomPersistent).
+/// <summary>
+/// Random persistent hints (on the main camera, beside sC): after the difficulty's time with nothing interactive
+/// under the pointer, one persistent object is asked to show its hint ring (gC.randomPersistent).
+/// </summary>
 public class suggeRandom : MonoBehaviour {
 
-	// The difficulty node's field holding the wait for each level ("helpcooldown_" + level); 0 or less: no hints.
+	/// <summary>
+	/// The difficulty node's field holding the wait for each level ("helpcooldown_" + level); 0 or less: no hints.
+	/// </summary>
 	public string campoTempo = "helpcooldown_";
 
 	private float tempo = 0f;
 	private float attesa = 0f;
 
-	// Called by the loader with the "difficulty" node once the game state is ready.
+	/// <summary>
+	/// Called by the loader with the "difficulty" node once the game state is ready.
+	/// </summary>
 	public void setup(cmlData difficolta){
 		tempo = difficolta.Float(campoTempo + difficolta.String("value"));
 		resetSuggTime();
 	}
 
-	// The pointer is over something interactive: the wait starts again.
+	/// <summary>
+	/// The pointer is over something interactive: the wait starts again.
+	/// </summary>
 	public void resetSuggTime(){
 		attesa = 0f;
 	}

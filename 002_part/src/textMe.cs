@@ -1,7 +1,9 @@
 using UnityEngine;
 
-// The notification box (gC.ttx): a text over a background sprite ("invback_faded", "helpback"), shown at once or
-// after a delay; it goes away when tapped, after its reading time, or when the scene or close-up is left.
+/// <summary>
+/// The notification box (gC.ttx): a text over a background sprite ("invback_faded", "helpback"), shown at once or
+/// after a delay; it goes away when tapped, after its reading time, or when the scene or close-up is left.
+/// </summary>
 public class textMe : MonoBehaviour {
 
 	public dfLabel testo;

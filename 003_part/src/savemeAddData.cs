@@ -1,8 +1,12 @@
-// saveme: writing one tagged value into a row.
+/// <summary>
+/// saveme: writing one tagged value into a row.
+/// </summary>
 public partial class saveme
 {
-    // Stores data as "@:" + tag + "?=" + data in the row, newlines as "N%", the way GetData reads it back.
-    // A row holds several tags; writing a tag again replaces its old value.
+    /// <summary>
+    /// Stores data as "@:" + tag + "?=" + data in the row, newlines as "N%", the way GetData reads it back.
+    /// A row holds several tags; writing a tag again replaces its old value.
+    /// </summary>
     static void SavemeAddData(string data, string tag, int row)
     {
         string open = sv_tagPrefix[0] + tag + sv_tagSuffix[0];
