@@ -113,7 +113,7 @@ public class dfControl : MonoBehaviour {
 		foreach (MonoBehaviour m in c.GetComponents<MonoBehaviour>()) {
 			MethodInfo mi = m.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, sig, null);
 			if (args.Used) return;
-			if (mi != null && (handlers == null || !Array.Exists(handlers.GetInvocationList(), d => d.Target == m && d.Method == mi))) mi.Invoke(m, new object[] { c, args });
+			if (mi != null && (handlers == null || !Array.Exists(handlers.GetInvocationList(), d => d.Target == (object)m && d.Method == mi))) mi.Invoke(m, new object[] { c, args });
 		}
 		if (!args.Used && handlers != null) handlers(c, args);
 	}
