@@ -36,7 +36,7 @@ public class CML : IEnumerable<cmlData> {
 	public bool LoadFile(string resourceName, bool encrypted) {
 		TextAsset ta = Resources.Load(resourceName) as TextAsset;
 		if (ta == null) {
-			Debug.LogError("CML: resource not found: " + resourceName);
+			Debug.LogError("no data file " + resourceName + " among the resources");
 			return false;
 		}
 		ParseFile(ta.text);

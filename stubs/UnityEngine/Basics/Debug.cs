@@ -3,8 +3,8 @@ using System;
 
 namespace UnityEngine {
 	public static class Debug {
-		static string Text(object m) { return m == null ? "Null" : m.ToString(); }
+		static string Text(object m) { return m == null ? "(nothing)" : m.ToString(); }
 		public static void Log(object message) { Console.Out.WriteLine(Text(message)); }
-		public static void LogError(object message) { Console.Error.WriteLine("Error: " + Text(message)); }
+		public static void LogError(object message) { Console.Error.WriteLine("[error] " + Text(message)); }
 	}
 }

@@ -104,7 +104,7 @@ namespace UnityEngine {
 
 		internal static Component AddComp(GameObject go, Type t) {
 			if(t == null || !typeof(Component).IsAssignableFrom(t) || t.IsAbstract) {
-				Debug.LogError("AddComponent: " + t + " is not a component type");
+				Debug.LogError("can't add " + (t == null ? "nothing" : t.Name) + " to '" + go.name + "': not a kind of component");
 				return null;
 			}
 			if(t == typeof(Transform) && go.transform != null) return go.transform;
@@ -200,13 +200,13 @@ namespace UnityEngine {
 			bool got = false;
 			foreach(GameObject t in targets)
 				if(t.activeInHierarchy) foreach(MonoBehaviour m in t.GetComponents<MonoBehaviour>()) got |= Call(m, name, arg);
-			if(!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + name + " has no receiver!");
+			if(!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("message " + name + " from '" + g.name + "' found no script with that method");
 		}
 
 		// ---- invokes ----
 		internal static void AddInvoke(MonoBehaviour m, string name, float time, float rate) {
 			Handler h = Handlers(m.GetType(), name).FirstOrDefault(x => x.arg == null);
-			if(h == null) { Debug.LogError("Trying to Invoke method: " + m.GetType().Name + "." + name + " couldn't be called."); return; }
+			if(h == null) { Debug.LogError("no timed call: " + m.GetType().Name + " has no method " + name + " without parameters"); return; }
 			invokes.Add(new Invocation { mb = m, name = name, h = h, at = Time.clock + time, rate = rate });
 		}
 
@@ -228,9 +228,9 @@ namespace UnityEngine {
 
 		// ---- coroutines ----
 		internal static Coroutine StartCo(MonoBehaviour m, IEnumerator routine, string name) {
-			if(routine == null) { Debug.LogError("StartCoroutine: routine is null"); return null; }
+			if(routine == null) { Debug.LogError("'" + m.name + "' was given no routine to run"); return null; }
 			if(m.destroyed || !m.go.activeInHierarchy) {
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + m.name + "' is inactive!");
+				Debug.LogError("'" + m.name + "' is switched off or gone, so its routine does not run");
 				return null;
 			}
 			Coroutine c = new Coroutine { owner = m, routine = routine, method = name };
@@ -242,7 +242,7 @@ namespace UnityEngine {
 		internal static Coroutine StartCoNamed(MonoBehaviour m, string name, object arg) {
 			Handler h = Choose(Handlers(m.GetType(), name), arg);
 			if(h == null || !typeof(IEnumerator).IsAssignableFrom(h.mi.ReturnType)) {
-				Debug.LogError("Coroutine '" + name + "' couldn't be started!");
+				Debug.LogError(m.GetType().Name + " has no routine method " + name + " to run");
 				return null;
 			}
 			return StartCo(m, Invoke(m, h, arg, false) as IEnumerator, name);
@@ -292,7 +292,7 @@ namespace UnityEngine {
 		// ---- destruction ----
 		internal static void QueueDestroy(Object o, float t) {
 			if(o is null || o.destroyed) return;
-			if(o is Transform) { Debug.LogError("Destroying the transform component is not allowed; destroy the GameObject instead."); return; }
+			if(o is Transform) { Debug.LogError("the Transform of '" + o.name + "' goes only with its object; it stays"); return; }
 			doomed.Add(new Doomed { obj = o, at = Time.clock + t });
 		}
 
@@ -331,7 +331,7 @@ namespace UnityEngine {
 
 		// ---- copies (Object.Instantiate) ----
 		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation) {
-			if(original is null || original.destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
+			if(original is null || original.destroyed) throw new ArgumentException("nothing to copy: the original is missing or destroyed");
 			GameObject src = original as GameObject ?? (original as Component)?.go;
 			if(src == null) return original.Copy();
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -391,7 +391,7 @@ namespace UnityEngine {
 		// ---- level loads and quit ----
 		internal static void RequestLoad(string name, int index) {
 			Scene s = name != null ? (scenes.TryGetValue(name, out Scene f) ? f : null) : scenes.Values.FirstOrDefault(x => x.index == index);
-			if(s == null) { Debug.LogError("Level '" + (name ?? index.ToString()) + "' couldn't be loaded because it has not been added to the build settings."); return; }
+			if(s == null) { Debug.LogError("no scene called '" + (name ?? index.ToString()) + "' is registered; nothing loads"); return; }
 			toLoad = s;
 		}
 

@@ -38,7 +38,7 @@ namespace UnityEngine {
 		public static void Quit() { EngineHost.Quit(); }
 		public static void OpenURL(string url) {
 			OpenedURLs.Add(url);
-			Debug.Log("Application.OpenURL: " + url);
+			Debug.Log("[url] would open " + url);
 		}
 	}
 }

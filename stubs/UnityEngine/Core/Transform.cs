@@ -16,7 +16,7 @@ namespace UnityEngine {
 		public Transform parent { get { return par; } set { SetParent(value); } }
 		public void SetParent(Transform p, bool worldPositionStays = true) {
 			if(ReferenceEquals(p, par)) return;
-			for(Transform t = p; t != null; t = t.par) if(ReferenceEquals(t, this)) { Debug.LogError("Cannot parent " + name + " under itself"); return; }
+			for(Transform t = p; t != null; t = t.par) if(ReferenceEquals(t, this)) { Debug.LogError("'" + name + "' can't hang under itself or one of its children; its parent stays"); return; }
 			Vector3 wp = position, ws = lossyScale;
 			Quaternion wr = rotation;
 			EngineHost.ChangeHierarchy(go, () => {

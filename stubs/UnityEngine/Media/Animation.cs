@@ -65,7 +65,7 @@ namespace UnityEngine {
 		}
 		void Fire(AnimationEvent e) {
 			System.Type p;
-			if(!EngineHost.Receiver(gameObject, e.functionName, out p)) { Debug.LogError("AnimationEvent '" + e.functionName + "' has no receiver!"); return; }
+			if(!EngineHost.Receiver(gameObject, e.functionName, out p)) { Debug.LogError("animation of '" + name + "' calls " + e.functionName + ", which no script there has"); return; }
 			object arg = p == null ? null : p == typeof(string) ? e.stringParameter : p == typeof(int) ? e.intParameter : p.IsEnum ? System.Enum.ToObject(p, e.intParameter)
 				: p == typeof(float) ? e.floatParameter : p == typeof(AnimationEvent) ? e : (object)e.objectReferenceParameter;
 			SendMessage(e.functionName, arg, SendMessageOptions.DontRequireReceiver);

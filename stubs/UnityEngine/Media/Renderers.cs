@@ -72,7 +72,7 @@ namespace UnityEngine {
 		Vector3[] points = new Vector3[2];
 		public float startWidth = 1f, endWidth = 1f;
 		public void SetPosition(int index, Vector3 position) {
-			if(index < 0 || index >= points.Length) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }
+			if(index < 0 || index >= points.Length) { Debug.LogError("the line of '" + name + "' has no point " + index + "; it has " + points.Length); return; }
 			points[index] = position;
 		}
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
