@@ -20,11 +20,6 @@ namespace UnityEngine {
 		public static Color operator *(Color x, float d) { return new Color(x.r * d, x.g * d, x.b * d, x.a * d); }
 		public static Color operator *(float d, Color x) { return x * d; }
 		public static Color operator /(Color x, float d) { return new Color(x.r / d, x.g / d, x.b / d, x.a / d); }
-		public static bool operator ==(Color x, Color y) {
-			float dr = x.r - y.r, dg = x.g - y.g, db = x.b - y.b, da = x.a - y.a;
-			return dr * dr + dg * dg + db * db + da * da < 9.99999944E-11f;
-		}
-		public static bool operator !=(Color x, Color y) { return !(x == y); }
 		public override bool Equals(object o) { return o is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a); }
 		public override int GetHashCode() { return HashCode.Combine(r, g, b, a); }
 		public override string ToString() {

@@ -34,14 +34,14 @@ namespace UnityEngine {
 			if (-maxDelta < d && d < maxDelta) return target;
 			return MoveTowards(current, current + d, maxDelta);
 		}
+		// eases from `from` to `to`: slow at both ends (t*t*(3-2t), with t clamped to 0..1)
 		public static float SmoothStep(float from, float to, float t) {
 			t = Clamp01(t);
-			t = -2f * t * t * t + 3f * t * t;
-			return to * t + from * (1f - t);
+			return from + (to - from) * t * t * (3f - 2f * t);
 		}
-		public static bool Approximately(float a, float b) {
-			return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), float.Epsilon * 8f);
-		}
+		// two floats count as equal here when they differ by less than Near (our own choice: a ten-thousandth)
+		internal const float Near = 1e-4f;
+		public static bool Approximately(float a, float b) { return Abs(a - b) < Near; }
 	}
 
 	public static class Random {

@@ -4,7 +4,8 @@ using StbImageSharp;
 using StbImageWriteSharp;
 
 namespace UnityEngine {
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	// the two formats the game names; ARGB32 comes first, so a format never set reads as ARGB32
+	public enum TextureFormat { ARGB32, RGBA32 }
 
 	public class Texture : Object {
 		protected int w, h;
@@ -29,12 +30,7 @@ namespace UnityEngine {
 			for(int i = 0; i < px.Length; i++) px[i] = Fix(new Color(0f, 0f, 0f, 0f));
 		}
 		static float Q(float v) { return B(v) / 255f; }
-		Color Fix(Color c) {
-			c = new Color(Q(c.r), Q(c.g), Q(c.b), Q(c.a));
-			if(format == TextureFormat.RGB24) c.a = 1f;
-			else if(format == TextureFormat.Alpha8) c.r = c.g = c.b = 1f;
-			return c;
-		}
+		static Color Fix(Color c) { return new Color(Q(c.r), Q(c.g), Q(c.b), Q(c.a)); }
 
 		public Color GetPixel(int x, int y) { return px[Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)]; }
 		public Color[] GetPixels(int miplevel = 0) { return (Color[])px.Clone(); }
@@ -75,8 +71,6 @@ namespace UnityEngine {
 			try { img = ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha); }
 			catch(System.Exception) { return false; }
 			if(img == null) return false;
-			bool alpha = img.SourceComp == StbImageSharp.ColorComponents.RedGreenBlueAlpha || img.SourceComp == StbImageSharp.ColorComponents.GreyAlpha;
-			format = !alpha ? TextureFormat.RGB24 : format == TextureFormat.RGBA32 ? TextureFormat.RGBA32 : TextureFormat.ARGB32;
 			Reset(img.Width, img.Height);
 			for(int y = 0; y < h; y++)
 				for(int x = 0; x < w; x++) {
