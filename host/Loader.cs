@@ -119,7 +119,7 @@ public static partial class Scenes {
 	}
 
 	static void Anim(dfSpriteAnimation a, Component target, string member, string frame) {
-		a.Target = new dfComponentMemberInfo(target, member);
+		a.Target = new DrivenMember(target, member);
 		for(int i = 0; i < 4; i++) a.Frames.Add(frame + i);
 		a.Length = 0.5f;
 	}

@@ -58,8 +58,8 @@ public static partial class Scenes {
 
 	static AudioClip Clip(string name, float seconds) { return AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false, false); }
 
-	static void Tw<T>(dfTweenComponent<T> t, Component target, string member, T from = default(T), T to = default(T), float length = 0.5f) {
-		t.Target = new dfComponentMemberInfo(target, member);
+	static void Tw<T>(ValueTween<T> t, Component target, string member, T from = default(T), T to = default(T), float length = 0.5f) {
+		t.Target = new DrivenMember(target, member);
 		t.StartValue = from;
 		t.EndValue = to;
 		t.Length = length;

@@ -2,21 +2,21 @@
 using System;
 using UnityEngine;
 
-public class dfControlEventArgs {
+public class ControlArgs {
 	public dfControl Source { get; private set; }
 	public bool Used { get; internal set; }
-	public dfControlEventArgs(dfControl source) { Source = source; }
+	public ControlArgs(dfControl source) { Source = source; }
 	public void Use() { Used = true; }
 }
 
-public class dfMouseEventArgs : dfControlEventArgs {
+public class dfMouseEventArgs : ControlArgs {
 	public Vector2 Position;
 	public dfMouseEventArgs(dfControl source) : base(source) {}
 }
 
 public enum dfDragDropState { None, Dragging, Dropped, Denied, Cancelled }
 
-public class dfDragEventArgs : dfControlEventArgs {
+public class dfDragEventArgs : ControlArgs {
 	public dfDragDropState State;
 	public object Data;
 	public dfControl Target;

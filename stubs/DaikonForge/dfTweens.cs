@@ -5,11 +5,11 @@ using System.Reflection;
 using UnityEngine;
 
 // The member of a component that a tween or an animation drives (a property or a field, by name).
-public class dfComponentMemberInfo {
+public class DrivenMember {
 	public Component Component;
 	public string MemberName;
-	public dfComponentMemberInfo() {}
-	public dfComponentMemberInfo(Component component, string memberName) { Component = component; MemberName = memberName; }
+	public DrivenMember() {}
+	public DrivenMember(Component component, string memberName) { Component = component; MemberName = memberName; }
 
 	public void SetValue(object value) {
 		if (Component == null) return;
@@ -24,7 +24,7 @@ public class dfComponentMemberInfo {
 }
 
 // Plays over Length seconds of stand-in time, advanced once a frame while its object is active.
-public abstract class dfTweenPlayableBase : MonoBehaviour {
+public abstract class TimedPlay : MonoBehaviour {
 	public float Length = 1f;
 	float elapsed, length;
 	bool playing;
@@ -46,8 +46,8 @@ public abstract class dfTweenPlayableBase : MonoBehaviour {
 	protected abstract void Completed();
 }
 
-public abstract class dfTweenComponent<T> : dfTweenPlayableBase {
-	public dfComponentMemberInfo Target;
+public abstract class ValueTween<T> : TimedPlay {
+	public DrivenMember Target;
 	public T StartValue, EndValue;
 	public event Action TweenCompleted;
 	T from, to;
@@ -60,25 +60,25 @@ public abstract class dfTweenComponent<T> : dfTweenPlayableBase {
 	protected abstract T Lerp(T a, T b, float t);
 }
 
-public class dfTweenFloat : dfTweenComponent<float> {
+public class dfTweenFloat : ValueTween<float> {
 	protected override float Lerp(float a, float b, float t) { return a + (b - a) * t; }
 }
 
-public class dfTweenVector2 : dfTweenComponent<Vector2> {
+public class dfTweenVector2 : ValueTween<Vector2> {
 	protected override Vector2 Lerp(Vector2 a, Vector2 b, float t) { return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
 }
 
-public class dfTweenVector3 : dfTweenComponent<Vector3> {
+public class dfTweenVector3 : ValueTween<Vector3> {
 	protected override Vector3 Lerp(Vector3 a, Vector3 b, float t) {
 		return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
 	}
 }
 
 // Shows Frames (sprite names) one after the other on Target (e.g. a dfSprite's SpriteName), in Direction.
-public class dfSpriteAnimation : dfTweenPlayableBase {
+public class dfSpriteAnimation : TimedPlay {
 	public enum PlayDirection { Forward, Reverse }
 	public PlayDirection Direction;
-	public dfComponentMemberInfo Target;
+	public DrivenMember Target;
 	public List<string> Frames = new List<string>();
 	public event Action AnimationCompleted;
 

@@ -37,7 +37,7 @@ public static class FingerGestures {
 	public static void PinchEnd(Vector2 center) { Pinch(center, 0f, ContinuousGesturePhase.Ended); }
 
 	static void Pinch(Vector2 center, float deltaCm, ContinuousGesturePhase phase) {
-		Send<PinchRecognizer, PinchGesture>(With(new PinchGesture { Phase = phase, Delta = new ScreenDistance(deltaCm) }, center, pinchStart, 2));
+		Send<PinchRecognizer, PinchGesture>(With(new PinchGesture { Phase = phase, Delta = new ScreenSpan(deltaCm) }, center, pinchStart, 2));
 	}
 
 	public static void FingerDown(Vector2 pos) {
@@ -50,14 +50,14 @@ public static class FingerGestures {
 		foreach (FingerUpDetector d in Live<FingerUpDetector>()) if (Alive(d)) d.Raise(new FingerUpEvent { Position = pos });
 	}
 
-	static T With<T>(T g, Vector2 pos, Vector2 start, int fingers) where T : Gesture {
+	static T With<T>(T g, Vector2 pos, Vector2 start, int fingers) where T : TouchGesture {
 		g.Position = pos;
 		g.StartPosition = start;
 		for (int i = 0; i < fingers; i++) g.Fingers.Add(new Finger(i, pos));
 		return g;
 	}
 
-	static void Send<R, T>(T gesture) where R : GestureRecognizerTS<T> where T : Gesture {
+	static void Send<R, T>(T gesture) where R : GestureSource<T> where T : TouchGesture {
 		Input.mousePosition = gesture.Position;
 		foreach (R r in Live<R>()) if (Alive(r)) r.Raise(gesture);
 	}

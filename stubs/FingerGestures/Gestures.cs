@@ -6,44 +6,44 @@ using UnityEngine;
 public enum ContinuousGesturePhase { None, Started, Updated, Ended }
 
 // A distance on the screen, as the library reports it.
-public struct ScreenDistance {
-	public ScreenDistance(float centimeters) { Centimeters = centimeters; }
+public struct ScreenSpan {
+	public ScreenSpan(float centimeters) { Centimeters = centimeters; }
 	public float Centimeters { get; private set; }
 }
 
-public abstract class Gesture {
+public abstract class TouchGesture {
 	public Vector2 Position, StartPosition;
 	public List<FingerGestures.Finger> Fingers = new List<FingerGestures.Finger>();
 }
 
-public class TapGesture : Gesture {}
+public class TapGesture : TouchGesture {}
 
-public abstract class ContinuousGesture : Gesture {
+public abstract class PhasedGesture : TouchGesture {
 	public ContinuousGesturePhase Phase;
 }
 
-public class DragGesture : ContinuousGesture {
+public class DragGesture : PhasedGesture {
 	public Vector2 DeltaMove;
 }
 
-public class PinchGesture : ContinuousGesture {
-	public ScreenDistance Delta;
+public class PinchGesture : PhasedGesture {
+	public ScreenSpan Delta;
 }
 
-public abstract class GestureRecognizerTS<T> : MonoBehaviour where T : Gesture {
+public abstract class GestureSource<T> : MonoBehaviour where T : TouchGesture {
 	public event Action<T> OnGesture;
 	internal void Raise(T gesture) { if (OnGesture != null) OnGesture(gesture); }
 }
 
-public class TapRecognizer : GestureRecognizerTS<TapGesture> {}
-public class DragRecognizer : GestureRecognizerTS<DragGesture> {}
-public class PinchRecognizer : GestureRecognizerTS<PinchGesture> {}
+public class TapRecognizer : GestureSource<TapGesture> {}
+public class DragRecognizer : GestureSource<DragGesture> {}
+public class PinchRecognizer : GestureSource<PinchGesture> {}
 
-public abstract class FingerEvent {
+public abstract class FingerArgs {
 	public Vector2 Position;
 }
-public class FingerDownEvent : FingerEvent {}
-public class FingerUpEvent : FingerEvent {}
+public class FingerDownEvent : FingerArgs {}
+public class FingerUpEvent : FingerArgs {}
 
 public class FingerDownDetector : MonoBehaviour {
 	public event Action<FingerDownEvent> OnFingerDown;
