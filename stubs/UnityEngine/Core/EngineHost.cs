@@ -76,8 +76,6 @@ namespace UnityEngine {
 			defer = 0; toLoad = null; endOfFrame = false; QuitRequested = false;
 			Time.Reset();
 			Application.loadedLevelName = "";
-			Application.loadedLevel = 0;
-			Application.OpenedURLs.Clear();
 		}
 
 		// ---- lifecycle ----
@@ -330,7 +328,7 @@ namespace UnityEngine {
 		}
 
 		// ---- copies (Object.Instantiate) ----
-		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation) {
+		internal static Object Clone(Object original) {
 			if(original is null || original.destroyed) throw new ArgumentException("nothing to copy: the original is missing or destroyed");
 			GameObject src = original as GameObject ?? (original as Component)?.go;
 			if(src == null) return original.Copy();
@@ -339,8 +337,8 @@ namespace UnityEngine {
 			Build(() => {
 				copy = CopyTree(src, null, map);
 				copy.name = src.name + "(Clone)";
-				copy.transform.position = position ?? src.transform.position;
-				copy.transform.rotation = rotation ?? src.transform.rotation;
+				copy.transform.position = src.transform.position;
+				copy.transform.rotation = src.transform.rotation;
 				foreach(KeyValuePair<object, object> kv in map.ToArray())
 					if(kv.Key is Component a && !(a is Transform)) CopyFields(a, (Component)kv.Value, map);
 			});
@@ -348,7 +346,7 @@ namespace UnityEngine {
 		}
 
 		static GameObject CopyTree(GameObject s, Transform parent, Dictionary<object, object> map) {
-			GameObject d = new GameObject(s.name) { tag = s.tag, layer = s.layer };
+			GameObject d = new GameObject(s.name) { tag = s.tag };
 			d.selfActive = s.selfActive;
 			Transform st = s.transform, dt = d.transform;
 			map[s] = d;
@@ -389,9 +387,8 @@ namespace UnityEngine {
 		}
 
 		// ---- level loads and quit ----
-		internal static void RequestLoad(string name, int index) {
-			Scene s = name != null ? (scenes.TryGetValue(name, out Scene f) ? f : null) : scenes.Values.FirstOrDefault(x => x.index == index);
-			if(s == null) { Debug.LogError("no scene called '" + (name ?? index.ToString()) + "' is registered; nothing loads"); return; }
+		internal static void RequestLoad(string name) {
+			if(name == null || !scenes.TryGetValue(name, out Scene s)) { Debug.LogError("no scene called '" + name + "' is registered; nothing loads"); return; }
 			toLoad = s;
 		}
 
@@ -400,7 +397,6 @@ namespace UnityEngine {
 			toLoad = null;
 			foreach(GameObject g in objects.ToArray()) if(!g.destroyed && g.transform.par == null && !g.keep && !g.prefab) DestroyNow(g);
 			Application.loadedLevelName = s.name;
-			Application.loadedLevel = s.index;
 			Build(s.build);
 			foreach(MonoBehaviour m in scripts.ToArray()) if(Live(m)) Call(m, "OnLevelWasLoaded", s.index);
 			LevelLoaded?.Invoke(s.name);

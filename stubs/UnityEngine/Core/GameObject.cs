@@ -8,7 +8,6 @@ namespace UnityEngine {
 		internal readonly List<Component> comps = new List<Component>();
 		internal bool selfActive = true, prefab, keep;
 		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
 		public Transform transform { get; private set; }
 
 		public GameObject() : this("New Game Object") { }
@@ -29,7 +28,6 @@ namespace UnityEngine {
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type componentType) { return EngineHost.AddComp(this, componentType); }
-		public Component GetComponent(Type type) { return comps.FirstOrDefault(type.IsInstanceOfType); }
 		public T GetComponent<T>() {
 			foreach(Component c in comps) if(c is T t) return t;
 			return default(T);

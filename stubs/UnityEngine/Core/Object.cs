@@ -57,8 +57,7 @@ namespace UnityEngine {
 			// every object of the hierarchy is marked, so one later detached from it (to the root) is kept too
 			if(g != null) foreach(Transform t in g.transform.root.GetComponentsInChildren<Transform>(true)) t.gameObject.keep = true;
 		}
-		public static Object Instantiate(Object original) { return EngineHost.Clone(original, null, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return EngineHost.Clone(original, position, rotation); }
+		public static Object Instantiate(Object original) { return EngineHost.Clone(original); }
 		public static Object FindObjectOfType(Type type) { Object[] a = FindObjectsOfType(type); return a.Length > 0 ? a[0] : null; }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }

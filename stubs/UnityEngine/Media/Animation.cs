@@ -2,19 +2,15 @@
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
-
 	public class AnimationEvent {
-		public float time, floatParameter;
+		public float time;
 		public string functionName, stringParameter;
 		public int intParameter;
-		public Object objectReferenceParameter;
 	}
 
 	public class AnimationClip : Object {
 		readonly List<AnimationEvent> evs = new List<AnimationEvent>();
 		public float length;
-		public WrapMode wrapMode;
 		public AnimationEvent[] events { get { return evs.ToArray(); } }
 		public void AddEvent(AnimationEvent evt) {
 			evs.Add(evt);
@@ -24,7 +20,6 @@ namespace UnityEngine {
 
 	public class Animation : Behaviour {
 		public AnimationClip clip;
-		public WrapMode wrapMode;
 		List<KeyValuePair<string, AnimationClip>> clips = new List<KeyValuePair<string, AnimationClip>>();
 		int next;
 		AnimationClip cur;
@@ -47,27 +42,21 @@ namespace UnityEngine {
 			return true;
 		}
 
-		// advances the playing clip, sending each event whose time is reached; stops at the end unless looping
+		// advances the playing clip, sending each event whose time is reached; stops at the end
 		protected internal override void OnEngineFrame() {
 			AnimationClip c = cur;
 			if(c == null) return;
 			AnimationEvent[] ev = c.events;
-			bool loop = (c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode) == WrapMode.Loop && c.length > 0f;
-			float end = t + Time.deltaTime;
-			while(cur == c) {
-				float stop = Mathf.Min(end, c.length);
-				while(next < ev.Length && ev[next].time <= stop && cur == c) Fire(ev[next++]);
-				if(cur != c) return;
-				if(end < c.length) { t = end; return; }
-				if(!loop) { cur = null; t = 0f; return; }
-				end -= c.length; t = 0f; next = 0;
-			}
+			float end = t + Time.deltaTime, stop = Mathf.Min(end, c.length);
+			while(next < ev.Length && ev[next].time <= stop && cur == c) Fire(ev[next++]);
+			if(cur != c) return;
+			if(end < c.length) t = end;
+			else { cur = null; t = 0f; }
 		}
 		void Fire(AnimationEvent e) {
 			System.Type p;
 			if(!EngineHost.Receiver(gameObject, e.functionName, out p)) { Debug.LogError("animation of '" + name + "' calls " + e.functionName + ", which no script there has"); return; }
-			object arg = p == null ? null : p == typeof(string) ? e.stringParameter : p == typeof(int) ? e.intParameter : p.IsEnum ? System.Enum.ToObject(p, e.intParameter)
-				: p == typeof(float) ? e.floatParameter : p == typeof(AnimationEvent) ? e : (object)e.objectReferenceParameter;
+			object arg = p == typeof(string) ? (object)e.stringParameter : p == typeof(int) ? e.intParameter : p != null && p.IsEnum ? System.Enum.ToObject(p, e.intParameter) : null;
 			SendMessage(e.functionName, arg, SendMessageOptions.DontRequireReceiver);
 		}
 	}

@@ -5,7 +5,7 @@ using System.Linq;
 namespace UnityEngine {
 	// every collider is box-shaped: `size` (settable) at transform.position + offset, scaled by lossyScale
 	public class Collider2D : Behaviour {
-		public Vector2 size = Vector2.one, offset;
+		public Vector2 size = new Vector2(1f, 1f), offset;
 		static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
 		static int lastFrame = -1;
 		static float lastTime = -1f;

@@ -70,12 +70,11 @@ namespace UnityEngine {
 
 	public class LineRenderer : Renderer {
 		Vector3[] points = new Vector3[2];
-		public float startWidth = 1f, endWidth = 1f;
 		public void SetPosition(int index, Vector3 position) {
 			if(index < 0 || index >= points.Length) { Debug.LogError("the line of '" + name + "' has no point " + index + "; it has " + points.Length); return; }
 			points[index] = position;
 		}
-		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+		public void SetWidth(float start, float end) { }
 	}
 
 	public class ParticleSystemRenderer : Renderer {
@@ -84,12 +83,10 @@ namespace UnityEngine {
 
 	public class ParticleSystem : Component {
 		public struct Particle {
-			public Vector3 position, velocity;
-			public Color color;
-			public float size, lifetime;
+			public float size;
 		}
 		public Color startColor = Color.white;
-		public float startSize = 1f, startLifetime = 5f, gravityModifier;
+		public float startSize = 1f, gravityModifier;
 		public int maxParticles = 1000;
 		List<Particle> parts = new List<Particle>();
 		bool playing;
@@ -98,7 +95,8 @@ namespace UnityEngine {
 		public void Play(bool withChildren) {
 			foreach(ParticleSystem p in Group(withChildren)) { p.playing = true; p.Emit(); }
 		}
-		public void Stop() { foreach(ParticleSystem p in Group(true)) p.playing = false; }
+		// particles here have no lifetime: a stopped system lets go of them at once
+		public void Stop() { foreach(ParticleSystem p in Group(true)) { p.playing = false; p.parts.Clear(); } }
 		public void Clear() { foreach(ParticleSystem p in Group(true)) p.parts.Clear(); }
 		public int GetParticles(Particle[] particles) {
 			int n = Mathf.Min(parts.Count, particles.Length);
@@ -115,19 +113,8 @@ namespace UnityEngine {
 			return g;
 		}
 		void Emit() {
-			while(parts.Count < maxParticles) parts.Add(new Particle { position = transform.position, color = startColor, size = startSize, lifetime = startLifetime });
+			while(parts.Count < maxParticles) parts.Add(new Particle { size = startSize });
 		}
-		protected internal override void OnEngineFrame() {
-			float dt = Time.deltaTime;
-			for(int i = parts.Count - 1; i >= 0; i--) {
-				Particle p = parts[i];
-				p.lifetime -= dt;
-				if(p.lifetime <= 0f) { parts.RemoveAt(i); continue; }
-				p.velocity.y -= 9.81f * gravityModifier * dt;
-				p.position += p.velocity * dt;
-				parts[i] = p;
-			}
-			if(playing) Emit();
-		}
+		protected internal override void OnEngineFrame() { if(playing) Emit(); }
 	}
 }

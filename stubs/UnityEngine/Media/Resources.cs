@@ -7,7 +7,6 @@ namespace UnityEngine {
 	public class TextAsset : Object {
 		readonly byte[] data;
 		internal TextAsset(byte[] data) { this.data = data; }
-		public byte[] bytes { get { return data; } }
 		public string text {
 			get {
 				using(StreamReader r = new StreamReader(new MemoryStream(data), Encoding.UTF8, true)) return r.ReadToEnd();
@@ -21,12 +20,9 @@ namespace UnityEngine {
 		static string[] exts = { ".txt", ".bytes", ".xml", ".json", ".csv", ".png", ".jpg" };
 		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-		public static Object Load(string path, System.Type systemTypeInstance) {
+		public static Object Load(string path) {
 			foreach(string ext in exts) {
 				bool image = ext == ".png" || ext == ".jpg";
-				if(!systemTypeInstance.IsAssignableFrom(image ? typeof(Texture2D) : typeof(TextAsset))) continue;
 				string f = Find(Path.Combine(folder, path + ext));
 				if(f == null) continue;
 				Object o;
