@@ -130,14 +130,11 @@ public class CML : IEnumerable<cmlData> {
 		return sb.ToString();
 	}
 
-	// Every node whose field equals value (exact) or, when exact is false, contains it.
+	// Every node whose field equals value; the game always asks for an exact match, so `exact` changes nothing.
 	public List<cmlData> DataWithField(string field, string value) { return DataWithField(field, value, true); }
 	public List<cmlData> DataWithField(string field, string value, bool exact) {
 		List<cmlData> res = new List<cmlData>();
-		foreach (cmlData d in nodes) {
-			string v = d.String(field);
-			if (exact ? v == value : (d.HasField(field) && v.Contains(value ?? string.Empty))) res.Add(d);
-		}
+		foreach (cmlData d in nodes) if (d.String(field) == value) res.Add(d);
 		return res;
 	}
 
@@ -180,7 +177,6 @@ public class cmlData {
 
 	public int ID { get; internal set; }
 	internal IEnumerable<KeyValuePair<string, string>> Fields { get { return fields; } }
-	internal bool HasField(string field) { return field != null && fields.ContainsKey(field); }
 
 	public string String(string field) {
 		string v;

@@ -3,25 +3,17 @@ using System;
 using UnityEngine;
 
 public class ControlArgs {
-	public dfControl Source { get; private set; }
 	public bool Used { get; internal set; }
-	public ControlArgs(dfControl source) { Source = source; }
 	public void Use() { Used = true; }
 }
 
-public class dfMouseEventArgs : ControlArgs {
-	public Vector2 Position;
-	public dfMouseEventArgs(dfControl source) : base(source) {}
-}
+public class dfMouseEventArgs : ControlArgs {}
 
-public enum dfDragDropState { None, Dragging, Dropped, Denied, Cancelled }
+public enum dfDragDropState { None, Dragging, Dropped, Cancelled }
 
 public class dfDragEventArgs : ControlArgs {
 	public dfDragDropState State;
 	public object Data;
-	public dfControl Target;
-	public Vector2 Position;
-	public dfDragEventArgs(dfControl source) : base(source) {}
 }
 
 public class dfControl : MonoBehaviour {
@@ -83,7 +75,7 @@ public class dfControl : MonoBehaviour {
 	// A click at the pointer: raised on this control, then on each control above it until a handler uses it.
 	public void DoClick() {
 		if (!CanReceiveInput) return;
-		dfMouseEventArgs args = new dfMouseEventArgs(this) { Position = Input.mousePosition };
+		dfMouseEventArgs args = new dfMouseEventArgs();
 		for (dfControl c = this; c != null && !args.Used; c = c.Parent) if (c.Click != null) c.Click(c, args);
 	}
 
@@ -91,12 +83,11 @@ public class dfControl : MonoBehaviour {
 	// the controls until a handler uses them; DragStart must set the state Dragging, and a DragDrop that is
 	// not used, or leaves the state Dragging, cancels the drop. DragEnd is raised on this control.
 	internal dfDragEventArgs RunDragDrop(dfControl target) {
-		dfDragEventArgs args = new dfDragEventArgs(this) { Position = Input.mousePosition };
+		dfDragEventArgs args = new dfDragEventArgs();
 		if (!CanReceiveInput) return args;
 		for (dfControl c = this; c != null && !args.Used; c = c.Parent) if (c.DragStart != null) c.DragStart(c, args);
 		if (args.State != dfDragDropState.Dragging) return args;
 		args.Used = false;
-		args.Target = target;
 		if (target != null && target.CanReceiveInput)
 			for (dfControl c = target; c != null && !args.Used; c = c.Parent) if (c.DragDrop != null) c.DragDrop(c, args);
 		if (!args.Used || args.State == dfDragDropState.Dragging) args.State = dfDragDropState.Cancelled;

@@ -8,7 +8,6 @@ using UnityEngine;
 public class DrivenMember {
 	public Component Component;
 	public string MemberName;
-	public DrivenMember() {}
 	public DrivenMember(Component component, string memberName) { Component = component; MemberName = memberName; }
 
 	public void SetValue(object value) {

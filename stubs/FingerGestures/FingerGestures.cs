@@ -4,8 +4,7 @@ using UnityEngine;
 public static class FingerGestures {
 	public class Finger {
 		public int Index;
-		public Vector2 Position;
-		public Finger(int index, Vector2 position) { Index = index; Position = position; }
+		public Finger(int index) { Index = index; }
 	}
 
 	static Vector2 dragStart, dragLast, pinchStart;
@@ -53,7 +52,7 @@ public static class FingerGestures {
 	static T With<T>(T g, Vector2 pos, Vector2 start, int fingers) where T : TouchGesture {
 		g.Position = pos;
 		g.StartPosition = start;
-		for (int i = 0; i < fingers; i++) g.Fingers.Add(new Finger(i, pos));
+		for (int i = 0; i < fingers; i++) g.Fingers.Add(new Finger(i));
 		return g;
 	}
 
