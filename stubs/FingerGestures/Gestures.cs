@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum ContinuousGesturePhase { None, Started, Updated, Ended }
+public enum ContinuousGesturePhase { Started, Updated, Ended }
 
 // A distance on the screen, as the library reports it.
 public struct ScreenSpan {

@@ -10,7 +10,6 @@ namespace UnityEngine {
 		class Scene { public string name; public int index; public Action build; }
 		class Handler { public MethodInfo mi; public Type arg; }
 		class Invocation { public MonoBehaviour mb; public string name; public Handler h; public double at; public float rate; public bool dead; }
-		class Doomed { public Object obj; public double at; }
 
 		const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static readonly Dictionary<string, Scene> scenes = new Dictionary<string, Scene>();
@@ -20,7 +19,7 @@ namespace UnityEngine {
 		static readonly List<MonoBehaviour> scripts = new List<MonoBehaviour>(), deferred = new List<MonoBehaviour>();
 		static readonly List<Invocation> invokes = new List<Invocation>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		static readonly List<Doomed> doomed = new List<Doomed>();
+		static readonly List<Object> doomed = new List<Object>();
 		static int defer;
 		static bool endOfFrame;
 		static Scene toLoad;
@@ -42,7 +41,7 @@ namespace UnityEngine {
 		}
 
 		public static void MakePrefab(GameObject go) {
-			go.transform.SetParent(null);
+			go.transform.parent = null;
 			ChangeHierarchy(go, () => go.prefab = true);
 		}
 
@@ -61,7 +60,7 @@ namespace UnityEngine {
 			endOfFrame = true;
 			Resume(true);
 			endOfFrame = false;
-			foreach(Doomed d in doomed.ToArray()) if(d.at <= Time.clock + 1e-6) { doomed.Remove(d); DestroyNow(d.obj); }
+			foreach(Object o in doomed.ToArray()) { doomed.Remove(o); DestroyNow(o); }
 			if(toLoad != null) Load();
 		}
 
@@ -288,10 +287,11 @@ namespace UnityEngine {
 		}
 
 		// ---- destruction ----
-		internal static void QueueDestroy(Object o, float t) {
+		// at the end of the frame
+		internal static void QueueDestroy(Object o) {
 			if(o is null || o.destroyed) return;
 			if(o is Transform) { Debug.LogError("the Transform of '" + o.name + "' goes only with its object; it stays"); return; }
-			doomed.Add(new Doomed { obj = o, at = Time.clock + t });
+			doomed.Add(o);
 		}
 
 		static void DestroyNow(Object o) {

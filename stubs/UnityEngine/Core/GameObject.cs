@@ -10,7 +10,6 @@ namespace UnityEngine {
 		public string tag { get; set; } = "Untagged";
 		public Transform transform { get; private set; }
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components) {
 			this.name = name;
 			EngineHost.objects.Add(this);
@@ -55,7 +54,6 @@ namespace UnityEngine {
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { EngineHost.Send(this, methodName, value, options, 0); }
 		public void SendMessage(string methodName, SendMessageOptions options) { EngineHost.Send(this, methodName, null, options, 0); }
 		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { EngineHost.Send(this, methodName, value, options, 1); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { EngineHost.Send(this, methodName, null, options, 1); }
 		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { EngineHost.Send(this, methodName, value, options, 2); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { EngineHost.Send(this, methodName, null, options, 2); }
 

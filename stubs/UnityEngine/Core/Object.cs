@@ -50,8 +50,7 @@ namespace UnityEngine {
 			return o;
 		}
 
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t) { EngineHost.QueueDestroy(obj, t); }
+		public static void Destroy(Object obj) { EngineHost.QueueDestroy(obj); }
 		public static void DontDestroyOnLoad(Object target) {
 			GameObject g = target as GameObject ?? (target as Component)?.go;
 			// every object of the hierarchy is marked, so one later detached from it (to the root) is kept too

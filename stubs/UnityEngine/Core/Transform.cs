@@ -14,7 +14,8 @@ namespace UnityEngine {
 		static Vector3 Div(Vector3 a, Vector3 b) { return new Vector3(Div(a.x, b.x), Div(a.y, b.y), Div(a.z, b.z)); }
 
 		public Transform parent { get { return par; } set { SetParent(value); } }
-		public void SetParent(Transform p, bool worldPositionStays = true) {
+		// moves under p (null: to the root), keeping its place, turn and size in the world
+		void SetParent(Transform p) {
 			if(ReferenceEquals(p, par)) return;
 			for(Transform t = p; t != null; t = t.par) if(ReferenceEquals(t, this)) { Debug.LogError("'" + name + "' can't hang under itself or one of its children; its parent stays"); return; }
 			Vector3 wp = position, ws = lossyScale;
@@ -24,7 +25,6 @@ namespace UnityEngine {
 				par = p;
 				if(p != null) p.kids.Add(this);
 			});
-			if(!worldPositionStays) return;
 			position = wp;
 			rotation = wr;
 			lscale = p == null ? ws : Div(ws, p.lossyScale);

@@ -2,11 +2,10 @@
 namespace UnityEngine {
 	public class AudioClip : Object {
 		public int samples { get; private set; }
-		public int channels { get; private set; }
 		public int frequency { get; private set; }
 		public float length { get { return frequency > 0 ? samples / (float)frequency : 0f; } }
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream) {
-			AudioClip c = new AudioClip { samples = lengthSamples, channels = channels, frequency = frequency };
+			AudioClip c = new AudioClip { samples = lengthSamples, frequency = frequency };
 			c.name = name;
 			return c;
 		}
