@@ -1,6 +1,5 @@
 // Stand-in for the Unity 4 engine's Color (written for this project from the game's calls).
 using System;
-using System.Globalization;
 
 namespace UnityEngine {
 	public struct Color {
@@ -16,9 +15,5 @@ namespace UnityEngine {
 		public static Color operator *(float d, Color x) { return x * d; }
 		public override bool Equals(object o) { return o is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a); }
 		public override int GetHashCode() { return HashCode.Combine(r, g, b, a); }
-		public override string ToString() {
-			CultureInfo c = CultureInfo.InvariantCulture;
-			return "RGBA(" + r.ToString("F3", c) + ", " + g.ToString("F3", c) + ", " + b.ToString("F3", c) + ", " + a.ToString("F3", c) + ")";
-		}
 	}
 }

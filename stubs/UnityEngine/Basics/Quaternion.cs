@@ -1,6 +1,5 @@
 // Stand-in for the Unity 4 engine's Quaternion (written for this project from the game's calls).
 using System;
-using System.Globalization;
 
 namespace UnityEngine {
 	public struct Quaternion {
@@ -55,9 +54,5 @@ namespace UnityEngine {
 		}
 		public override bool Equals(object o) { return o is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w); }
 		public override int GetHashCode() { return HashCode.Combine(x, y, z, w); }
-		public override string ToString() {
-			CultureInfo c = CultureInfo.InvariantCulture;
-			return "(" + x.ToString("F1", c) + ", " + y.ToString("F1", c) + ", " + z.ToString("F1", c) + ", " + w.ToString("F1", c) + ")";
-		}
 	}
 }

@@ -2,7 +2,6 @@
 namespace UnityEngine {
 	public struct Resolution {
 		public int width, height, refreshRate;
-		public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
 	}
 
 	public static class SleepTimeout {

@@ -59,10 +59,5 @@ namespace UnityEngine {
 	public struct Vector4 {
 		public float x, y, z, w;
 		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-		public override string ToString() { return ToString("F1"); }
-		public string ToString(string f) {
-			CultureInfo c = CultureInfo.InvariantCulture;
-			return "(" + x.ToString(f, c) + ", " + y.ToString(f, c) + ", " + z.ToString(f, c) + ", " + w.ToString(f, c) + ")";
-		}
 	}
 }
