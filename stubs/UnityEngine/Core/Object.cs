@@ -35,7 +35,7 @@ namespace UnityEngine {
 		string objName = "";
 		public virtual string name { get { return objName; } set { objName = value; } }
 		public int GetInstanceID() { return id; }
-		public override string ToString() { return destroyed ? "null" : name + " (" + GetType().FullName + ")"; }
+		public override string ToString() { return destroyed ? "(destroyed " + GetType().Name + ")" : name + " [" + GetType().Name + "]"; }
 		public override bool Equals(object o) { return ReferenceEquals(this, o) || (o == null && destroyed); }
 		public override int GetHashCode() { return id; }
 		static bool Dead(Object o) { return (object)o == null || o.destroyed; }
