@@ -4,9 +4,9 @@ namespace UnityEngine {
 		public int width, height, refreshRate;
 	}
 
+	// the game also writes -1 itself for "never sleep"
 	public static class SleepTimeout {
 		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 
 	// width, height and currentResolution are set by the host; the game sets the rest.
@@ -15,7 +15,7 @@ namespace UnityEngine {
 		public static int height { get; set; } = 768;
 		public static bool fullScreen { get; set; }
 		public static bool showCursor { get; set; } = true;
-		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+		public static int sleepTimeout { get; set; }
 		public static Resolution currentResolution { get; set; } = new Resolution { width = 1024, height = 768, refreshRate = 60 };
 	}
 

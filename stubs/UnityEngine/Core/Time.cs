@@ -25,7 +25,7 @@ namespace UnityEngine {
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static string dataPath { get; set; } = Path.Combine(Path.GetTempPath(), "unity-standin", "Data");
 		public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "unity-standin", "persistent");
-		public static int targetFrameRate { get; set; } = -1;
+		public static int targetFrameRate { get; set; }
 
 		public static void LoadLevel(string name) { EngineHost.RequestLoad(name); }
 		public static void Quit() { EngineHost.Quit(); }
