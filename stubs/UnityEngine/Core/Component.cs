@@ -11,7 +11,6 @@ namespace UnityEngine {
 		public string tag { get { return go.tag; } set { go.tag = value; } }
 		public bool CompareTag(string tag) { return go.CompareTag(tag); }
 
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
@@ -20,8 +19,6 @@ namespace UnityEngine {
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage(methodName, value, options); }
 		public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, options); }
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessageUpwards(methodName, value, options); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { go.SendMessageUpwards(methodName, options); }
 		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.BroadcastMessage(methodName, value, options); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { go.BroadcastMessage(methodName, options); }
 

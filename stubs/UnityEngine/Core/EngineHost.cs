@@ -10,7 +10,6 @@ namespace UnityEngine {
 		class Scene { public string name; public int index; public Action build; }
 		class Handler { public MethodInfo mi; public Type arg; }
 		class Invocation { public MonoBehaviour mb; public string name; public Handler h; public double at; public float rate; public bool dead; }
-		class Doomed { public Object obj; public double at; }
 
 		const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static readonly Dictionary<string, Scene> scenes = new Dictionary<string, Scene>();
@@ -20,7 +19,7 @@ namespace UnityEngine {
 		static readonly List<MonoBehaviour> scripts = new List<MonoBehaviour>(), deferred = new List<MonoBehaviour>();
 		static readonly List<Invocation> invokes = new List<Invocation>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		static readonly List<Doomed> doomed = new List<Doomed>();
+		static readonly List<Object> doomed = new List<Object>();
 		static int defer;
 		static bool endOfFrame;
 		static Scene toLoad;
@@ -42,7 +41,7 @@ namespace UnityEngine {
 		}
 
 		public static void MakePrefab(GameObject go) {
-			go.transform.SetParent(null);
+			go.transform.parent = null;
 			ChangeHierarchy(go, () => go.prefab = true);
 		}
 
@@ -61,7 +60,7 @@ namespace UnityEngine {
 			endOfFrame = true;
 			Resume(true);
 			endOfFrame = false;
-			foreach(Doomed d in doomed.ToArray()) if(d.at <= Time.clock + 1e-6) { doomed.Remove(d); DestroyNow(d.obj); }
+			foreach(Object o in doomed.ToArray()) { doomed.Remove(o); DestroyNow(o); }
 			if(toLoad != null) Load();
 		}
 
@@ -76,8 +75,6 @@ namespace UnityEngine {
 			defer = 0; toLoad = null; endOfFrame = false; QuitRequested = false;
 			Time.Reset();
 			Application.loadedLevelName = "";
-			Application.loadedLevel = 0;
-			Application.OpenedURLs.Clear();
 		}
 
 		// ---- lifecycle ----
@@ -104,7 +101,7 @@ namespace UnityEngine {
 
 		internal static Component AddComp(GameObject go, Type t) {
 			if(t == null || !typeof(Component).IsAssignableFrom(t) || t.IsAbstract) {
-				Debug.LogError("AddComponent: " + t + " is not a component type");
+				Debug.LogError("can't add " + (t == null ? "nothing" : t.Name) + " to '" + go.name + "': not a kind of component");
 				return null;
 			}
 			if(t == typeof(Transform) && go.transform != null) return go.transform;
@@ -200,13 +197,13 @@ namespace UnityEngine {
 			bool got = false;
 			foreach(GameObject t in targets)
 				if(t.activeInHierarchy) foreach(MonoBehaviour m in t.GetComponents<MonoBehaviour>()) got |= Call(m, name, arg);
-			if(!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + name + " has no receiver!");
+			if(!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("message " + name + " from '" + g.name + "' found no script with that method");
 		}
 
 		// ---- invokes ----
 		internal static void AddInvoke(MonoBehaviour m, string name, float time, float rate) {
 			Handler h = Handlers(m.GetType(), name).FirstOrDefault(x => x.arg == null);
-			if(h == null) { Debug.LogError("Trying to Invoke method: " + m.GetType().Name + "." + name + " couldn't be called."); return; }
+			if(h == null) { Debug.LogError("no timed call: " + m.GetType().Name + " has no method " + name + " without parameters"); return; }
 			invokes.Add(new Invocation { mb = m, name = name, h = h, at = Time.clock + time, rate = rate });
 		}
 
@@ -228,9 +225,9 @@ namespace UnityEngine {
 
 		// ---- coroutines ----
 		internal static Coroutine StartCo(MonoBehaviour m, IEnumerator routine, string name) {
-			if(routine == null) { Debug.LogError("StartCoroutine: routine is null"); return null; }
+			if(routine == null) { Debug.LogError("'" + m.name + "' was given no routine to run"); return null; }
 			if(m.destroyed || !m.go.activeInHierarchy) {
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + m.name + "' is inactive!");
+				Debug.LogError("'" + m.name + "' is switched off or gone, so its routine does not run");
 				return null;
 			}
 			Coroutine c = new Coroutine { owner = m, routine = routine, method = name };
@@ -242,7 +239,7 @@ namespace UnityEngine {
 		internal static Coroutine StartCoNamed(MonoBehaviour m, string name, object arg) {
 			Handler h = Choose(Handlers(m.GetType(), name), arg);
 			if(h == null || !typeof(IEnumerator).IsAssignableFrom(h.mi.ReturnType)) {
-				Debug.LogError("Coroutine '" + name + "' couldn't be started!");
+				Debug.LogError(m.GetType().Name + " has no routine method " + name + " to run");
 				return null;
 			}
 			return StartCo(m, Invoke(m, h, arg, false) as IEnumerator, name);
@@ -290,10 +287,11 @@ namespace UnityEngine {
 		}
 
 		// ---- destruction ----
-		internal static void QueueDestroy(Object o, float t) {
+		// at the end of the frame
+		internal static void QueueDestroy(Object o) {
 			if(o is null || o.destroyed) return;
-			if(o is Transform) { Debug.LogError("Destroying the transform component is not allowed; destroy the GameObject instead."); return; }
-			doomed.Add(new Doomed { obj = o, at = Time.clock + t });
+			if(o is Transform) { Debug.LogError("the Transform of '" + o.name + "' goes only with its object; it stays"); return; }
+			doomed.Add(o);
 		}
 
 		static void DestroyNow(Object o) {
@@ -330,8 +328,8 @@ namespace UnityEngine {
 		}
 
 		// ---- copies (Object.Instantiate) ----
-		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation) {
-			if(original is null || original.destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
+		internal static Object Clone(Object original) {
+			if(original is null || original.destroyed) throw new ArgumentException("nothing to copy: the original is missing or destroyed");
 			GameObject src = original as GameObject ?? (original as Component)?.go;
 			if(src == null) return original.Copy();
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -339,8 +337,8 @@ namespace UnityEngine {
 			Build(() => {
 				copy = CopyTree(src, null, map);
 				copy.name = src.name + "(Clone)";
-				copy.transform.position = position ?? src.transform.position;
-				copy.transform.rotation = rotation ?? src.transform.rotation;
+				copy.transform.position = src.transform.position;
+				copy.transform.rotation = src.transform.rotation;
 				foreach(KeyValuePair<object, object> kv in map.ToArray())
 					if(kv.Key is Component a && !(a is Transform)) CopyFields(a, (Component)kv.Value, map);
 			});
@@ -348,7 +346,7 @@ namespace UnityEngine {
 		}
 
 		static GameObject CopyTree(GameObject s, Transform parent, Dictionary<object, object> map) {
-			GameObject d = new GameObject(s.name) { tag = s.tag, layer = s.layer };
+			GameObject d = new GameObject(s.name) { tag = s.tag };
 			d.selfActive = s.selfActive;
 			Transform st = s.transform, dt = d.transform;
 			map[s] = d;
@@ -389,9 +387,8 @@ namespace UnityEngine {
 		}
 
 		// ---- level loads and quit ----
-		internal static void RequestLoad(string name, int index) {
-			Scene s = name != null ? (scenes.TryGetValue(name, out Scene f) ? f : null) : scenes.Values.FirstOrDefault(x => x.index == index);
-			if(s == null) { Debug.LogError("Level '" + (name ?? index.ToString()) + "' couldn't be loaded because it has not been added to the build settings."); return; }
+		internal static void RequestLoad(string name) {
+			if(name == null || !scenes.TryGetValue(name, out Scene s)) { Debug.LogError("no scene called '" + name + "' is registered; nothing loads"); return; }
 			toLoad = s;
 		}
 
@@ -400,7 +397,6 @@ namespace UnityEngine {
 			toLoad = null;
 			foreach(GameObject g in objects.ToArray()) if(!g.destroyed && g.transform.par == null && !g.keep && !g.prefab) DestroyNow(g);
 			Application.loadedLevelName = s.name;
-			Application.loadedLevel = s.index;
 			Build(s.build);
 			foreach(MonoBehaviour m in scripts.ToArray()) if(Live(m)) Call(m, "OnLevelWasLoaded", s.index);
 			LevelLoaded?.Invoke(s.name);

@@ -8,10 +8,8 @@ namespace UnityEngine {
 		internal readonly List<Component> comps = new List<Component>();
 		internal bool selfActive = true, prefab, keep;
 		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
 		public Transform transform { get; private set; }
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components) {
 			this.name = name;
 			EngineHost.objects.Add(this);
@@ -29,7 +27,6 @@ namespace UnityEngine {
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type componentType) { return EngineHost.AddComp(this, componentType); }
-		public Component GetComponent(Type type) { return comps.FirstOrDefault(type.IsInstanceOfType); }
 		public T GetComponent<T>() {
 			foreach(Component c in comps) if(c is T t) return t;
 			return default(T);
@@ -57,7 +54,6 @@ namespace UnityEngine {
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { EngineHost.Send(this, methodName, value, options, 0); }
 		public void SendMessage(string methodName, SendMessageOptions options) { EngineHost.Send(this, methodName, null, options, 0); }
 		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { EngineHost.Send(this, methodName, value, options, 1); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { EngineHost.Send(this, methodName, null, options, 1); }
 		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { EngineHost.Send(this, methodName, value, options, 2); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { EngineHost.Send(this, methodName, null, options, 2); }
 

@@ -35,7 +35,7 @@ namespace UnityEngine {
 		string objName = "";
 		public virtual string name { get { return objName; } set { objName = value; } }
 		public int GetInstanceID() { return id; }
-		public override string ToString() { return destroyed ? "null" : name + " (" + GetType().FullName + ")"; }
+		public override string ToString() { return destroyed ? "(destroyed " + GetType().Name + ")" : name + " [" + GetType().Name + "]"; }
 		public override bool Equals(object o) { return ReferenceEquals(this, o) || (o == null && destroyed); }
 		public override int GetHashCode() { return id; }
 		static bool Dead(Object o) { return (object)o == null || o.destroyed; }
@@ -50,15 +50,13 @@ namespace UnityEngine {
 			return o;
 		}
 
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t) { EngineHost.QueueDestroy(obj, t); }
+		public static void Destroy(Object obj) { EngineHost.QueueDestroy(obj); }
 		public static void DontDestroyOnLoad(Object target) {
 			GameObject g = target as GameObject ?? (target as Component)?.go;
 			// every object of the hierarchy is marked, so one later detached from it (to the root) is kept too
 			if(g != null) foreach(Transform t in g.transform.root.GetComponentsInChildren<Transform>(true)) t.gameObject.keep = true;
 		}
-		public static Object Instantiate(Object original) { return EngineHost.Clone(original, null, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return EngineHost.Clone(original, position, rotation); }
+		public static Object Instantiate(Object original) { return EngineHost.Clone(original); }
 		public static Object FindObjectOfType(Type type) { Object[] a = FindObjectsOfType(type); return a.Length > 0 ? a[0] : null; }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
