@@ -102,8 +102,8 @@ public class dfControl : MonoBehaviour {
 	static void Raise(dfControl c, string method, Action<dfControl, dfDragEventArgs> handlers, dfDragEventArgs args) {
 		Type[] sig = { typeof(dfControl), typeof(dfDragEventArgs) };
 		foreach (MonoBehaviour m in c.GetComponents<MonoBehaviour>()) {
-			MethodInfo mi = m.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, sig, null);
 			if (args.Used) return;
+			MethodInfo mi = m.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, sig, null);
 			if (mi != null && (handlers == null || !Array.Exists(handlers.GetInvocationList(), d => d.Target == (object)m && d.Method == mi))) mi.Invoke(m, new object[] { c, args });
 		}
 		if (!args.Used && handlers != null) handlers(c, args);
