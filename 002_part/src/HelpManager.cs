@@ -54,6 +54,7 @@ public class HelpManager : MonoBehaviour
     public static void ResetHints(CML hints)
     {
         s_hCurrentHint = null;
+        s_hCurrentHints.Clear();
         s_lHints = hints;
         FindCurrentHint();
     }

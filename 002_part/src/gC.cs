@@ -1825,7 +1825,7 @@ public class gC : MonoBehaviour
 		}else{
 			foreach(autoLabel tg in tutDiario)
 			{
-				if(tg.status = true)
+				if(tg.status == true)
 				{			
 					tg.setOff();
 				}

@@ -442,7 +442,7 @@ public class sC : MonoBehaviour {
 	
 	public void OnDrag(DragGesture gesture){
 		//verifiche preliminari su eventuale stato di pinch o di zoom in corso
-		if(noInput || pinching || inZoom || minigameDrag || gC.overlayOps){
+		if(noInput || (pinching && gesture.Phase != ContinuousGesturePhase.Ended) || inZoom || minigameDrag || gC.overlayOps){
 			return;
 		}
 		FingerGestures.Finger f = gesture.Fingers[0];
@@ -516,11 +516,19 @@ public class sC : MonoBehaviour {
 				}
 			}
 			else if(gesture.Phase == ContinuousGesturePhase.Ended){
+				// Set first, so the drops that return early end the drag too.
+				CancelInvoke("dragEnd");
+				Invoke("dragEnd", 0.1f);
+				// Resetting this index makes later phases of the old finger ignored until a new
+				// Started.
+				dragFingerIndex = -1;
 				// Divides by (current scale - maxscale), which is zero when fully zoomed.
 				inputPos = -1 * scrToWptn(gesture.Position) * 1 / (scenaBase.localScale.x - (maxscale));
 				oldInputPos = scenaBase.position + inputPos * (currentSceneScale - scenaScale);
 				
 				if(!UDEA.GameKeys.isStringEmpty("carrier", "value")){
+					// Kept before the hit test, so a drop that meets no target sends this one back.
+					previousSelection = currentSelection;
 					// Hit test at the item's drawn position plus the icon pivot, not at the
 					// finger.
 					hit = Physics2D.RaycastAll(scrToWptn(gesture.Position) + toccoOff + (iconaOff * (currentSlot != null ? 1 : currentSceneScaleFactor)) + (iconaPivotOff * (currentSlot != null ? 1 : currentSceneScaleFactor)), Vector2.zero);
@@ -551,7 +559,6 @@ public class sC : MonoBehaviour {
 							return;
 						}
 					}
-					previousSelection = currentSelection;
 					currentSelection = hitter.transform.GetComponent<ente>();
 					//se la sessione non e' in pinch ha un nuovo enteDropped e quest'ultimo e' una destinazione valida
 					if(!pinching && currentSelection != null && (currentSelection.tipo == dt.tp.the_rotswap || currentSelection.tipo == dt.tp.the_lock || currentSelection.tipo == dt.tp.zz_dropper || currentSelection.tipo == dt.tp.the_container || currentSelection.tipo == dt.tp.zz_pila)){
@@ -564,11 +571,6 @@ public class sC : MonoBehaviour {
 				else{
 					currentSlotBack();
 				}
-				CancelInvoke("dragEnd");
-				Invoke("dragEnd", 0.1f);
-				// Resetting this index makes later phases of the old finger ignored until a new
-				// Started.
-				dragFingerIndex = -1;
 			}
 		}
 	}
@@ -695,11 +697,13 @@ public class sC : MonoBehaviour {
 		Invoke("setMaxZoom", val);
 	}
 	/// <summary>
-	/// Uses zoomedScenaPos, which is only ever default here, so x and y go to zero.
+	/// Uses zoomedScenaPos, which is only ever default here, so it zooms toward the world origin,
+	/// clamped like a pinch.
 	/// </summary>
 	private void setMaxZoom(){
 		scenaBase.localScale = new Vector3(maxscale, maxscale, 1);
-		scenaBase.position = new Vector3(zoomedScenaPos.x, zoomedScenaPos.y, scenaBase.position.z);
+		currentSceneScale = currentSceneScaleFactor = maxscale;
+		scenaBase.position = new Vector3(clampX(zoomedScenaPos.x), clampY(zoomedScenaPos.y), scenaBase.position.z);
 		inZoom = false;
 		pinched = true;
 		pinching = false;
@@ -710,6 +714,7 @@ public class sC : MonoBehaviour {
 	}
 	public void setMinZoom(){
 		scenaBase.localScale = new Vector3(scenaScale, scenaScale, 1);
+		currentSceneScale = currentSceneScaleFactor = scenaScale;
 		scenaBase.position = defScenaPos;
 		inZoom = false;
 		pinched = false;

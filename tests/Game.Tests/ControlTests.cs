@@ -152,12 +152,16 @@ public class ControlTests : GameTest {
 		EngineHost.Run(1f);
 		Assert.Equal("", UDEA.GameKeys.Value("carrier"));
 		Assert.Equal(home, pezzo.transform.localPosition);
+		sC s = sC.screenController;
 		Set("m5");
 		EngineHost.Run(0.5f);
-		Assert.Equal(sC.screenController.maxscale, plane.localScale.x);
+		Assert.Equal(s.maxscale, plane.localScale.x);
+		PinchEases(-1f);
+		Pinch(1f);
 		Set("m6");
 		EngineHost.Frame();
-		Assert.Equal(sC.screenController.scenaScale, plane.localScale.x);
+		Assert.Equal(s.scenaScale, plane.localScale.x);
+		PinchEases(1f);
 		Set("m7");
 		Assert.NotEqual(babel.trd("l000200"), G.ttx.testo.Text);
 		EngineHost.Run(1f);
@@ -185,6 +189,17 @@ public class ControlTests : GameTest {
 		Pinch(-1f);
 		Assert.Equal(s.scenaScale, plane.localScale.x);
 		Assert.Equal(fit.x, plane.position.x, 3);
+	}
+
+	// A pinch after the actions' zoom eases from the scale they set, and ends at the other one.
+	static void PinchEases(float cm) {
+		sC s = sC.screenController;
+		FingerGestures.PinchStart(new Vector2(512, 384), cm);
+		EngineHost.Run(0.1f);
+		Assert.InRange(plane.localScale.x, s.scenaScale + 0.01f, s.maxscale - 0.01f);
+		FingerGestures.PinchEnd(new Vector2(512, 384));
+		EngineHost.Run(1f);
+		Assert.Equal(cm > 0 ? s.maxscale : s.scenaScale, plane.localScale.x);
 	}
 
 	static void Drag(Vector2 from, Vector2 to, int moves) {

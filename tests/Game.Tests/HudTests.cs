@@ -56,13 +56,15 @@ public class HudTests : GameTest {
 		Enter();
 	}
 
-	[Fact] // J13: the help button shows the open hint's text at its location and sparkles its items.
+	[Fact] // J13: the help button shows the open hint's text at its location and sparkles its items; a new hint set's open hint replaces it.
 	public void J13_HelpShowsTheHint() {
 		Newspaper();
 		Click("helpBtn");
 		Assert.Equal("Pick up both halves of the newspaper and join them in the combiner.", G.ttx.testo.Text);
 		Assert.Equal(2, Shine().Length);
 		Assert.False(G.helpBtn.IsEnabled);
+		HelpManager.ResetHints(new CML("<Hint>; hId=0; value=open; loc=; rqr=giornalecombinato_inserito=0; rloc=New hint."));
+		Assert.Equal("New hint.", HelpManager.GetHint().onLocationMessage);
 	}
 
 	[Fact] // J13: a taken item no longer sparkles; the hint's drag from its slot to the combiner does.

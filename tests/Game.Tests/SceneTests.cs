@@ -50,10 +50,11 @@ public class SceneTests : GameTest {
 
 	static void Tap(Vector2 p) { dfGUIManager.ActiveControl = null; FingerGestures.Tap(p); EngineHost.Run(1); }
 
-	static void Drag(Vector2 from, Vector2 to) {
+	static void Drag(Vector2 from, Vector2 to, Action beforeEnd = null) {
 		dfGUIManager.ActiveControl = null;
 		FingerGestures.DragStart(from);
 		for (int i = 0; i < 10; i++) { EngineHost.Frame(); FingerGestures.DragMove(to); }
+		beforeEnd?.Invoke();
 		FingerGestures.DragEnd(to);
 		EngineHost.Run(1);
 	}
@@ -279,17 +280,21 @@ public class SceneTests : GameTest {
 		Assert.Equal(new[] { a, b }, new[] { Pos("pA").x, Pos("pB").x });
 	}
 
-	[Theory] // J9: a wrong drop (on no entity, on one that takes nothing, a slot on a container or pile) goes back, and input is free again.
+	[Theory] // J9: a wrong drop (on no entity, on one that takes nothing, a slot on a container or pile, where nothing but the item lies, ended while a pinch starts) goes back, and input is free again.
 	[InlineData(false, tp.oggetto, false)]
 	[InlineData(false, tp.oggetto, true)]
 	[InlineData(true, tp.oggetto, false)]
 	[InlineData(true, tp.oggetto, true)]
 	[InlineData(true, tp.the_container, true)]
 	[InlineData(true, tp.zz_pila, true)]
-	public void J9_WrongDropGoesBack(bool fromSlot, tp kind, bool onEntity) {
+	[InlineData(false, tp.oggetto, false, "bare")]
+	[InlineData(false, tp.oggetto, false, "pinch")]
+	public void J9_WrongDropGoesBack(bool fromSlot, tp kind, bool onEntity, string how = "") {
 		Scene("sasso; type=item; value=1; icon=ic; crd=c\nmuro; value=1; trqr=muro; tact=+ t 1", () => { E("muro", kind, 3); if (!fromSlot) E("sasso", tp.oggetto, -3, 0, true); });
 		Vector2 to = onEntity ? At("muro") : new Vector2(900, 600);
-		if (fromSlot) { Held("sasso"); SlotDrag("sasso", to); } else Drag(At("sasso"), to);
+		GameObject.Find("plane").GetComponent<BoxCollider2D>().enabled = how != "bare";
+		if (fromSlot) { Held("sasso"); SlotDrag("sasso", to); } else Drag(At("sasso"), to, how == "pinch" ? () => FingerGestures.PinchStart(to, -1f) : null);
+		if (how == "pinch") { FingerGestures.PinchEnd(to); EngineHost.Run(0.5f); }
 		Assert.Equal("", UDEA.GameKeys.Value("carrier"));
 		if (fromSlot) Assert.NotNull(Slot("sasso")); else Assert.Equal(new Vector2(-3, 0), (Vector2)Pos("sasso"));
 		Assert.Equal(1, V("sasso"));
