@@ -483,6 +483,10 @@ public class sC : MonoBehaviour {
 					oldInputPos = scenaBase.position-scrToWptn(gesture.StartPosition);	
 				}
 			}
+			else{
+				// A drag that starts on nothing moves nothing that an earlier one selected.
+				currentSelection = null;
+			}
 		}
 		else if(f.Index == dragFingerIndex){
 			//if drag pos

@@ -280,7 +280,7 @@ public class SceneTests : GameTest {
 		Assert.Equal(new[] { a, b }, new[] { Pos("pA").x, Pos("pB").x });
 	}
 
-	[Theory] // J9: a wrong drop (on no entity, on one that takes nothing, a slot on a container or pile, where nothing but the item lies, ended while a pinch starts) goes back, and input is free again.
+	[Theory] // J9: a wrong drop (on no entity, on one that takes nothing, a slot on a container or pile, where nothing but the item lies, ended while a pinch starts) goes back, and input is free again; a drag from nothing moves nothing.
 	[InlineData(false, tp.oggetto, false)]
 	[InlineData(false, tp.oggetto, true)]
 	[InlineData(true, tp.oggetto, false)]
@@ -295,6 +295,7 @@ public class SceneTests : GameTest {
 		GameObject.Find("plane").GetComponent<BoxCollider2D>().enabled = how != "bare";
 		if (fromSlot) { Held("sasso"); SlotDrag("sasso", to); } else Drag(At("sasso"), to, how == "pinch" ? () => FingerGestures.PinchStart(to, -1f) : null);
 		if (how == "pinch") { FingerGestures.PinchEnd(to); EngineHost.Run(0.5f); }
+		if (how == "bare") Drag(new Vector2(100, 100), to);
 		Assert.Equal("", UDEA.GameKeys.Value("carrier"));
 		if (fromSlot) Assert.NotNull(Slot("sasso")); else Assert.Equal(new Vector2(-3, 0), (Vector2)Pos("sasso"));
 		Assert.Equal(1, V("sasso"));
