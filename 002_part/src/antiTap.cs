@@ -46,6 +46,7 @@ public class antiTap : MonoBehaviour {
             // Keeps the hit with the highest sorting order, so only the topmost collider counts.
             hitter = hit[0];
         }
+        else return;
         foreach (RaycastHit2D ht in hit)
         {
             if (ht.collider.renderer.sortingOrder > hitter.collider.renderer.sortingOrder)
@@ -53,7 +54,6 @@ public class antiTap : MonoBehaviour {
                 hitter = ht;
             }
         }
-        // If nothing was hit, hitter keeps the result from the previous tap.
         hitMe = hitter.transform.GetComponent<antiTap>();
         if(hitMe is antiTap)
         if(hitMe.transform.GetInstanceID() == myinst)

@@ -50,6 +50,7 @@ public class clupHelp : MonoBehaviour
         if(hit.Length>0){
             hitter = hit[0];
         }
+        else return;
         foreach (RaycastHit2D ht in hit) {
             if (ht.collider.renderer.sortingOrder > hitter.collider.renderer.sortingOrder) {
                 hitter = ht;

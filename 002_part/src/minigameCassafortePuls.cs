@@ -113,6 +113,7 @@ public class minigameCassafortePuls : MonoBehaviour {
 		var fingerDrag = gesture.Fingers[0]; // Selects finger only depending in the drag
 		if(gesture.Phase == ContinuousGesturePhase.Started){
 			dragFingerIndex = fingerDrag.Index;
+			hitMe = null;
 			// Only the hit with the highest sortingOrder counts, so a sprite drawn on top blocks
 			// the dial beneath it.
 			if((hit = Physics2D.RaycastAll(sC.cameraMain.ScreenToWorldPoint(gesture.StartPosition), Vector2.zero)).Length > 0){ // ignora raiCastALL
@@ -142,9 +143,9 @@ public class minigameCassafortePuls : MonoBehaviour {
 					if(gesture.DeltaMove.sqrMagnitude != 0){
 						if(!master.suonoLoop.isPlaying){
 							master.suonoLoop.slPlay(0.9f, 1.1f);
-						}else{
-							master.suonoLoop.slStop();
 						}
+					}else{
+						master.suonoLoop.slStop();
 					}
 					movePos = offset + sC.cameraMain.ScreenToWorldPoint(gesture.Position);
 					// The lever moves on one axis only; the other coordinate stays at its start.

@@ -128,6 +128,7 @@ public class vinaiogamePuls : MonoBehaviour {
 		if(hit.Length > 0){
 			hitter = hit[0];
 		}
+		else return;
 		foreach(RaycastHit2D rh2 in hit){
 			if(rh2.collider.renderer.sortingOrder > hitter.collider.renderer.sortingOrder){
 				hitter = rh2;
@@ -297,6 +298,7 @@ public class vinaiogamePuls : MonoBehaviour {
 	
 	public void skipGame(){
 		StopAllCoroutines();
+		notap = true;
 		disableAllSpine();
 		part.Stop();
 		flussoLine.enabled = false;

@@ -58,6 +58,7 @@ public class vucciriaFontanaGamePuls : MonoBehaviour {
 		if(hit.Length > 0){
 			hitter = hit[0];
 		}
+		else return;
 		foreach(RaycastHit2D rh2 in hit){
 			if(rh2.collider.renderer.sortingOrder > hitter.collider.renderer.sortingOrder){
 				hitter = rh2;

@@ -198,6 +198,7 @@ public class wpWalker : MonoBehaviour {
         var fingerPos = gesture.Fingers[0];
         if (gesture.Phase == ContinuousGesturePhase.Started) {
             dragFingerIndex = fingerPos.Index;
+            hitMe = null;
             hit = Physics2D.RaycastAll(sC.cameraMain.ScreenToWorldPoint(gesture.StartPosition), Vector2.zero);
             if (hit.Length <= 0) return;
             hitter = hit[0];

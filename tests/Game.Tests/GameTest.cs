@@ -105,6 +105,19 @@ public abstract class GameTest : IDisposable {
 		EngineHost.Frame();
 	}
 
+	// Runs act with the scene's background collider ("plane") off, so that what lies beside the objects meets no collider.
+	protected static void NoPlane(Action act) {
+		Collider2D c = GameObject.Find("plane").GetComponent<Collider2D>();
+		c.enabled = false;
+		act();
+		c.enabled = true;
+	}
+
+	// A tap on the screen's corner where no collider is, and a frame.
+	protected static void TapNothing() {
+		NoPlane(() => { dfGUIManager.ActiveControl = null; FingerGestures.Tap(Vector2.zero); EngineHost.Frame(); });
+	}
+
 	// Runs frames until the condition holds or the stand-in clock has run `seconds` more.
 	protected static bool RunUntil(Func<bool> done, float seconds = 30f) {
 		float end = Time.time + seconds;

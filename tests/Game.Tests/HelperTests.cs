@@ -214,7 +214,7 @@ public class HelperTests : GameTest {
 		Assert.True(RunUntil(() => Application.loadedLevelName == "Orologiaio_01", 0.3f));
 	}
 
-	[Fact] // J32: in an open close-up a tap on the clupHelp sprite shows its help while its key holds; a tap beside it, or once closed, shows nothing.
+	[Fact] // J32: in an open close-up a tap on the clupHelp sprite shows its help while its key holds; a tap beside it or on nothing, or once closed, shows nothing.
 	public void J32_ClupHelp() {
 		Boot();
 		Ttx.goAway();
@@ -230,6 +230,8 @@ public class HelperTests : GameTest {
 		EngineHost.Run(0.2f);
 		Assert.False(r.enabled);
 		Ttx.goAway();
+		TapNothing();
+		Assert.False(Shown);
 		Tap(new Vector3(-3, -1, 0));
 		Assert.False(Shown);
 		h.SendMessage("popUpOut");

@@ -139,13 +139,15 @@ public class MenuTests : GameTest {
 		Assert.False(l.activeSelf);
 	}
 
-	[Fact] // J19: the third tap on an antiTap cracks the screen and locks input for its time; the skip button fades in and raises skipEvent; the arm fades in.
+	[Fact] // J19: the third tap on an antiTap (taps on nothing aside) cracks the screen and locks input for its time; the skip button fades in and raises skipEvent; the arm fades in.
 	public void J19_HudEffects() {
 		Enter();
 		antiTap a = Thing<antiTap>("vetro");
 		a.durataPenale = 2;
 		EngineHost.Frame();
+		TapNothing();
 		Tap(a); Tap(a);
+		TapNothing();
 		Assert.False(sC.noInput);
 		Tap(a);
 		Assert.True(sC.noInput && G.crackSprite.IsVisible);

@@ -102,12 +102,14 @@ public class MinigameTests : GameTest {
 		Assert.True(dial.statoOpen.activeSelf);
 	}
 
-	// J22 rules: a lever let go short of the limit enters nothing, a wrong combination clears, reset turns back, skip opens.
+	// J22 rules: a lever let go short of the limit, or dragged from nothing after it, enters nothing, a wrong combination clears, reset turns back, skip opens.
 	[Fact]
 	public void SafeWrongCombinationClearsResetAndSkip() {
 		Safe(1, 12, 2);
 		Tap(dial);
 		Drag(Scr(dial), Scr(dial) + (Scr(dial.confine) - Scr(dial)) * 0.6f);
+		EngineHost.Run(1f);
+		NoPlane(() => Drag(Vector2.zero, Scr(dial.escurz)));
 		EngineHost.Run(1f);
 		Assert.Equal(0, Lit());
 		Enter(0); Enter(1); Enter(1);
@@ -274,16 +276,19 @@ public class MinigameTests : GameTest {
 		Assert.Equal(-0.8f, Level(), 3);
 	}
 
-	// J25 rules: a tap beside the tank pours nothing, reset drains it, skip fills it with the target mix and completes.
+	// J25 rules: a tap beside the tank or on nothing pours nothing, reset drains it, skip fills it with the target mix and completes, and the tank then takes no more taps.
 	[Fact]
 	public void TankResetAndSkip() {
 		Tank();
+		TapNothing();
 		Pour(3, 0);
+		TapNothing();
 		Tap(tank, 0.7f, 3);
 		Assert.Equal(-0.4f, Level(), 3);
 		Tap(GameObject.Find("reset").transform);
 		Assert.Equal(-1f, Level(), 3);
 		Tap(GameObject.Find("skip").transform, 1);
+		Tap(tank);
 		Assert.True(Level() > 0.8f);
 		Assert.Equal(1, K("vino_ok"));
 	}
@@ -316,13 +321,14 @@ public class MinigameTests : GameTest {
 		Assert.Equal(0, K("f0"));
 	}
 
-	// J26 rules: a run of minVal equal tiles in any line keeps the fountain unsolved; a tap beside the tiles flips none.
+	// J26 rules: a run of minVal equal tiles in any line keeps the fountain unsolved; a tap beside the tiles or on nothing flips none.
 	[Theory]
 	[InlineData("000000", 3, 0)]
 	public void FountainRunOfMinValFails(string states, int minVal, int solved) {
 		Fountain(states, minVal);
 		Tap(tl[1]);
 		Assert.Equal(solved, K("fonte_ok"));
+		TapNothing();
 		Tap(tl[5], 0.1f, 3);
 		Assert.Equal(1, K("f1"));
 	}
