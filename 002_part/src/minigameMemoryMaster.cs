@@ -95,6 +95,7 @@ public class minigameMemoryMaster : MonoBehaviour {
 	/// </summary>
 	public void popped(){
 		if(GameKeys.Valuei(token, "value") == 0){
+			StopCoroutine("takeAll");
 			tiles.Clear();
 			orgTiles.ForEach(delegate (minigameMemoryPuls obj){
 				tiles.Add(obj);

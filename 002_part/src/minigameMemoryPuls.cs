@@ -41,6 +41,7 @@ public class minigameMemoryPuls : MonoBehaviour {
 	}
 
 	public void preparati(){
+		StopAllCoroutines();
 		notap = false;
 		taken = false;
 		isShown = false;

@@ -110,6 +110,7 @@ public class noteDispatcher : MonoBehaviour {
 				}
 			}
 			else{
+				isPlayer = false;
 				autoPlay(true);
 			}
 		}

@@ -106,7 +106,7 @@ public class vetratacircle : MonoBehaviour {
 		if(id != string.Empty){
 			// The ring's key is 1 only while the final angle matches solution, and it is reset to
 			// 0 on any other angle.
-			if(Mathf.Approximately(trn.eulerAngles.z,solution)){
+			if(Mathf.Abs(Mathf.DeltaAngle(trn.eulerAngles.z,solution)) < 0.01f){
 				UDEA.GameKeys.Seti(id,1);
 				yield break;
 			}

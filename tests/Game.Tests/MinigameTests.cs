@@ -363,6 +363,15 @@ public class MinigameTests : GameTest {
 		Assert.Equal(0, K("r2"));
 	}
 
+	// J27 rule: a ring back on its solution after two whole turns sets its key.
+	[Fact]
+	public void RingBackOnItsSolutionAfterWholeTurnsSetsItsKey() {
+		Glass();
+		r2.solution = 0;
+		for (int i = 0; i < 16; i++) Tap(r2, 1.6f, -0.2f);
+		Assert.Equal(1, K("r2"));
+	}
+
 	noteDispatcher nd;
 	noteReceiver[] rc;
 	static AnimationClip Tune(string name, params dt.nota[] notes) {
@@ -407,7 +416,7 @@ public class MinigameTests : GameTest {
 		Assert.Equal(1, K("note_ok"));
 	}
 
-	// J28 rule: a wrong note plays the error run and the same tune again, to be repeated from its start.
+	// J28 rule: a wrong note plays the error run and the same tune again, to be repeated from its start; a note tapped during the run plays nothing.
 	[Fact]
 	public void WrongNoteReplaysTheTune() {
 		Notes();
@@ -415,7 +424,7 @@ public class MinigameTests : GameTest {
 		Listen();
 		var heard = new System.Collections.Generic.List<int>();
 		nd.noteEvent += n => heard.Add((int)n);
-		Play(0); Play(1);
+		Play(0); Play(1); Play(1);
 		Listen();
 		Assert.Equal(Enumerable.Range(0, 17).Reverse().Concat(new[] { -1, 0, -1, 4, -1, -2 }), heard.Skip(4));
 		heard.Clear();
