@@ -9,7 +9,8 @@ using System.Collections.Generic;
 public partial class saveme : MonoBehaviour
 {
     static string sv_fileExtension = ".txt";
-    static string sv_filePath = Application.dataPath;
+    static string sv_path;
+    static string sv_filePath { get { return sv_path ?? (sv_path = Application.dataPath); } set { sv_path = value; } }
     static string[] sv_items = new string[100];
     static string sv_url;
 
@@ -24,9 +25,8 @@ public partial class saveme : MonoBehaviour
     static TextureFormat sv_tex2DFormat;
     static Texture2D sv_texture2D;
 
-    public saveme()
+    static saveme()
     {
-        sv_filePath = Application.dataPath;
         sv_fileExtension = ".txt";
         sv_items = new string[100];
         sv_tex2DFormat = TextureFormat.RGBA32;
@@ -40,14 +40,15 @@ public partial class saveme : MonoBehaviour
 
         string absfile = Path.Combine(sv_filePath, filename);
 
-        if (filename == null || filename == "")
+        if (filename == sv_fileExtension)
         {
             Debug.LogError("SAVEME//error filename can not be empty");
+            return;
         }
         else
         {
             FileStream fs = new FileStream(absfile, FileMode.Create, FileAccess.Write);
-            StreamWriter writer = new StreamWriter(fs);
+            using StreamWriter writer = new StreamWriter(fs);
 
             for (int i = 0; i < sv_items.Length; i++)
             {
@@ -86,7 +87,7 @@ public partial class saveme : MonoBehaviour
             {
                 if (encrypt)
                 {
-                    if (sv_lines[i] != "" || sv_lines[i] != null)
+                    if (sv_lines[i] != "" && sv_lines[i] != null)
                     {
                         //try decrypt file
                         try
@@ -149,6 +150,10 @@ public partial class saveme : MonoBehaviour
                 {                 
                     alldata = alldata + s + "\n";
                 }
+            }
+            else
+            {
+                alldata = alldata + "\n";
             }
         }
         form.AddField("data", alldata);
@@ -336,8 +341,9 @@ public partial class saveme : MonoBehaviour
 
                 sv_texture2D = new Texture2D(1, 1, sv_tex2DFormat, false);
             }
-            sv_texture2D.LoadImage(bytes);
-            var returnData = (T)(object)sv_texture2D;
+            Texture2D loaded = new Texture2D(1, 1, sv_tex2DFormat, false);
+            loaded.LoadImage(bytes);
+            var returnData = (T)(object)loaded;
             return returnData;
         }
 
@@ -625,7 +631,7 @@ public partial class saveme : MonoBehaviour
 
     public static float Progress
     {
-        get { return sv_progress; }
+        get { return sv_webData != null ? sv_webData.progress : sv_progress; }
         set { sv_progress = value; }
     }
 

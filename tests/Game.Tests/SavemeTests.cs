@@ -44,12 +44,20 @@ public class SavemeTests : GameTest {
 		saveme.ClearAll();
 		Assert.Equal(0, saveme.GetData<int>("count", 0));
 		saveme.LoadFile("plain", false);
+		// A saveme component made later keeps the path and the rows.
+		new GameObject("lib").AddComponent<saveme>();
+		Assert.Equal(SaveDir + "/", saveme.GetPath());
 		AssertFilled();
 		saveme.ClearAll();
 		saveme.LoadFile("secret", true);
 		AssertFilled();
 		saveme.ClearRow(1);
 		Assert.Equal(0f, saveme.GetData<float>("vol", 1));
+
+		// A save that fails on a key of the wrong size leaves its file closed.
+		saveme.SetKey("short");
+		Assert.ThrowsAny<System.Exception>(() => saveme.SaveFile("secret", true));
+		File.Open(SaveDir + "/secret.dat", FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
 	}
 
 	[Fact]
@@ -57,6 +65,9 @@ public class SavemeTests : GameTest {
 		Fill();
 		saveme.SaveFile("one", false);
 		saveme.SaveFile("two", false);
+		// An empty name writes no file and is not saved.
+		saveme.SaveFile("", false);
+		Assert.False(saveme.IsFileSaved);
 		Assert.Equal(new[] { "one", "two" }, saveme.GetLocalFileNames(SaveDir).Cast<string>().OrderBy(n => n));
 		Assert.Equal(2, saveme.GetExistingLocalFiles(SaveDir));
 		Assert.Equal(new[] { "one", "two" }, saveme.SearchFor("WORDS").Cast<string>().OrderBy(n => n));
@@ -72,11 +83,15 @@ public class SavemeTests : GameTest {
 		tex.SetPixels(new[] { new Color(1, 0, 0, 1), new Color(0, 1, 0, 1), new Color(0, 0, 1, 1), Color.white });
 		tex.Apply();
 		saveme.AddData<Texture2D>(tex, "pic", 2);
+		saveme.AddData<Texture2D>(new Texture2D(3, 3, TextureFormat.RGBA32, false), "pic", 3);
 		saveme.SaveFile("pic", false);
 		saveme.ClearAll();
 		saveme.LoadFile("pic", false);
 		Texture2D back = saveme.GetData<Texture2D>("pic", 2);
 		Assert.Equal(tex.GetPixels(), back.GetPixels());
+		// Each texture read is one of its own, which a later read leaves as it is.
+		Assert.Equal(3, saveme.GetData<Texture2D>("pic", 3).width);
+		Assert.Equal(2, back.width);
 
 		Texture2D big = saveme.Texture2DResize(back, 4, 4);
 		Assert.Equal(4, big.width);
@@ -90,6 +105,7 @@ public class SavemeTests : GameTest {
 			var runner = new GameObject("web").AddComponent<Runner>();
 			saveme.SetUrl(server.Url);
 			Fill();
+			saveme.AddData<int>(5, "gap", 3);
 			saveme.SaveFileToWeb("webfile", "wrong", false, runner);
 			Assert.False(Answered(() => saveme.IsFileSaved, 1.5));
 			saveme.SaveFileToWeb("webfile", "pw", false, runner);
@@ -99,6 +115,9 @@ public class SavemeTests : GameTest {
 			saveme.LoadFileFromWeb("webfile", false, runner);
 			Assert.True(Answered(() => saveme.IsFileLoaded, 30));
 			AssertFilled();
+			// A row after unset ones keeps its place; the download's progress is read as it goes.
+			Assert.Equal(5, saveme.GetData<int>("gap", 3));
+			Assert.Equal(1f, saveme.Progress);
 		}
 	}
 }
