@@ -292,10 +292,10 @@ public class SceneTests : GameTest {
 	public void J9_WrongDropGoesBack(bool fromSlot, tp kind, bool onEntity, string how = "") {
 		Scene("sasso; type=item; value=1; icon=ic; crd=c\nmuro; value=1; trqr=muro; tact=+ t 1", () => { E("muro", kind, 3); if (!fromSlot) E("sasso", tp.oggetto, -3, 0, true); });
 		Vector2 to = onEntity ? At("muro") : new Vector2(900, 600);
-		GameObject.Find("plane").GetComponent<BoxCollider2D>().enabled = how != "bare";
-		if (fromSlot) { Held("sasso"); SlotDrag("sasso", to); } else Drag(At("sasso"), to, how == "pinch" ? () => FingerGestures.PinchStart(to, -1f) : null);
+		if (fromSlot) { Held("sasso"); SlotDrag("sasso", to); }
+		else if (how == "bare") NoPlane(() => { Drag(At("sasso"), to); Drag(new Vector2(100, 100), to); });
+		else Drag(At("sasso"), to, how == "pinch" ? () => FingerGestures.PinchStart(to, -1f) : null);
 		if (how == "pinch") { FingerGestures.PinchEnd(to); EngineHost.Run(0.5f); }
-		if (how == "bare") Drag(new Vector2(100, 100), to);
 		Assert.Equal("", UDEA.GameKeys.Value("carrier"));
 		if (fromSlot) Assert.NotNull(Slot("sasso")); else Assert.Equal(new Vector2(-3, 0), (Vector2)Pos("sasso"));
 		Assert.Equal(1, V("sasso"));
