@@ -19,15 +19,15 @@ public static partial class Scenes {
 		Screen.fullScreen = true;
 	}
 
-	// 002_part/Resources, looked for from the executable's folder upwards, then from the current folder and the sources' folder.
+	// game/Resources, looked for from the executable's folder upwards, then from the current folder and the sources' folder.
 	public static string DefaultResources { get {
 		string src = typeof(Scenes).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().FirstOrDefault(a => a.Key == "SourceRoot")?.Value;
 		foreach(string from in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory(), src ?? "." })
 			for(DirectoryInfo d = new DirectoryInfo(from); d != null; d = d.Parent) {
-				string p = Path.Combine(d.FullName, "002_part", "Resources");
+				string p = Path.Combine(d.FullName, "game", "Resources");
 				if(Directory.Exists(p)) return p;
 			}
-		return Path.GetFullPath(Path.Combine("002_part", "Resources"));
+		return Path.GetFullPath(Path.Combine("game", "Resources"));
 	} }
 
 	public static void Register() {
