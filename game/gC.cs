@@ -477,7 +477,7 @@ public class gC : MonoBehaviour
 			//STEP 0 ---> CICLO
 			if(UDEA.GameKeys.Valuei("tutStep0", "value") == 1)
 			{
-				cmlData dif = ((CML)UDEA.GameKeys).GetFirstNodeOfType("difficulty");
+				cmlData dif = UDEA.GameKeys.GetFirstNodeOfType("difficulty");
 				float diffcool = dif.Float("helpcooldown_"+dif.String("value"));
 				// Tutorial labels appear instantly when help has no cooldown at this difficulty.
 				bool insta = (diffcool <= 0) ? true : false;
@@ -610,7 +610,7 @@ public class gC : MonoBehaviour
 
 			menuBtn.Enable();
 			//HELP
-			cmlData dif = ((CML)UDEA.GameKeys).GetFirstNodeOfType("difficulty");
+			cmlData dif = UDEA.GameKeys.GetFirstNodeOfType("difficulty");
 			float diffcool = dif.Float("helpcooldown_"+dif.String("value"));
 			
 			// A cooldown of 0 or less for this difficulty means help is off. Otherwise help is
@@ -762,7 +762,7 @@ public class gC : MonoBehaviour
 					hPanel.gameObject.SetActive(true);
 					panCentro.gameObject.SetActive(false);
 					temphinv.Clear();
-					temphinv = ((CML)UDEA.GameKeys).DataWithField("type", UDEA.GameKeys.Value(level, "ho"), true);
+					temphinv = UDEA.GameKeys.DataWithField("type", UDEA.GameKeys.Value(level, "ho"), true);
 					specialHOitems.Clear();
 					specialHOitems = UDEA.GameKeys.Value(level, "hospec").Split(new char[]{',',' '},StringSplitOptions.RemoveEmptyEntries).ToList();
 
@@ -1149,7 +1149,7 @@ public class gC : MonoBehaviour
 		taskListOpen = false;
 
 		//HELP OFF DA INIZIO
-		cmlData dif = ((CML)UDEA.GameKeys).GetFirstNodeOfType("difficulty");
+		cmlData dif = UDEA.GameKeys.GetFirstNodeOfType("difficulty");
 		float diffcool = dif.Float("helpcooldown_"+dif.String("value"));
 		
 		if(diffcool <= 0)
@@ -2135,7 +2135,7 @@ public class gC : MonoBehaviour
 								break;
 							}
 						}
-						tmpH.Add(hhelp.Create(tmpE[0],(ente) null));
+						tmpH.Add(hhelp.Create(tmpE[0],null));
 					}
 				}
 				
@@ -2147,7 +2147,7 @@ public class gC : MonoBehaviour
 				{
 					if(UDEA.GameKeys.Valuei(standalone.id, "value") == 1)
 					{
-						tmpH.Add(hhelp.Create(standalone, (ente) null));
+						tmpH.Add(hhelp.Create(standalone, null));
 					}
 				}
 			}
@@ -2182,7 +2182,7 @@ public class gC : MonoBehaviour
 	public void helpCooldownStart()
 	{
 		//SOLO SE HELP CON QUESTA DIFFICOLTà (SE VALORE > 0)!!!
-		cmlData dif = ((CML)UDEA.GameKeys).GetFirstNodeOfType("difficulty");
+		cmlData dif = UDEA.GameKeys.GetFirstNodeOfType("difficulty");
 		float diffcool = dif.Float("helpcooldown_"+dif.String("value"));
 
 		// No cooldown for this difficulty means no timer; the button state is left unchanged.
@@ -2268,7 +2268,7 @@ public class gC : MonoBehaviour
 		saveme.AddData<int>(versio, "version");
 		// The full key store, the action list and the combiner list are saved together as strings
 		// in one encrypted file.
-		saveme.AddData<string>(((CML)UDEA.GameKeys).ToString(false), "gamestate");
+		saveme.AddData<string>(UDEA.GameKeys.ToString(false), "gamestate");
 		saveme.AddData<string>(aK.Actions.ToString(true), "actionlist");
 		saveme.AddData<string>(CMB.Combiner.ToString(true), "combinerlist");
 		saveme.SaveFile(fileName, isSavemeEncrypted);
@@ -2911,7 +2911,7 @@ public class gC : MonoBehaviour
 	{	//attività di controllo segnalati in limbo
 		// Every key flagged limbo=1 is moved into the inventory, so items left pending at a scene
 		// change or save are not lost.
-		tempCML = ((CML)UDEA.GameKeys).DataWithField("limbo", "1", true);
+		tempCML = UDEA.GameKeys.DataWithField("limbo", "1", true);
 	    if(tempCML == null)
 	      return;
 

@@ -237,7 +237,7 @@ public class sC : MonoBehaviour {
 			gameRunning = false;
 			noPinch = false;
 			//sefetto skip minigiochi in base alla difficolta'
-			cmlData diffCML = ((CML)UDEA.GameKeys).GetFirstNodeOfType("difficulty");
+			cmlData diffCML = UDEA.GameKeys.GetFirstNodeOfType("difficulty");
 			if(diffCML.Int("skipminis_" + diffCML.String("value")) == -1){
 				noMiniSkip = true;
 			}
@@ -632,7 +632,7 @@ public class sC : MonoBehaviour {
 	}//fine evento di cambiamento chiave
 	
 	private Vector3 GetWorldPos(Vector2 screenPos){
-		var cameraRay = cameraMain.ScreenPointToRay(new Vector3((float)screenPos.x,(float)screenPos.y,0));
+		var cameraRay = cameraMain.ScreenPointToRay(new Vector3(screenPos.x,screenPos.y,0));
 		var perpDistance = -cameraRay.origin.z/cameraRay.direction.z;
 		return cameraRay.GetPoint(perpDistance);
 	}//fine estrazione coordinate mondo
@@ -666,7 +666,7 @@ public class sC : MonoBehaviour {
 	private Vector2 sbordo(Vector3 val){
 		//bordo.x -> valori compresi fra 0.1 e 0.9 per camera.viewPort
 		//bordo.y -> valori compresi fra 0.15 e 0.9 per camera.viewPort
-		Vector2 coord = (Vector2) cameraMain.ScreenToViewportPoint(val);
+		Vector2 coord = cameraMain.ScreenToViewportPoint(val);
 		float xSpost = 0;
 		float ySpost = 0;
 		if(coord.x <= 0.1f){
