@@ -48,11 +48,11 @@ public class Hint {
         status = data.String ("value");
         location = data.String ("loc");
         requirements = Requirements.Parse (data.String ("rqr"));
-        string tmp = data.String ("closeup");
+        string closeupText = data.String ("closeup");
         // Only the first parsed requirement is kept as the closeup; any others in the string are
         // dropped.
-        if (tmp!=string.Empty) {
-            closeup = Requirements.Parse (tmp) [0];
+        if (closeupText!=string.Empty) {
+            closeup = Requirements.Parse (closeupText) [0];
         }
         // Commas and spaces both separate ids, and empty entries are dropped, so "a, b" gives two
         // ids.
@@ -90,13 +90,13 @@ public class Hint {
         }
 
         //sparkling Items
-        foreach(string e in sparkling) {
-            foreach(ente i in sC.enti) {
+        foreach(string itemId in sparkling) {
+            foreach(ente en in sC.enti) {
                 // Only entities whose game key is nonzero are highlighted.
-                if(i.id == e && UDEA.GameKeys.Valuei(i.id)!=0){
-                    i.standOut();
+                if(en.id == itemId && UDEA.GameKeys.Valuei(en.id)!=0){
+                    en.standOut();
                     // Puzzles do not start the help cooldown.
-                    if(i.tipo!=dt.tp.puzzle)
+                    if(en.tipo!=dt.tp.puzzle)
                         gC.gControl.helpCooldownStart();
                 }
             }
@@ -104,16 +104,16 @@ public class Hint {
 
         //sparkling fromTo
         List<slot> sl = gC.gControl.invScrl.GetComponentsInChildren<slot> ().ToList ();
-        bool flagGlobalToppala = false;
-        int globalToppata = -1;
+        bool firstFromPlaced = false;
+        int lastZOrder = -1;
         foreach (FromToSparkle fft in fromToSparkling){
             slot from = null;
             slot to = null;
-            ente to2 = null;
+            ente toEnte = null;
 
             foreach(ente e in sC.enti){
                 if (e.id == fft.to) {
-                    to2 = e;
+                    toEnte = e;
                 }
             }
             foreach(slot l in sl){
@@ -128,14 +128,14 @@ public class Hint {
                 // With several drag hints, the first source slot fixes the scroll position and
                 // each later source is given the next ZOrder, so they line up after it.
                 if(fromToSparkling.Count>1){
-                    if(!flagGlobalToppala){
-                        flagGlobalToppala = true;
-                        globalToppata = from.me.ZOrder;
-                        gC.gControl.invScrollToPos(globalToppata+1);
+                    if(!firstFromPlaced){
+                        firstFromPlaced = true;
+                        lastZOrder = from.me.ZOrder;
+                        gC.gControl.invScrollToPos(lastZOrder+1);
                     }
                     else{
-                        globalToppata++;
-                        from.me.ZOrder = globalToppata;
+                        lastZOrder++;
+                        from.me.ZOrder = lastZOrder;
                     }
 
 
@@ -147,12 +147,12 @@ public class Hint {
                     gC.gControl.helpCooldownStart();
                     ente.standOutFromTo(from, to);
                 }
-                else if(to2!=null && UDEA.GameKeys.Valuei(to2.id)!=0){ // to == ente
+                else if(toEnte!=null && UDEA.GameKeys.Valuei(toEnte.id)!=0){ // to == ente
                     gC.gControl.helpCooldownStart();
                     if(fromToSparkling.Count == 1){
                         gC.gControl.invScrollToPos(from.me.ZOrder+1);
                     }
-                    ente.standOutFromTo(from, to2);
+                    ente.standOutFromTo(from, toEnte);
                 }
                 else if (fft.to =="combiner"){ // to == combiner
                     gC.gControl.helpCooldownStart();
@@ -176,18 +176,18 @@ public class Hint {
     }
 
     public void SparkleGates() {
-        bool flag = false;
+        bool gateFound = false;
         foreach (string gat in gates) {
             foreach(ente en in sC.enti) {
                 if(en.id == gat){
                     en.standOut();
-                    flag = true;
+                    gateFound = true;
                     break;
                 }
             }
         }
         // If no gate entity is in the scene, the back button is highlighted.
-        if (!flag) {
+        if (!gateFound) {
             GameObject backbtn = GameObject.Find ("back_btn");
             ente.standOut (backbtn.transform.position);
         }
@@ -259,12 +259,12 @@ public struct FromToSparkle {
     /// a pair. Entries that do not split into exactly two parts are skipped.
     /// </summary>
     public static List<FromToSparkle> Parse(string s) {
-        string[] tmp = s.Split (new char[]{ ',' }, System.StringSplitOptions.RemoveEmptyEntries);
+        string[] pairs = s.Split (new char[]{ ',' }, System.StringSplitOptions.RemoveEmptyEntries);
         List<FromToSparkle> rispo = new List<FromToSparkle> ();
-        for (int i = 0; i < tmp.Length; i++) {
-            string[] t = tmp [i].Split (new char[]{ '>', ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
-            if (t.Length == 2) {
-                rispo.Add (new FromToSparkle (t [0], t [1]));
+        for (int i = 0; i < pairs.Length; i++) {
+            string[] parts = pairs [i].Split (new char[]{ '>', ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 2) {
+                rispo.Add (new FromToSparkle (parts [0], parts [1]));
             }
         }
         return rispo;

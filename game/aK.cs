@@ -129,12 +129,12 @@ public class aK : MonoBehaviour {
             if (act != string.Empty)
             {
                 string[] acts = act.Split(new char[] { ',' });
-                foreach (string action2 in acts)
+                foreach (string comando in acts)
                 {
 
                     // Each command must be exactly three words split by single spaces, such as "+
                     // key 1"; otherwise the whole action stops.
-                    string[] execs = action2.Trim().Split(new char[] { ' ' });
+                    string[] execs = comando.Trim().Split(new char[] { ' ' });
                     if (execs.Length != 3)
                     {
                         throw new ActionPerformError(action.String("id"));
@@ -169,9 +169,8 @@ public class aK : MonoBehaviour {
                                 {
                                     case "last": 
                                         {
-                                            // The "is ente" check already excludes null.
-                                            if(sC.lastSelection!=null && sC.lastSelection is ente)
-                                            (sC.lastSelection as ente).externalCloseLastCloseUp(float.Parse(execs[2]));
+                                            if(sC.lastSelection!=null)
+                                            sC.lastSelection.externalCloseLastCloseUp(float.Parse(execs[2]));
                                             break;
                                         }
                                 }

@@ -15,8 +15,8 @@ public class clupAutoCloseDelayed : MonoBehaviour {
     }
 
     void esegui() {
-        if (sC.lastSelection != null && sC.lastSelection is ente)
-            (sC.lastSelection as ente).externalCloseLastCloseUp();
+        if (sC.lastSelection != null)
+            sC.lastSelection.externalCloseLastCloseUp();
         CancelInvoke();
     }
 }

@@ -12,7 +12,7 @@ public class diaryByToken : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		// Runs only when every field is filled, the key matches valore, and the control field is
+		// Runs only when every field but pagDiarioB is filled, the key matches valore, and the control field is
 		// still "0", so each page is added only once.
 		if((chiave != string.Empty) && campo != string.Empty &&
 		   valore != string.Empty && chiaveControllo != string.Empty &&

@@ -196,11 +196,11 @@ public class ente : MonoBehaviour {
 	/// one stops this action and every action after it.
 	/// </summary>
 	void performActions(string token = "act") {
-		string @act = GameKeys.Value(id, token);
+		string act = GameKeys.Value(id, token);
 		string carrierID = GameKeys.Value("carrier", "value");
 		
-		if (@act != string.Empty) {
-			string[] methods = @act.Split(',');
+		if (act != string.Empty) {
+			string[] methods = act.Split(',');
 			foreach (string meth in methods) {
 				// Spaces split the words, so values inside an action cannot hold spaces; "mfield"
 				// writes '#' for a space and '@' for a comma.
@@ -221,7 +221,7 @@ public class ente : MonoBehaviour {
 					case "closeup" :
 						switch (bits[1]) {
 							case "last" :
-								if (sC.lastSelection != null && sC.lastSelection is ente) {
+								if (sC.lastSelection != null) {
 									Invoke("closeLastCloseUp", float.Parse(bits[2]));
 								}
 								break;
@@ -285,10 +285,10 @@ public class ente : MonoBehaviour {
 						}
 						break;
 					case "snotify" :
-						gC.gControl.ttx.showTextDelay(babel.trd(@bits[2]), float.Parse(bits[1]));
+						gC.gControl.ttx.showTextDelay(babel.trd(bits[2]), float.Parse(bits[1]));
 						break;
 					case "snotifytut" :
-						gC.gControl.ttx.showText(babel.trd(@bits[1]), "helpback");
+						gC.gControl.ttx.showText(babel.trd(bits[1]), "helpback");
 						break;
 					case "mscore" :
 						switch (bits[1]) {
@@ -453,9 +453,7 @@ public class ente : MonoBehaviour {
 				}
 				if (carrierID != string.Empty && slotID != string.Empty) {
 					string[] okays = GameKeys.Value(id, "itr").Trim().Split(new char[] {',', ' '}, System.StringSplitOptions.RemoveEmptyEntries);
-					// Despite its name, this stays true when nothing matched, which sends the item
-					// back.
-					bool didOk = true;
+					bool noMatch = true;
 					if (dropperOneShot) {
 						replID = slotID;
 					} else {
@@ -468,11 +466,11 @@ public class ente : MonoBehaviour {
 							} else {
 								GameKeys.Seti(idrghtSolution + "_dropped", 1, "value");
 							}
-							didOk = false;
+							noMatch = false;
 							break;
 						}
 					}
-					if (didOk) {
+					if (noMatch) {
 						if (sC.currentSlot != null) {
 							sC.currentSlot.OnDragEnded(-1);
 							sC.currentSlot = null;

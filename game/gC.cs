@@ -198,7 +198,7 @@ public class gC : MonoBehaviour
 	private dfTweenFloat braccioPlayerTween;
 	private string fileName = "gamedatasurvey";
 	private string userPrefs = "userprefsurvey";
-	private string myex = ".dat";
+	private string estensioneSave = ".dat";
 	private bool isResourceEncrypted = true;
 	private bool isSavemeEncrypted = true;
 	private sourceAudio[] sAudioInScena;
@@ -272,10 +272,10 @@ public class gC : MonoBehaviour
 		//CAMBIO COLORE HOSPECIAL
 		if(!UDEA.GameKeys.isStringEmpty(level, "ho") && specialHOitems.Count > 0 && hKeys.Length > 0)
 		{
-			string tp = datoEvent.String("dest");
+			string dest = datoEvent.String("dest");
 			for(int hhk = 0; hhk < hKeys.Length; hhk++)
 			{
-				if(hKeys[hhk] == tp)
+				if(hKeys[hhk] == dest)
 				{			
 					hList[hhk].Color = HONormal;
 					break;
@@ -460,10 +460,9 @@ public class gC : MonoBehaviour
 			ttx.showText(babel.trd("l000572"), "invback_faded");
 		}
 
-		int sstut = 1;
 		var customData = new Dictionary<string, object>()
 		{
-			{ "TutorialSkipped", sstut },
+			{ "TutorialSkipped", 1 },
 		};
 		UnityAnalytics.CustomEvent("GameActions", customData);
 	}
@@ -626,18 +625,18 @@ public class gC : MonoBehaviour
 			mapBtn.Enable();
 
 			//SBLOCCA INVENTARIO
-			slot[] allSlotsys = invScrl.GetComponentsInChildren<slot>();
-			foreach(slot stt in allSlotsys)
+			slot[] allSlots = invScrl.GetComponentsInChildren<slot>();
+			foreach(slot sl in allSlots)
 			{
 				// setUsability is called with false when unlocking and true when locking.
-				stt.setUsability(false);
+				sl.setUsability(false);
 			}
 
 			//SBLOCCA COMBINATORE
 			dfSprite[] comb = cmbScrl.GetComponentsInChildren<dfSprite>();
-			foreach(dfSprite as2 in comb)
+			foreach(dfSprite sprite in comb)
 			{
-				as2.Opacity = 1.0f;  //COLORE ALPHA
+				sprite.Opacity = 1.0f;  //COLORE ALPHA
 			}
 
 			cmbScrl.Enable();
@@ -663,19 +662,19 @@ public class gC : MonoBehaviour
 			mapBtn.Disable();
 
 			//BLOCCA INVENTARIO
-			slot[] allSlotsys = invScrl.GetComponentsInChildren<slot>();
-			foreach(slot stt in allSlotsys)
+			slot[] allSlots = invScrl.GetComponentsInChildren<slot>();
+			foreach(slot sl in allSlots)
 			{
-				stt.setUsability(true);
+				sl.setUsability(true);
 			}
 
 			//BLOCCA COMBINATORE
 			cmbScrl.Disable();
 
 			dfSprite[] comb = cmbScrl.GetComponentsInChildren<dfSprite>();
-			foreach(dfSprite as2 in comb)
+			foreach(dfSprite sprite in comb)
 			{
-				as2.Opacity = 0.5f;  //COLORE ALPHA
+				sprite.Opacity = 0.5f;  //COLORE ALPHA
 			}
 
 		}
@@ -843,11 +842,11 @@ public class gC : MonoBehaviour
 
 			//TROVA LANTERNA
 			slot[] allSlots = invScrl.GetComponentsInChildren<slot>();
-			foreach(slot ngz in allSlots)
+			foreach(slot sl in allSlots)
 			{
-				if(ngz.id == "lanterna_accesa")
+				if(sl.id == "lanterna_accesa")
 				{
-					lanterna = ngz;
+					lanterna = sl;
 					lanterna.me.ZOrder = 0;
 					lanterna.icona.SpriteName = UDEA.GameKeys.Value(lanterna.id, "icon");
 					break;
@@ -1327,7 +1326,7 @@ public class gC : MonoBehaviour
 	{
 		int ik = 0;
 		int slots = -1;
-		bool liun = true;
+		bool tuttiPieni = true;
 
 		// Scans from the end so that "slots" becomes one past the highest filled index, not the
 		// count of filled slots. With a gap, filled indices 0 and 2 give 3.
@@ -1358,10 +1357,10 @@ public class gC : MonoBehaviour
 					{
 						if(combSlots[ik].droppedSlot == null)
 						{
-							liun = false;
+							tuttiPieni = false;
 						}
 					}
-					if(liun == true)
+					if(tuttiPieni == true)
 					{
 						slots++;
 					}
@@ -1529,8 +1528,6 @@ public class gC : MonoBehaviour
 
 	private void voglioVedereSeHoragione()
 	{
-		float aLarg = taskNotifyTxt.Width;
-		float aAlt = taskNotifyTxt.Height;
 		// AutoSize is turned off shortly after showing, so the width measured at show time is
 		// kept. hideTaskNotify turns it back on for the next notice.
 		taskNotifyTxt.AutoSize = false;
@@ -1555,14 +1552,14 @@ public class gC : MonoBehaviour
 
 	IEnumerator doForceCloseTaskNotify()
 	{
-		float struc = 0f;
+		float t = 0f;
 		// Fades out at deltaTime * 2 per frame, which takes about half a second.
-		while(struc <= 1f)
+		while(t <= 1f)
 		{
-			taskNotifyTxt.Opacity = Mathf.Lerp(1f, 0f, struc);
+			taskNotifyTxt.Opacity = Mathf.Lerp(1f, 0f, t);
 			backTaskNotif.Opacity = taskNotifyTxt.Opacity * 0.5f;
 			yield return new WaitForEndOfFrame();
-			struc += Time.deltaTime * 2f;
+			t += Time.deltaTime * 2f;
 		}
 		hideTaskNotify();
 		StopCoroutine("doForceCloseTaskNotify");
@@ -1763,20 +1760,20 @@ public class gC : MonoBehaviour
 
 		// "poz" is always even here. That decides the body texture and which list entries fill the
 		// left and right pages.
-		int alpha = UDEA.GameKeys.Valuei("diaryelems", "poz");
-		if(alpha == 0)
+		int poz = UDEA.GameKeys.Valuei("diaryelems", "poz");
+		if(poz == 0)
 		{
 			diaryBody.Texture = dPagA;
 		}else{
 			diaryBody.Texture = dPagB;
 		}
 
-		diaryPagA.Texture = Resources.Load(diaryLang(diaryList[alpha])) as Texture2D;
-		alpha++;
+		diaryPagA.Texture = Resources.Load(diaryLang(diaryList[poz])) as Texture2D;
+		poz++;
 		// With an odd page count the last spread has no right page, so B is cleared.
-		if(alpha < diaryList.Count)
+		if(poz < diaryList.Count)
 		{
-			diaryPagB.Texture = Resources.Load(diaryLang(diaryList[alpha])) as Texture2D;
+			diaryPagB.Texture = Resources.Load(diaryLang(diaryList[poz])) as Texture2D;
 		}else{
 			diaryPagB.Texture = null;
 		}
@@ -1942,17 +1939,17 @@ public class gC : MonoBehaviour
 	{
 		if(showEnte != null)
 		{
-			Delegate[] lai = showEnte.GetInvocationList();
+			Delegate[] iscritti = showEnte.GetInvocationList();
 			// A ring that falls off screen asks again from inside this call; the asks in a row are
 			// bounded by the subscriber count, so a scene with every ring off screen stops asking.
-			if(lai.Length > 0 && chiesti < lai.Length)
+			if(iscritti.Length > 0 && chiesti < iscritti.Length)
 			{
 				// Picks one subscriber at random and invokes only that one, with true as the
 				// source.
-				int n = UnityEngine.Random.Range(0, lai.Length);
+				int n = UnityEngine.Random.Range(0, iscritti.Length);
 				
 				int i = 0;
-				foreach(GuiControllerEventHandler lo in lai)
+				foreach(GuiControllerEventHandler lo in iscritti)
 				{
 					if(i == n)
 					{
@@ -2096,28 +2093,28 @@ public class gC : MonoBehaviour
 			ente[] tmpE = new ente[2];
 			
 			//SCENE HOTSPOT
-			string[] tempo = UDEA.GameKeys.Value(level, "hlp").Split(new char[]{',', ' '}, StringSplitOptions.RemoveEmptyEntries);
-			foreach(string scn in tempo)
+			string[] coppieHlp = UDEA.GameKeys.Value(level, "hlp").Split(new char[]{',', ' '}, StringSplitOptions.RemoveEmptyEntries);
+			foreach(string scn in coppieHlp)
 			{
 				string[] coppia = scn.Split(new char[]{'>',' '}, StringSplitOptions.RemoveEmptyEntries);
 				if(coppia.Length == 2)
 				{
 					if(UDEA.GameKeys.Valuei(coppia[0], "value") == 1 && UDEA.GameKeys.Valuei(coppia[1], "value") == 1)
 					{
-						foreach(ente aoo1 in sC.enti)
+						foreach(ente enteDa in sC.enti)
 						{
-							if(aoo1.id == coppia[0])
+							if(enteDa.id == coppia[0])
 							{
-								tmpE[0] = aoo1;
+								tmpE[0] = enteDa;
 								break;
 							}
 						}
 						
-						foreach(ente aoo2 in sC.enti)
+						foreach(ente enteA in sC.enti)
 						{
-							if(aoo2.id == coppia[1])
+							if(enteA.id == coppia[1])
 							{
-								tmpE[1] = aoo2;
+								tmpE[1] = enteA;
 								break;
 							}
 						}
@@ -2127,11 +2124,11 @@ public class gC : MonoBehaviour
 				}else if(coppia.Length == 1){
 					if(UDEA.GameKeys.Valuei(coppia[0], "value") == 1)
 					{
-						foreach(ente aoo1 in sC.enti)
+						foreach(ente enteDa in sC.enti)
 						{
-							if(aoo1.id == coppia[0])
+							if(enteDa.id == coppia[0])
 							{
-								tmpE[0] = aoo1;
+								tmpE[0] = enteDa;
 								break;
 							}
 						}
@@ -2153,22 +2150,22 @@ public class gC : MonoBehaviour
 			}
 			
 			//SCEGLI A RANDOM
-			int lai = UnityEngine.Random.Range(0, tmpH.Count);	
+			int scelto = UnityEngine.Random.Range(0, tmpH.Count);	
 			
 			if(tmpH.Count > 0)
 			{
 				helpCooldownStart();
-				if(tmpH[lai].To != null)
+				if(tmpH[scelto].To != null)
 				{
-					ente.standOutFromTo(tmpH[lai].From, tmpH[lai].To);
+					ente.standOutFromTo(tmpH[scelto].From, tmpH[scelto].To);
 				}else{
-					tmpH[lai].From.standOut();
+					tmpH[scelto].From.standOut();
 				}
 			}
 			
 			tmpH = null;
 			tmpE = null;
-			tempo = null;
+			coppieHlp = null;
 			
 			//END HOTSPOT ALTERNATIVO
 		}
@@ -2243,13 +2240,13 @@ public class gC : MonoBehaviour
 	private void saveData()
 	{
 		//RESETTO TOUCH SU VIDEO
-		foreach(ente aaa in sC.enti)
+		foreach(ente en in sC.enti)
 		{
-			if(aaa.tipo == dt.tp.firestarter)
+			if(en.tipo == dt.tp.firestarter)
 			{
-				if(UDEA.GameKeys.Valuei(aaa.id, "value") == 1)
+				if(UDEA.GameKeys.Valuei(en.id, "value") == 1)
 				{
-					aaa.quickCloseDown();	
+					en.quickCloseDown();	
 				}
 			}
 		}
@@ -2498,15 +2495,15 @@ public class gC : MonoBehaviour
 
 	IEnumerator doScrollInv(Vector2 val)
 	{
-		float struc = 0f;
+		float t = 0f;
 		float apos = invScrl.ScrollPosition.x;
 		// The lerp factor advances by deltaTime * 5, so a scroll takes about 0.2 s. After the loop
 		// the position is snapped to the exact target.
-		while(struc <= 1f)
+		while(t <= 1f)
 		{
-				invScrl.ScrollPosition = new Vector2(Mathf.Lerp(apos, val.x, struc),0);
+				invScrl.ScrollPosition = new Vector2(Mathf.Lerp(apos, val.x, t),0);
 				yield return new WaitForEndOfFrame();
-				struc += Time.deltaTime*5f;
+				t += Time.deltaTime*5f;
 		}
 			invScrl.ScrollPosition = new Vector2(val.x,0);
 		StopCoroutine("doScrollInv");
@@ -2704,13 +2701,13 @@ public class gC : MonoBehaviour
 			// layer are reset to defaults.
 			sC.occluder.transform.parent = null;
 			//RESETTO TOUCH SU VIDEO
-			foreach(ente aaa in sC.enti)
+			foreach(ente en in sC.enti)
 			{
-				if(aaa.tipo == dt.tp.firestarter)
+				if(en.tipo == dt.tp.firestarter)
 				{
-					if(UDEA.GameKeys.Valuei(aaa.id, "value") == 1)
+					if(UDEA.GameKeys.Valuei(en.id, "value") == 1)
 					{
-						aaa.quickCloseDown();	
+						en.quickCloseDown();	
 					}
 				}
 			}
@@ -2746,9 +2743,9 @@ public class gC : MonoBehaviour
 		{
 			if(hKeys[h] == dest)
 			{
-				Vector3 scrFin = hList[h].GetManager().RenderCamera.ScreenToWorldPoint(scrPos);
-				Vector3 Fin = hList[h].transform.position;
-				pTravel.travel(scrFin, Fin, this, dest, vatt, vmax, hList[h]);
+				Vector3 da = hList[h].GetManager().RenderCamera.ScreenToWorldPoint(scrPos);
+				Vector3 a = hList[h].transform.position;
+				pTravel.travel(da, a, this, dest, vatt, vmax, hList[h]);
 				break;
 			}
 		}
@@ -2824,8 +2821,6 @@ public class gC : MonoBehaviour
 			slotRemove("monetagame");
 		}
 
-		int zzorny = UDEA.GameKeys.Valuei(dest, "zord");
-
 		if(invOpen == false)
 		{
 			invGo();
@@ -2897,11 +2892,11 @@ public class gC : MonoBehaviour
 	public void slotRemove(string val)
 	{
 		slot[] allSlots = invScrl.GetComponentsInChildren<slot>();
-		foreach(slot sltos in allSlots)
+		foreach(slot sl in allSlots)
 		{
-			if(sltos.id == val)
+			if(sl.id == val)
 			{
-				sltos.taken();
+				sl.taken();
 				break;
 			}
 		}
@@ -2915,11 +2910,11 @@ public class gC : MonoBehaviour
 	    if(tempCML == null)
 	      return;
 
-		foreach(cmlData ccc in tempCML)
+		foreach(cmlData dato in tempCML)
 		{
-			UDEA.GameKeys.Set(ccc.data_type, "1", "value");
-			UDEA.GameKeys.Set(ccc.data_type, "0", "limbo");
-			inventoryCreate(ccc, false); //creazione slot ritorna a zorn sopra varibile quando controlli slot zorn.
+			UDEA.GameKeys.Set(dato.data_type, "1", "value");
+			UDEA.GameKeys.Set(dato.data_type, "0", "limbo");
+			inventoryCreate(dato, false); //creazione slot ritorna a zorn sopra varibile quando controlli slot zorn.
 		}
 	}
 
@@ -2972,7 +2967,7 @@ public class gC : MonoBehaviour
 	void savemeSetup()
 	{
 		saveme.SetKey("REPLACE_WITH_32_CHAR_SAVE_KEY_00"); // 32 character key
-		saveme.SetFileExtension(myex);
+		saveme.SetFileExtension(estensioneSave);
 		setDataPath();
 	}
 
@@ -2981,9 +2976,7 @@ public class gC : MonoBehaviour
 		// to the user's roaming application data.
 		if(Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.WindowsEditor){
 			string p = string.Empty;
-			System.OperatingSystem os = System.Environment.OSVersion;
-			int intOSverMajor = os.Version.Major;
-			if(intOSverMajor <= 5){
+			if(System.Environment.OSVersion.Version.Major <= 5){
 				p = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
 			}else{
 				p = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
@@ -3023,7 +3016,6 @@ public class gC : MonoBehaviour
 
 
 
-		combSlots = new slotComb[1];
 		combSlots = null;
 
 		invbtn.Click 		-= OnInvClick;

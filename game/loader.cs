@@ -253,7 +253,7 @@ public class loader : MonoBehaviour
 	{
 		// A save counts as present only when its name, with the given extension, is listed in the
 		// save folder.
-		System.Collections.ArrayList myFiles = new  System.Collections.ArrayList(1);
+		System.Collections.ArrayList myFiles;
 		
 		 saveme.SetFileExtension(estenz);
 		 myFiles = saveme.GetLocalFileNames(saveme.GetPath()); //Check path and get files as ArrayList

@@ -63,7 +63,7 @@ public class minigameGenericButton : MonoBehaviour {
 		hitMe = hitter.transform.GetComponent<minigameGenericButton>();
 		// Works only while its own token is 0 and the optional check key holds the expected value.
 		if(hitMe is minigameGenericButton && hitMe.transform.GetInstanceID() == myinst && GameKeys.Valuei(token, "value") == 0
-		   && ckeckTokenCheck()){
+		   && checkTokenCheck()){
 			nomore = true;
 			rende.enabled = true;
 			var data = new Dictionary<string, object>{
@@ -83,7 +83,7 @@ public class minigameGenericButton : MonoBehaviour {
 		if(ripetibile) nomore = false;
 	}
 
-	private bool ckeckTokenCheck(){
+	private bool checkTokenCheck(){
 		// An empty tokenCheck means no precondition.
 		if(tokenCheck == string.Empty) return true;
 		if(GameKeys.Valuei(tokenCheck, "value") == tokenCheckVal) return true;

@@ -29,7 +29,7 @@ public class minigameMemoryMaster : MonoBehaviour {
 	public void complete(){
 		if(GameKeys.Valuei(token, "value") == 0){
 			// If tiles remain when complete is called they are taken one by one 0.1 s apart; each
-			// Take calls removeMe, which calls complete again until the list is empty.
+			// Take calls removeMe, which calls complete again once the list is empty.
 			if(tiles.Count > 0){
 				StartCoroutine("takeAll");
 			}else{

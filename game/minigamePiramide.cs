@@ -33,10 +33,10 @@ public class minigamePiramide : MonoBehaviour
 			if(ent.tipo==dt.tp.the_rotswap)pioliAll.Add(ent);
 		}
 		
-		pioliAll.ForEach(delegate (ente val) {
+		pioliAll.ForEach(delegate (ente piolo) {
 			// The "f10" format keeps ten decimals so the restored position matches the start
 			// closely.
-			UDEA.GameKeys.Set(val.id, val.transform.localPosition.ToString("f10"), "rswppos");
+			UDEA.GameKeys.Set(piolo.id, piolo.transform.localPosition.ToString("f10"), "rswppos");
 		});
 		
 		buchiPos.Clear();
@@ -116,11 +116,11 @@ public class minigamePiramide : MonoBehaviour
 	}
 	
 	IEnumerator goHome(){
-		foreach(ente posi in mossi){
+		foreach(ente piolo in mossi){
 			// The saved start position is copied to "opos" before posBack(), which reads it
 			// through checkROTSWAP.
-			UDEA.GameKeys.Set(posi.id, UDEA.GameKeys.Value(posi.id, "rswppos"), "opos");
-			posi.posBack();
+			UDEA.GameKeys.Set(piolo.id, UDEA.GameKeys.Value(piolo.id, "rswppos"), "opos");
+			piolo.posBack();
 			// One peg per frame, so each posBack() runs in its own frame.
 			yield return new WaitForEndOfFrame();
 		}

@@ -92,7 +92,7 @@ public class sC : MonoBehaviour {
 	private RaycastHit2D hitterOver;
 	private RaycastHit2D[] hitOver;
 	private ente enteHitOver;
-	private persistentMe persitHitOver;
+	private persistentMe persistHitOver;
 	private Transform enteTrn;
 	private float tempoOver;
 	private int dragFingerIndex = -1;
@@ -126,7 +126,7 @@ public class sC : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		CMLGameKeys.OnKeyEvent += new CMLGameKeys.GameKeysEventHandler(OnKeyEventHappened);
+		CMLGameKeys.OnKeyEvent += OnKeyEventHappened;
 		GetComponent<TapRecognizer>().OnGesture += OnTap;
 		GetComponent<PinchRecognizer>().OnGesture += OnPinch;
 		GetComponent<DragRecognizer>().OnGesture += OnDrag;
@@ -167,7 +167,7 @@ public class sC : MonoBehaviour {
 			//fine controllo sorting order
 			enteTrn = hitterOver.transform;
 			enteHitOver = enteTrn.GetComponent<ente>();
-			persitHitOver = enteTrn.GetComponent<persistentMe>();
+			persistHitOver = enteTrn.GetComponent<persistentMe>();
 			theCurs.position = scrToWptn(Input.mousePosition);
 			
 			if(enteHitOver != null && enteHitOver.tipo != dt.tp.menuTrn && enteHitOver.showPersistent){
@@ -204,7 +204,7 @@ public class sC : MonoBehaviour {
 			}
 			else{
 				// An object with persistentMe and no ente still counts as interactive.
-				if(enteHitOver == null && persitHitOver != null){
+				if(enteHitOver == null && persistHitOver != null){
 					if(idxCurs != 1){
 						setCursor(1);
 					}
@@ -268,24 +268,24 @@ public class sC : MonoBehaviour {
 			// Actions run before visibility, so keys they change already decide which objects
 			// show.
 			performActions(Application.loadedLevelName);
-			foreach(ente objs in enti){
-				if(objs.tipo != dt.tp.menuTrn){
-					if(objs.tipo == dt.tp.trigger){
-						if(UDEA.GameKeys.Valuei(objs.id, "value") == 0){
+			foreach(ente refEnte in enti){
+				if(refEnte.tipo != dt.tp.menuTrn){
+					if(refEnte.tipo == dt.tp.trigger){
+						if(UDEA.GameKeys.Valuei(refEnte.id, "value") == 0){
 							// Hidden triggers are moved far away instead of deactivated, so the
 							// object stays active.
-							objs.transform.localPosition = (Vector3.one) * 100;
+							refEnte.transform.localPosition = (Vector3.one) * 100;
 						}
 					}
 					else{
-						if(UDEA.GameKeys.Valuei(objs.id, "value") == 0){
-							objs.gameObject.SetActive(false);
+						if(UDEA.GameKeys.Valuei(refEnte.id, "value") == 0){
+							refEnte.gameObject.SetActive(false);
 						}
 						else{
 							// A key whose "inerte" is 1 is never reactivated here, but it is not
 							// deactivated either.
-							if(UDEA.GameKeys.Valuei(objs.id, "inerte") != 1){
-								objs.gameObject.SetActive(true);
+							if(UDEA.GameKeys.Valuei(refEnte.id, "inerte") != 1){
+								refEnte.gameObject.SetActive(true);
 							}
 						}
 					}
@@ -468,7 +468,7 @@ public class sC : MonoBehaviour {
 					//trasparenza drag
 					tempoTemp = Time.fixedTime;
 					UDEA.GameKeys.Set("carrier", currentSelection.id, "value");
-					(currentSelection.rende as Renderer).sortingOrder = 500;
+					currentSelection.rende.sortingOrder = 500;
 					enteInDrag = true;
 					//fine trasparenza drag
 					//gestione drag circolare (allineamento rotazioni)
@@ -509,7 +509,7 @@ public class sC : MonoBehaviour {
 						else{
 							currentSelection.trn.position = scrToWptn(gesture.Position) + toccoOff + (iconaOff * (currentSlot != null ? 1 : currentSceneScaleFactor));
 						}
-						(currentSelection.rende as Renderer).sortingOrder = 500;
+						currentSelection.rende.sortingOrder = 500;
 						enteInDrag = true;
 						// When zoomed, dragging near a screen edge scrolls the scene 0.2 world
 						// units per frame toward that edge.
@@ -594,15 +594,14 @@ public class sC : MonoBehaviour {
 			currentSlot.OnDragEnded(-1);
 				currentSlot = null;
 		}
-		//if enteDropped is eunteObj or persistente
-		if(previousSelection != null && previousSelection.gameObject.activeInHierarchy && (previousSelection is ente)){
+		//l'ente trascinato, se ancora attivo, torna al suo posto
+		if(previousSelection != null && previousSelection.gameObject.activeInHierarchy){
 			previousSelection.posBack();
 			previousSelection = null;
 		}
 	}
 	
 	void OnKeyEventHappened(object source, UDEAEvent e){
-		cmlData kV = source as cmlData;
 		//match pos lock e individuazione ad individuazione in lista mancante
 		if (enti != null && enti.Length > 0) {
 			foreach(ente refEnte in enti){
@@ -740,7 +739,7 @@ public class sC : MonoBehaviour {
 				if (singleAct.Length != 3) {
 					return;
 				}//fine verifica correttezza dell'istruzione
-				//consentite operazioni bit a bit in base a segni azioni
+				//operazioni consentite in base al segno dell'azione (+ - = sound)
 				switch (singleAct [0]) {
 				case "+":
 					UDEA.GameKeys.Add (singleAct [1], float.Parse (singleAct [2]), "value");
@@ -767,7 +766,7 @@ public class sC : MonoBehaviour {
 	}//fine esecuzione azioni
 	
 	void OnDestroy(){
-		CMLGameKeys.OnKeyEvent -= new CMLGameKeys.GameKeysEventHandler(OnKeyEventHappened);
+		CMLGameKeys.OnKeyEvent -= OnKeyEventHappened;
 		GetComponent<TapRecognizer>().OnGesture -= OnTap;
 		GetComponent<PinchRecognizer>().OnGesture -= OnPinch;
 		GetComponent<DragRecognizer>().OnGesture -= OnDrag;

@@ -29,17 +29,17 @@ public class vucciriaFontanaGameMaster : MonoBehaviour {
 			for(ix=0;ix<linee.Length;ix++){
 				// Each line is a list of tile ids separated by commas or spaces. An id that
 				// matches no child tile leaves its slot null.
-				string[] temp = linee[ix].Split(new char[]{',',' '},System.StringSplitOptions.RemoveEmptyEntries);
-				elementi[ix] = new vucciriaFontanaGamePuls[temp.Length];
-				for(ex=0;ex<temp.Length;ex++){
+				string[] ids = linee[ix].Split(new char[]{',',' '},System.StringSplitOptions.RemoveEmptyEntries);
+				elementi[ix] = new vucciriaFontanaGamePuls[ids.Length];
+				for(ex=0;ex<ids.Length;ex++){
 					for(jx=0;jx<tutti.Length;jx++){
-						if(temp[ex] == tutti[jx].id){
+						if(ids[ex] == tutti[jx].id){
 							elementi[ix][ex] = tutti[jx];
 							break;
 						}
 					}
 				}
-				temp = null;
+				ids = null;
 			}
 			tutti = null;
 		}

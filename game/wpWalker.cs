@@ -195,9 +195,9 @@ public class wpWalker : MonoBehaviour {
     public void OnDrag(DragGesture gesture)
     {
         if (sC.noInput || noDrag || gC.overlayOps || sC.pinching || gC.guiOps) return;
-        var fingerPos = gesture.Fingers[0];
+        var finger = gesture.Fingers[0];
         if (gesture.Phase == ContinuousGesturePhase.Started) {
-            dragFingerIndex = fingerPos.Index;
+            dragFingerIndex = finger.Index;
             hitMe = null;
             hit = Physics2D.RaycastAll(sC.cameraMain.ScreenToWorldPoint(gesture.StartPosition), Vector2.zero);
             if (hit.Length <= 0) return;
@@ -214,7 +214,7 @@ public class wpWalker : MonoBehaviour {
                 sC.minigameDrag = true;
             }
 
-        } else if (fingerPos.Index == dragFingerIndex) {
+        } else if (finger.Index == dragFingerIndex) {
             if (gesture.Phase == ContinuousGesturePhase.Updated) {
                 if (hitMe is wpWalker && hitMe.transform.GetInstanceID() == myinst) {
                     if (notmove) {

@@ -33,13 +33,13 @@ public class wpoint : MonoBehaviour {
     /// </summary>
     public Vector3 findNearestNode(Vector3 pos)
     {
-        float mmin = Mathf.Infinity;
-        float vv = 0.0f;
+        float distanzaMin = Mathf.Infinity;
+        float distanza = 0.0f;
         for (int index = 0; index < wp.Count; index++) {
-            vv = Vector3.Distance(pos, wp[index].position);
-            if (vv <= mmin) {
+            distanza = Vector3.Distance(pos, wp[index].position);
+            if (distanza <= distanzaMin) {
                 curNode = index;
-                mmin = vv;
+                distanzaMin = distanza;
             }
         }
         return wp[curNode].position;
