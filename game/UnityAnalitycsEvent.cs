@@ -8,10 +8,9 @@ using UnityEngine.Cloud.Analytics;
 public class UnityAnalitycsEvent : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
-				int v = 1;
 				string CUSTOM_EVENT_NAME = "GameActions";
 				Dictionary<string,object> eventData = new Dictionary<string, object>();
-				eventData.Add("SurveyEnd",v );
+				eventData.Add("SurveyEnd",1 );
 				UnityAnalytics.CustomEvent (CUSTOM_EVENT_NAME, eventData);
 	}
 

@@ -104,7 +104,7 @@ public class mainTitle : MonoBehaviour {
 		Cursor.SetCursor(cursore, cursorHotSpot, CursorMode.Auto);		//setta il cursore personalizzato
 		anima = this.GetComponent<Animation>();
 		Application.targetFrameRate = 30;
-		Screen.sleepTimeout = -1;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		languages.Clear();
 		languages.Add("English");
 		languages.Add("Italian");
@@ -153,10 +153,10 @@ public class mainTitle : MonoBehaviour {
 				posByEllaza = posByEllaza.Substring(0, posByEllaza.LastIndexOf('/'));
 				saveme.SetPath(posByEllaza);
 			}
-			ArrayList lista = new ArrayList (1);
+			ArrayList nomiFile;
 			saveme.SetFileExtension(bigfex);
-			lista = saveme.GetLocalFileNames(saveme.GetPath());
-			if(lista.Contains(linkName) == true)
+			nomiFile = saveme.GetLocalFileNames(saveme.GetPath());
+			if(nomiFile.Contains(linkName) == true)
 			{
 				saveme.LoadFile(linkName, false);
 				gC.bigFishlink = saveme.GetData<string>("indirizzo", 0);
@@ -849,12 +849,12 @@ public class mainTitle : MonoBehaviour {
 
 	bool saveExists(string nome, string estenz)
 	{
-		ArrayList lista = new ArrayList (1);
+		ArrayList nomiFile;
 		// SaveMe lists files by the current extension, so it must be set before GetLocalFileNames
 		// or the name check looks at the wrong kind of file.
 		saveme.SetFileExtension(estenz);		//non deleterebbe veramente, chè la lista non sarebbe popolata coi file della categoria specificata, sotto.
-		lista = saveme.GetLocalFileNames(saveme.GetPath());
-		return lista.Contains(nome);
+		nomiFile = saveme.GetLocalFileNames(saveme.GetPath());
+		return nomiFile.Contains(nome);
 	}
 
 	void savePrefs()

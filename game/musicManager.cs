@@ -135,7 +135,7 @@ public class musicManager : MonoBehaviour
 		canFade = false;
 		
 		// Volume ramps down to minVol over about one second, then the channel pauses.
-		for(inx=0f;inx<=1f;inx+=Time.deltaTime)  //comincio a far partire una nuova traccia
+		for(inx=0f;inx<=1f;inx+=Time.deltaTime)  //abbasso il volume fino alla pausa
 		{
 			
 			sorgenti[sorgAtt].volume = Mathf.Lerp(clips[clipAtt].percVolume * musVol,minVol,inx);
@@ -166,7 +166,7 @@ public class musicManager : MonoBehaviour
 		sorgenti[sorgAtt].volume = minVol;
 		sorgenti[sorgAtt].Play();
 		
-		for(inx=0f;inx<=1f;inx+=Time.deltaTime)  //comincio a far partire una nuova traccia
+		for(inx=0f;inx<=1f;inx+=Time.deltaTime)  //riporto su il volume
 		{
 			
 			sorgenti[sorgAtt].volume = Mathf.Lerp(minVol,clips[clipAtt].percVolume * musVol,inx);
@@ -263,7 +263,7 @@ public class musicManager : MonoBehaviour
 		// jump.
 		float oldVol = sorgenti[sorgOld].volume;
 		
-		for(inx=0f;inx<=1f;inx+=Time.deltaTime)  //comincio a far partire una nuova traccia
+		for(inx=0f;inx<=1f;inx+=Time.deltaTime)  //sfumo la traccia precedente
 		{
 			sorgenti[sorgOld].volume = Mathf.Lerp(oldVol,minVol,inx);
 			yield return new WaitForEndOfFrame();

@@ -36,7 +36,7 @@ public class persistentMe : MonoBehaviour
 	
 	void indicateMeDelayed()
 	{
-		indicateMe(true as object,null);
+		indicateMe(true,null);
 	}
 	
 	 public void indicateMe(object source, UDEAEvent e)

@@ -343,8 +343,7 @@ public partial class saveme : MonoBehaviour
             }
             Texture2D loaded = new Texture2D(1, 1, sv_tex2DFormat, false);
             loaded.LoadImage(bytes);
-            var returnData = (T)(object)loaded;
-            return returnData;
+            return (T)(object)loaded;
         }
 
         else
@@ -462,9 +461,7 @@ public partial class saveme : MonoBehaviour
         float x = float.Parse(sv_strings[0]);
         float y = float.Parse(sv_strings[1]);
 
-        Vector3 returnValue = new Vector2(x, y);
-
-        return returnValue;
+        return new Vector2(x, y);
     }
 
     static Vector3 ToolString2Vector3(string input)
@@ -482,9 +479,7 @@ public partial class saveme : MonoBehaviour
         float y = float.Parse(sv_strings[1]);
         float z = float.Parse(sv_strings[2]);
 
-        Vector3 returnValue = new Vector3(x, y, z);
-
-        return returnValue;
+        return new Vector3(x, y, z);
     }
 
     static Vector4 ToolString2Vector4(string input)
@@ -505,9 +500,7 @@ public partial class saveme : MonoBehaviour
         float z = float.Parse(sv_strings[2]);
         float w = float.Parse(sv_strings[3]);
 
-        Vector4 returnValue = new Vector4(x, y, z, w);
-
-        return returnValue;
+        return new Vector4(x, y, z, w);
     }
 
     static Quaternion ToolString2Quaternion(string input)
@@ -526,9 +519,7 @@ public partial class saveme : MonoBehaviour
         float z = float.Parse(sv_strings[2]);
         float w = float.Parse(sv_strings[3]);
 
-        Quaternion returnValue = new Quaternion(x, y, z, w);
-
-        return returnValue;
+        return new Quaternion(x, y, z, w);
     }
 
     public static ArrayList SearchFor(string searchTxt)

@@ -24,15 +24,15 @@ public class savemeCrypt : MonoBehaviour
             return null;
         }
 
-        Rijndael rijndaelManaged = Rijndael.Create();
-        rijndaelManaged.Padding = PaddingMode.PKCS7;
-        rijndaelManaged.IV = Encoding.ASCII.GetBytes(k1);
-        rijndaelManaged.Key = Encoding.ASCII.GetBytes(savemeKey);
+        Rijndael rijndael = Rijndael.Create();
+        rijndael.Padding = PaddingMode.PKCS7;
+        rijndael.IV = Encoding.ASCII.GetBytes(k1);
+        rijndael.Key = Encoding.ASCII.GetBytes(savemeKey);
 
         byte[] bytes = Encoding.Unicode.GetBytes(data);
         MemoryStream memoryStream = new MemoryStream();
 
-        using (CryptoStream cryptoStream = new CryptoStream(memoryStream, rijndaelManaged.CreateEncryptor(), CryptoStreamMode.Write))
+        using (CryptoStream cryptoStream = new CryptoStream(memoryStream, rijndael.CreateEncryptor(), CryptoStreamMode.Write))
         {
             cryptoStream.Write(bytes, 0, bytes.Length);
             cryptoStream.FlushFinalBlock();
