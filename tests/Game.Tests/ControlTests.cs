@@ -6,7 +6,7 @@ using Xunit;
 using dt;
 using Object = UnityEngine.Object;
 
-// J10-J12: entity and action commands, the action table, pinch, pan and hover, inventory and combiner.
+// Entity and action commands, the action table, pinch, pan and hover, inventory and combiner.
 public class ControlTests : GameTest {
 	static Transform plane;
 	static gC G { get { return gC.gControl; } }
@@ -51,7 +51,7 @@ public class ControlTests : GameTest {
 	static string[] Slots() { return Object.FindObjectsOfType<slot>().Select(s => s.id).OrderBy(s => s).ToArray(); }
 	static void Drop(string id, int comb) { dfGUIManager.DoDragDrop(Slot(id).me, gC.combSlots[comb].GetComponent<dfPanel>()); EngineHost.Run(0.5f); }
 
-	// J10: eC runs the action table on every key change: a001 completes, a002 unlocks, then completes and adds its diary page.
+	// eC runs the action table on every key change: a001 completes, a002 unlocks, then completes and adds its diary page.
 	[Fact]
 	public void ActionTableFollowsKeyChanges() {
 		Boot();
@@ -67,7 +67,7 @@ public class ControlTests : GameTest {
 		Assert.EndsWith(",pag02", UDEA.GameKeys.Value("diaryelems"));
 	}
 
-	// J10: requirement strings (key=value, bare keys, -1 and unparsed values as 0) and the states locked, open, busy, complete.
+	// Requirement strings (key=value, bare keys, -1 and unparsed values as 0) and the states locked, open, busy, complete.
 	[Theory]
 	[InlineData("locked", "k", "k", "+ x 1", "k=0", "locked", 0)]
 	[InlineData("locked", "k", "k", "+ x 1", "k=1", "open", 0)]
@@ -90,7 +90,7 @@ public class ControlTests : GameTest {
 		Assert.Equal(x, V("x"));
 	}
 
-	// J10: an entity's commands: + - = mfield ghostclock pdiario itm rim snotifytut switchsprites closeup last zoom max sound.
+	// An entity's commands: + - = mfield ghostclock pdiario itm rim snotifytut switchsprites closeup last zoom max sound.
 	[Fact]
 	public void EntityCommands() {
 		Data("<cmd>; value=1; act=+ a 2,- b 1,= c 5,mfield obj@desc x@y#z,mfield obj@note *,ghostclock on 0,pdiario add pag02,itm rim lanterna_accesa,snotifytut l000034 x,switchsprites 3 x,closeup last 0,zoom max 0.5,sound snd 0.2,+ a 9\n" +
@@ -121,7 +121,7 @@ public class ControlTests : GameTest {
 		Assert.Equal(sC.screenController.maxscale, plane.localScale.x);
 	}
 
-	// J10, J11: action commands: mscore fadeto/clue/pause/replay, itm bck carrier mid-drag, zoom max and min, snotify.
+	// Action commands: mscore fadeto/clue/pause/replay, itm bck carrier mid-drag, zoom max and min, snotify.
 	[Fact]
 	public void ActionCommands() {
 		string[] acts = { "mscore fadeto 2", "mscore clue 0", "mscore pause x", "mscore replay x", "itm bck carrier", "zoom max 0.2", "zoom min 0", "snotify 0.5 l000200" };
@@ -168,7 +168,7 @@ public class ControlTests : GameTest {
 		Assert.Equal(babel.trd("l000200"), G.ttx.testo.Text);
 	}
 
-	// J11: pinch in, pan only when zoomed, edge scroll while dragging when zoomed, pinch out.
+	// Pinch in, pan only when zoomed, edge scroll while dragging when zoomed, pinch out.
 	[Fact]
 	public void PinchPanEdgeScroll() {
 		Data("<muro>; value=1\n<pezzo>; value=1");
@@ -210,7 +210,7 @@ public class ControlTests : GameTest {
 		EngineHost.Run(1f);
 	}
 
-	// J11: the hover cursor by what lies under the pointer (shown entities by kind, persistentMe, nothing, input locked).
+	// The hover cursor by what lies under the pointer (shown entities by kind, persistentMe, nothing, input locked).
 	[Fact]
 	public void HoverCursor() {
 		(tp t, bool show, bool talk, int cur)[] kinds = { (tp.slot, true, true, 2), (tp.slot, true, false, 1), (tp.persistente, true, false, 3),
@@ -236,7 +236,7 @@ public class ControlTests : GameTest {
 		Assert.Same(c[0], Cursor.current);
 	}
 
-	// J12: cold-started lantern, two items taken into slots, dropped in the combiner and combined by CombinerList.
+	// Cold-started lantern, two items taken into slots, dropped in the combiner and combined by CombinerList.
 	[Fact]
 	public void TakeAndCombine() {
 		ente p1 = null, p2 = null;
@@ -257,7 +257,7 @@ public class ControlTests : GameTest {
 		Assert.Equal("complete", CMB.Combiner[0].String("sts"));
 	}
 
-	// J12: a taken place sends its slot back; one item shows no combine button; no combination sends all back.
+	// A taken place sends its slot back; one item shows no combine button; no combination sends all back.
 	[Fact]
 	public void CombinerSendsBack() {
 		Data("<giornaleparte1>; type=item; value=1; limbo=0; icon=g1; max=1; zord=1");
@@ -277,7 +277,7 @@ public class ControlTests : GameTest {
 		Assert.Equal("open", CMB.Combiner[0].String("sts"));
 	}
 
-	// J12: slot zoom (one at a time), slots locked with input, a limbo item gets its slot when the scene is left.
+	// slot zoom (one at a time), slots locked with input, a limbo item gets its slot when the scene is left.
 	[Fact]
 	public void SlotZoomLockLimbo() {
 		Data("<giornaleparte1>; type=item; value=1; limbo=0; icon=g1; max=1; zord=1\n<giornaleparte2>; type=item; value=0; limbo=1; icon=g2; max=1; zord=0\n<gate>; value=1; dest=Sagrato_giorno_02");
@@ -305,7 +305,7 @@ public class ControlTests : GameTest {
 		Assert.Equal(100, Slot("giornaleparte2").me.ZOrder);
 	}
 
-	// J12: the inventory and combiner panels open and close with their buttons; the inventory scrolls by one slot.
+	// The inventory and combiner panels open and close with their buttons; the inventory scrolls by one slot.
 	[Fact]
 	public void PanelsAndScroll() {
 		Boot();

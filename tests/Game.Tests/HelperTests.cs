@@ -5,7 +5,7 @@ using UnityEngine.Cloud.Analytics;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// J20, J21, J30-J33: music, texts, the generic minigame button and the scene helpers, on the booted game.
+// Music, texts, the generic minigame button and the scene helpers, on the booted game.
 public class HelperTests : GameTest {
 	// Title (the music manager begins as the title does), loader, start scene.
 	// A helper on its own object in the live scene; init runs before Awake.
@@ -25,8 +25,8 @@ public class HelperTests : GameTest {
 	static textMe Ttx { get { return gC.gControl.ttx; } }
 	static bool Shown { get { return Ttx.GetComponent<dfControl>().IsVisible; } }
 
-	[Fact] // J20: begin, a change on the next beat with a crossfade, a comment, a change at once, volume, pause and continue with fades.
-	public void J20_Music() {
+	[Fact] // Begin, a change on the next beat with a crossfade, a comment, a change at once, volume, pause and continue with fades.
+	public void Music() {
 		Boot();
 		musicManager m = sC.mM;
 		AudioSource[] ch = m.GetComponents<AudioSource>();
@@ -58,10 +58,10 @@ public class HelperTests : GameTest {
 		Assert.Equal(0.8f, ch[1].volume, 2);
 	}
 
-	[Theory] // J20: noMusic mutes its source on levels 7 and 10 and keeps it low elsewhere.
+	[Theory] // noMusic mutes its source on levels 7 and 10 and keeps it low elsewhere.
 	[InlineData("Biblioteca_01", 0f)]
 	[InlineData("Orologiaio_01", 0.025f)]
-	public void J20_NoMusic(string scene, float vol) {
+	public void NoMusic(string scene, float vol) {
 		AudioSource a = New<noMusic>("sottofondo", null, typeof(AudioSource)).GetComponent<AudioSource>();
 		Object.DontDestroyOnLoad(a.gameObject);
 		EngineHost.Frame();
@@ -70,8 +70,8 @@ public class HelperTests : GameTest {
 		Assert.Equal(vol, a.volume);
 	}
 
-	[Fact] // J21: a notification at once goes away after its reading time; popMessage shows once per token after its delay and a tap closes it; an animation event fades a dialogue in.
-	public void J21_Texts() {
+	[Fact] // A notification at once goes away after its reading time; popMessage shows once per token after its delay and a tap closes it; an animation event fades a dialogue in.
+	public void Texts() {
 		Boot();
 		Ttx.showText("ciao", "helpback");
 		Assert.True(Shown && Ttx.testo.Text == "ciao" && Ttx.sfondo.SpriteName == "helpback");
@@ -100,23 +100,23 @@ public class HelperTests : GameTest {
 		Assert.Equal("Via dei Due Canti. Grandfather is waiting.", dl.Text);
 	}
 
-	[Theory] // J21: babel gives the system language's text, else the default language's, else nothing.
+	[Theory] // babel gives the system language's text, else the default language's, else nothing.
 	[InlineData(SystemLanguage.Italian, "l000200", "Incontra il nonno")]
 	[InlineData(SystemLanguage.French, "l000200", "Meet grandfather")]
 	[InlineData(SystemLanguage.Italian, "l999999", "")]
-	public void J21_Babel(SystemLanguage lang, string code, string text) {
+	public void Babel(SystemLanguage lang, string code, string text) {
 		Application.systemLanguage = lang;
 		Boot();
 		Assert.Equal(lang.ToString(), sC.sysLang);
 		Assert.Equal(text, babel.trd(code));
 	}
 
-	[Theory] // J21: popMessageSpecial shows on equal (logica) or on not equal; onLoadMessageSpecial shows on a load only on equal.
+	[Theory] // popMessageSpecial shows on equal (logica) or on not equal; onLoadMessageSpecial shows on a load only on equal.
 	[InlineData(true, 2, true)]
 	[InlineData(true, 1, false)]
 	[InlineData(false, 1, true)]
 	[InlineData(false, 2, false)]
-	public void J21_SpecialMessages(bool logica, int val, bool shown) {
+	public void SpecialMessages(bool logica, int val, bool shown) {
 		Boot();
 		Ttx.goAway();
 		UDEA.GameKeys.Seti("ms_tok", val);
@@ -138,8 +138,8 @@ public class HelperTests : GameTest {
 		}, Tappable);
 	}
 
-	[Fact] // J30: a tap on the button reports the skip at once and writes its keys and its token after its delay.
-	public void J30_GenericButton() {
+	[Fact] // A tap on the button reports the skip at once and writes its keys and its token after its delay.
+	public void GenericButton() {
 		Boot();
 		minigameGenericButton b = Button(x => { x.setToken = true; x.ritardo = 1f; });
 		EngineHost.Frame();
@@ -151,12 +151,12 @@ public class HelperTests : GameTest {
 		Assert.True(K("mg_a") == 1 && UDEA.GameKeys.Value("mg_b", "f") == "x" && K("mg_tok") == 1 && !b.GetComponent<SpriteRenderer>().enabled);
 	}
 
-	[Theory] // J30: a repeatable button writes again on the next tap; a non-repeatable one, one whose token is set, or one whose check key is off does not.
+	[Theory] // A repeatable button writes again on the next tap; a non-repeatable one, one whose token is set, or one whose check key is off does not.
 	[InlineData(true, false, 0, 2)]
 	[InlineData(false, false, 0, 1)]
 	[InlineData(true, true, 0, 1)]
 	[InlineData(true, false, 1, 0)]
-	public void J30_Repeats(bool ripetibile, bool setToken, int check, int writes) {
+	public void Repeats(bool ripetibile, bool setToken, int check, int writes) {
 		Boot();
 		UDEA.GameKeys.Seti("mg_chk", check);
 		minigameGenericButton b = Button(x => { x.ripetibile = ripetibile; x.setToken = setToken; x.tokenCheck = "mg_chk"; });
@@ -167,8 +167,8 @@ public class HelperTests : GameTest {
 		Assert.Equal(writes, UnityAnalytics.Sent.Count(s => s.name == "SkipMinis"));
 	}
 
-	[Fact] // J31: each token helper writes its keys only when its condition holds.
-	public void J31_TokenHelpers() {
+	[Fact] // Each token helper writes its keys only when its condition holds.
+	public void TokenHelpers() {
 		Boot();
 		UDEA.GameKeys.Seti("req", 1);
 		UDEA.GameKeys.Set("req2", "a");
@@ -214,8 +214,8 @@ public class HelperTests : GameTest {
 		Assert.True(RunUntil(() => Application.loadedLevelName == "Orologiaio_01", 0.3f));
 	}
 
-	[Fact] // J32: in an open close-up a tap on the clupHelp sprite shows its help while its key holds; a tap beside it or on nothing, or once closed, shows nothing.
-	public void J32_ClupHelp() {
+	[Fact] // In an open close-up a tap on the clupHelp sprite shows its help while its key holds; a tap beside it or on nothing, or once closed, shows nothing.
+	public void ClupHelp() {
 		Boot();
 		Ttx.goAway();
 		clupHelp h = New<clupHelp>("aiuto", x => { x.helpText = "l000200"; x.setupToken = "ch_tok"; x.valoreToken = 1; x.transform.position = new Vector3(2, 1, 0); }, Tappable);
@@ -239,8 +239,8 @@ public class HelperTests : GameTest {
 		Assert.False(Shown);
 	}
 
-	[Fact] // J32: clupAutoCloseDelayed closes the open close-up after its delay; popAnimate plays on a pop; persistentMe shows its ring when persistent help is on.
-	public void J32_CloseUpHelpers() {
+	[Fact] // clupAutoCloseDelayed closes the open close-up after its delay; popAnimate plays on a pop; persistentMe shows its ring when persistent help is on.
+	public void CloseUpHelpers() {
 		Boot();
 		UDEA.GameKeys.Seti("clupA", 1);
 		UDEA.GameKeys.Set("clupA", Vector3.zero.ToString("f10"), "spos");
@@ -265,10 +265,10 @@ public class HelperTests : GameTest {
 		Assert.True(ring != null && ring.isPlaying);
 	}
 
-	[Theory] // J32: glowReward flashes and sounds once when its key reaches the value while on screen; the hard-mode cover shows where skipping is off.
+	[Theory] // glowReward flashes and sounds once when its key reaches the value while on screen; the hard-mode cover shows where skipping is off.
 	[InlineData(0f, 0, true)]
 	[InlineData(100f, 2, false)]
-	public void J32_GlowReward(float x0, int diff, bool fires) {
+	public void GlowReward(float x0, int diff, bool fires) {
 		Boot();
 		UDEA.GameKeys.Seti("difficulty", diff);
 		GameObject cover = new GameObject("tappo");
@@ -291,8 +291,8 @@ public class HelperTests : GameTest {
 		Assert.True(!a.isPlaying && r.color.a == 0f);
 	}
 
-	[Fact] // J33: the rendering helpers set sorting and particle sizes, hold pinching off, outlive loads, play and stop a sound once, report the zoom, carry the drag payload.
-	public void J33_RenderingHelpers() {
+	[Fact] // The rendering helpers set sorting and particle sizes, hold pinching off, outlive loads, play and stop a sound once, report the zoom, carry the drag payload.
+	public void RenderingHelpers() {
 		Boot();
 		SpriteRenderer ponte = New<ponteluminoso>("ponte", x => { x.sortingLayer = "luce"; x.sortingOrder = 7; }, typeof(SpriteRenderer)).renderer as SpriteRenderer;
 		ParticleSystemRenderer fore = null;

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using Obj = UnityEngine.Object;
 
-// J13-J16: help, diary, tasks, back and clock, played through the host's scenes with the scenes' own objects made here.
+// Help, diary, tasks, back and clock, played through the host's scenes with the scenes' own objects made here.
 public class HudTests : GameTest {
 	static gC G { get { return gC.gControl; } }
 	static CMLGameKeys K { get { return UDEA.GameKeys; } }
@@ -56,8 +56,8 @@ public class HudTests : GameTest {
 		Enter();
 	}
 
-	[Fact] // J13: the help button shows the open hint's text at its location and sparkles its items; a new hint set's open hint replaces it.
-	public void J13_HelpShowsTheHint() {
+	[Fact] // The help button shows the open hint's text at its location and sparkles its items; a new hint set's open hint replaces it.
+	public void HelpShowsTheHint() {
 		Newspaper();
 		Click("helpBtn");
 		Assert.Equal("Pick up both halves of the newspaper and join them in the combiner.", G.ttx.testo.Text);
@@ -67,8 +67,8 @@ public class HudTests : GameTest {
 		Assert.Equal("New hint.", HelpManager.GetHint().onLocationMessage);
 	}
 
-	[Fact] // J13: a taken item no longer sparkles; the hint's drag from its slot to the combiner does.
-	public void J13_HelpSparklesTheDrag() {
+	[Fact] // A taken item no longer sparkles; the hint's drag from its slot to the combiner does.
+	public void HelpSparklesTheDrag() {
 		Newspaper();
 		Tap("giornaleparte1_item");
 		EngineHost.Run(2);
@@ -77,10 +77,10 @@ public class HudTests : GameTest {
 		Assert.Equal(new[] { "standOutP(Clone)", "standOutP2(Clone)" }, Shine().Select(s => s.name).OrderBy(n => n));
 	}
 
-	[Theory] // J13: the help cooldown lasts the difficulty's helpcooldown_ seconds; 0 turns help off.
+	[Theory] // The help cooldown lasts the difficulty's helpcooldown_ seconds; 0 turns help off.
 	[InlineData(0, 15f)]
 	[InlineData(2, 0f)]
-	public void J13_CooldownByDifficulty(int diff, float secs) {
+	public void CooldownByDifficulty(int diff, float secs) {
 		Scene("Due_Canti_01", 2, p => Ent(p, "giornaleparte1_item", dt.tp.the_alenabled, 0));
 		Enter(diff);
 		Assert.Equal(secs > 0, G.helpBtn.IsEnabled);
@@ -94,11 +94,11 @@ public class HudTests : GameTest {
 		Assert.True(G.sparkhelp.isPlaying);
 	}
 
-	[Theory] // J13: a satisfied hint unlocks the next; away from its location the wrong-location text shows and its gate, the clock or back shines; the chain's end shows nothing.
+	[Theory] // A satisfied hint unlocks the next; away from its location the wrong-location text shows and its gate, the clock or back shines; the chain's end shows nothing.
 	[InlineData("gate")]
 	[InlineData("clock_btn")]
 	[InlineData("back_btn")]
-	public void J13_HintChainAndGates(string at) {
+	public void HintChainAndGates(string at) {
 		Scene("Due_Canti_01", 2, p => { if (at == "gate") Ent(p, "Orologiaio_01", dt.tp.the_pass, 4, 2); });
 		Enter();
 		if (at == "clock_btn") K.Set("Due_Canti_01", "Orologiaio_01", "clock");
@@ -125,11 +125,11 @@ public class HudTests : GameTest {
 		Go("Antiquario_ho1");
 	}
 
-	[Theory] // J13: in a hidden-object scene help shines along a random pair, or at a single object, whose keys are all 1.
+	[Theory] // In a hidden-object scene help shines along a random pair, or at a single object, whose keys are all 1.
 	[InlineData("hoA>hoB,hoC", "hoB")]
 	[InlineData("hoC>hoA,hoA", "hoA")]
 	[InlineData("hoC,hoB>hoC", null)]
-	public void J13_HiddenObjectHelp(string hlp, string at) {
+	public void HiddenObjectHelp(string hlp, string at) {
 		HiddenObjects(hlp);
 		Click("helpBtn");
 		EngineHost.Run(1.2f);
@@ -137,7 +137,7 @@ public class HudTests : GameTest {
 		Assert.Equal(at == null, G.helpBtn.IsEnabled);
 	}
 
-	[Theory] // J13: after the idle time one persistent object (ente or persistentMe) shows its ring, at once with persistentHelp; none off screen, hovered, in a hidden-object scene or with help off.
+	[Theory] // After the idle time one persistent object (ente or persistentMe) shows its ring, at once with persistentHelp; none off screen, hovered, in a hidden-object scene or with help off.
 	[InlineData("ente", 0, true)]
 	[InlineData("me", 1, true)]
 	[InlineData("ente", 2, false)]
@@ -145,7 +145,7 @@ public class HudTests : GameTest {
 	[InlineData("off", 0, false)]
 	[InlineData("hover", 0, false)]
 	[InlineData("ho", 0, false)]
-	public void J13_RandomPersistentHints(string kind, int diff, bool ring) {
+	public void RandomPersistentHints(string kind, int diff, bool ring) {
 		Component c = null;
 		Scene("Antiquario_01", 4, p => c = kind == "me" ? Put<persistentMe>(p, "pers", 0, 0) : Ent(p, "pers", dt.tp.oggetto, kind == "off" ? 60 : 0, 0, true));
 		Enter(diff);
@@ -159,8 +159,8 @@ public class HudTests : GameTest {
 		Assert.Equal(ring, Ring(c));
 	}
 
-	[Fact] // J14: a diaryByToken page is added once with the new-note notification; the diary opens on the last spread and turns pages.
-	public void J14_DiaryPages() {
+	[Fact] // A diaryByToken page is added once with the new-note notification; the diary opens on the last spread and turns pages.
+	public void DiaryPages() {
 		Scene("Antiquario_01", 4, p => {
 			diaryByToken d = new GameObject("dbt").AddComponent<diaryByToken>();
 			d.chiave = d.chiaveControllo = "letto"; d.campo = "value"; d.valore = "1"; d.campoControllo = "fatto"; d.pagDiarioA = "pag02"; d.pagDiarioB = ""; d.delay = 1f;
@@ -189,11 +189,11 @@ public class HudTests : GameTest {
 		Assert.False(G.panDiary.gameObject.activeSelf);
 	}
 
-	[Theory] // J14: the diary opens on the last even spread: poz = (pages - 1) / 2 * 2.
+	[Theory] // The diary opens on the last even spread: poz = (pages - 1) / 2 * 2.
 	[InlineData(0, 0)]
 	[InlineData(1, 2)]
 	[InlineData(2, 2)]
-	public void J14_OpensOnTheLastSpread(int added, int poz) {
+	public void OpensOnTheLastSpread(int added, int poz) {
 		Enter();
 		for (int i = 0; i < added; i++) G.addToDiary("p" + i);
 		EngineHost.Run(4);
@@ -201,8 +201,8 @@ public class HudTests : GameTest {
 		Assert.Equal(poz, K.Valuei("diaryelems", "poz"));
 	}
 
-	[Fact] // J15: a task key set to 1 adds the task with its notice, 0 removes it; the list opens from the map button and closes on a tap.
-	public void J15_Tasks() {
+	[Fact] // A task key set to 1 adds the task with its notice, 0 removes it; the list opens from the map button and closes on a tap.
+	public void Tasks() {
 		Enter();
 		K.Seti("task_incontranonno", 1);
 		Assert.Equal("task_incontranonno", K.Value("taskelems"));
@@ -225,8 +225,8 @@ public class HudTests : GameTest {
 		Assert.Equal(-300f, G.taskListTitle.Parent.RelativePosition.x);
 	}
 
-	[Fact] // J15: the task list is rebuilt from taskelems on boot, without a notice, and the same task is not added twice.
-	public void J15_TasksRebuiltOnBoot() {
+	[Fact] // The task list is rebuilt from taskelems on boot, without a notice, and the same task is not added twice.
+	public void TasksRebuiltOnBoot() {
 		string gs = Path.Combine(CopyResources(), "GameState.txt");
 		File.WriteAllText(gs, File.ReadAllText(gs).Replace("<taskelems>; value=", "<taskelems>; value=task_incontranonno"));
 		Enter();
@@ -237,8 +237,8 @@ public class HudTests : GameTest {
 		Assert.Equal("task_incontranonno", K.Value("taskelems"));
 	}
 
-	[Fact] // J16: back goes to the scene's day destination through "vuota".
-	public void J16_Back() {
+	[Fact] // Back goes to the scene's day destination through "vuota".
+	public void Back() {
 		Enter();
 		K.Set("noback", "");
 		K.Seti("noinput", 0);
@@ -247,12 +247,12 @@ public class HudTests : GameTest {
 		Assert.Equal(new[] { "vuota", "Sagrato_giorno_02" }, seen);
 	}
 
-	[Theory] // J16: back takes destd by day and destn by night, through "tunnel" for 3dg scenes; no destination for the hour: back is off.
+	[Theory] // Back takes destd by day and destn by night, through "tunnel" for 3dg scenes; no destination for the hour: back is off.
 	[InlineData(0, 0, "Biblioteca_01", "Biblioteca_01")]
 	[InlineData(0, 1, "Biblioteca_01", "tunnel,Biblioteca_01")]
 	[InlineData(1, 1, "Sagrato_giorno_02", "tunnel,Sagrato_giorno_02")]
 	[InlineData(0, 0, "", "Due_Canti_01")]
-	public void J16_BackByDayAndNight(int day, int g3d, string dest, string scene) {
+	public void BackByDayAndNight(int day, int g3d, string dest, string scene) {
 		Enter();
 		K.Set("noback", ""); K.Set("Due_Canti_01", day == 0 ? dest : "Sagrato_giorno_02", "destn"); K.Seti("Due_Canti_01", g3d, "3dg");
 		K.Seti("daystate", day);
@@ -264,11 +264,11 @@ public class HudTests : GameTest {
 		if (g3d == 1) Assert.True(sC.started && sC.cameraMain.enabled);
 	}
 
-	[Theory] // J16: the clock needs the lit lantern; it turns day to night and back and goes to the scene's clock destination.
+	[Theory] // The clock needs the lit lantern; it turns day to night and back and goes to the scene's clock destination.
 	[InlineData(0, 1, 1, "day", "Due_Canti_01")]
 	[InlineData(1, 1, 0, "night", "Orologiaio_01")]
 	[InlineData(1, 0, 1, "day", "Orologiaio_01")]
-	public void J16_Clock(int lit, int day, int dayAfter, string face, string scene) {
+	public void Clock(int lit, int day, int dayAfter, string face, string scene) {
 		Enter();
 		K.Seti("orologio_completo", 1); K.Set("Due_Canti_01", "Orologiaio_01", "clock"); K.Seti("daystate", day); K.Seti("lanterna_accesa", lit);
 		Application.LoadLevel("Due_Canti_01");

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Cloud.Analytics;
 using Xunit;
 
-// J17-J19 and J34: the in-game menu and options, the tutorial and its skip, the HUD effects, the analytics events.
+// The in-game menu and options, the tutorial and its skip, the HUD effects, the analytics events.
 public class MenuTests : GameTest {
 	static gC G { get { return gC.gControl; } }
 	static int K(string k, string f = "value") { return UDEA.GameKeys.Valuei(k, f); }
@@ -36,8 +36,8 @@ public class MenuTests : GameTest {
 		return t;
 	}
 
-	[Fact] // J17: the menu opens and locks input; options step music and SFX (with the scene's sourceAudio), OK writes the prefs; Save writes the game; Resume closes it.
-	public void J17_MenuOptionsSaveResume() {
+	[Fact] // The menu opens and locks input; options step music and SFX (with the scene's sourceAudio), OK writes the prefs; Save writes the game; Resume closes it.
+	public void MenuOptionsSaveResume() {
 		Enter();
 		AudioSource fx = null;
 		EngineHost.Build(() => fx = new GameObject("fx", typeof(AudioSource), typeof(sourceAudio)).GetComponent<AudioSource>());
@@ -61,10 +61,10 @@ public class MenuTests : GameTest {
 		Assert.False(G.menuPanel.gameObject.activeSelf || sC.noInput || sC.gameRunning);
 	}
 
-	[Theory] // J17: Exit saves and quits; Exit without saving quits and writes nothing.
+	[Theory] // Exit saves and quits; Exit without saving quits and writes nothing.
 	[InlineData(true)]
 	[InlineData(false)]
-	public void J17_Exit(bool save) {
+	public void Exit(bool save) {
 		Enter();
 		Click(G.menuBtn);
 		Click(save ? G.exitBtn : G.exitNoSave);
@@ -72,20 +72,20 @@ public class MenuTests : GameTest {
 		Assert.Equal(save, File.Exists(Dat("gamedatasurvey")));
 	}
 
-	[Theory] // J17: each volume moves by 0.1 and stays within 0..1.
+	[Theory] // Each volume moves by 0.1 and stays within 0..1.
 	[InlineData(true, 0.95f, true, 1f)]
 	[InlineData(true, 0.05f, false, 0f)]
 	[InlineData(false, 0.95f, true, 1f)]
 	[InlineData(false, 0.05f, false, 0f)]
-	public void J17_VolumeClamps(bool music, float start, bool plus, float end) {
+	public void VolumeClamps(bool music, float start, bool plus, float end) {
 		Enter(music: music ? start : 0.5f, sfx: music ? 1f : start);
 		Click(G.menuBtn); Click(G.optionsBtn);
 		Click(music ? (plus ? G.musicPlusBtn : G.musicMinusBtn) : (plus ? G.sfxPlusBtn : G.sfxMinusBtn));
 		Assert.Equal(end, music ? sC.mM.getMusicVolume() : UDEA.GameKeys.Valuef("audioSFXvolume", "value"), 3);
 	}
 
-	[Fact] // J18: labels follow tutStep0 and tutStep2; skip asks, yes finishes the tutorial keys, removes its items and hides the skip button.
-	public void J18_TutorialLabelsAndSkip() {
+	[Fact] // Labels follow tutStep0 and tutStep2; skip asks, yes finishes the tutorial keys, removes its items and hides the skip button.
+	public void TutorialLabelsAndSkip() {
 		Enter();
 		Assert.All(G.tutGruppo01, l => Assert.True(l.gameObject.activeSelf));
 		Assert.False(G.tutGruppo02[0].gameObject.activeSelf);
@@ -106,8 +106,8 @@ public class MenuTests : GameTest {
 		Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<slot>(), s => s.id == "giornaleparte1");
 	}
 
-	[Fact] // J18: No closes the question and changes no tutorial key.
-	public void J18_SkipNo() {
+	[Fact] // No closes the question and changes no tutorial key.
+	public void SkipNo() {
 		Enter();
 		Click(G.skipTutBtn); Click(G.skipNoBtn);
 		Assert.False(G.panTutorial.gameObject.activeSelf || sC.noInput);
@@ -115,21 +115,21 @@ public class MenuTests : GameTest {
 		Assert.Equal(new[] { 0, 0, 1 }, new[] { "tutSkipped", "tutCompleto", "tutStep0" }.Select(k => K(k)));
 	}
 
-	[Theory] // J18: step 0's labels show at once when help has no cooldown at the difficulty, else they fade in.
+	[Theory] // Step 0's labels show at once when help has no cooldown at the difficulty, else they fade in.
 	[InlineData(1, false)]
 	[InlineData(2, true)]
-	public void J18_Step0LabelsInstantWithoutHelp(int diff, bool insta) {
+	public void Step0LabelsInstantWithoutHelp(int diff, bool insta) {
 		Enter(diff);
 		UDEA.GameKeys.Seti("tutStep0", 0); UDEA.GameKeys.Seti("tutStep0", 1);
 		Assert.Equal(insta, G.tutGruppo01[0].GetComponent<dfControl>().Opacity == 1f);
 	}
 
-	[Theory] // J18: steps 5 and 6 show their labels on entering their scenes (step 6 only with the clock); clearing the step hides them.
+	[Theory] // Steps 5 and 6 show their labels on entering their scenes (step 6 only with the clock); clearing the step hides them.
 	[InlineData("tutStep5", "Antiquario_01", 0, true)]
 	[InlineData("tutStep5", "Biblioteca_01", 0, false)]
 	[InlineData("tutStep6", "Sagrato_giorno_02", 1, true)]
 	[InlineData("tutStep6", "Sagrato_giorno_02", 0, false)]
-	public void J18_StepLabelsOnTheirScenes(string step, string scene, int clock, bool on) {
+	public void StepLabelsOnTheirScenes(string step, string scene, int clock, bool on) {
 		Enter();
 		UDEA.GameKeys.Seti(step, 1); UDEA.GameKeys.Seti("orologio_completo", clock);
 		Go(scene);
@@ -139,8 +139,8 @@ public class MenuTests : GameTest {
 		Assert.False(l.activeSelf);
 	}
 
-	[Fact] // J19: the third tap on an antiTap (taps on nothing aside) cracks the screen and locks input for its time; the skip button fades in and raises skipEvent; the arm fades in.
-	public void J19_HudEffects() {
+	[Fact] // The third tap on an antiTap (taps on nothing aside) cracks the screen and locks input for its time; the skip button fades in and raises skipEvent; the arm fades in.
+	public void HudEffects() {
 		Enter();
 		antiTap a = Thing<antiTap>("vetro");
 		a.durataPenale = 2;
@@ -170,11 +170,11 @@ public class MenuTests : GameTest {
 		Assert.True(G.braccioPlayer.activeSelf && G.braccioPlayer.GetComponent<dfTextureSprite>().Opacity == 1f);
 	}
 
-	[Theory] // J19: difficulty 0 (antitap -1) turns the check off; a key change between taps starts the count again.
+	[Theory] // Difficulty 0 (antitap -1) turns the check off; a key change between taps starts the count again.
 	[InlineData(1, false, true)]
 	[InlineData(0, false, false)]
 	[InlineData(1, true, false)]
-	public void J19_AntiTapCount(int diff, bool keyBetween, bool cracks) {
+	public void AntiTapCount(int diff, bool keyBetween, bool cracks) {
 		Enter(diff);
 		antiTap a = Thing<antiTap>("vetro");
 		EngineHost.Frame();
@@ -184,11 +184,11 @@ public class MenuTests : GameTest {
 		Assert.Equal(cracks, sC.noInput);
 	}
 
-	[Theory] // J19: windowed mode at 800x600 or below goes back to full screen with a notice that locks input until its button.
+	[Theory] // Windowed mode at 800x600 or below goes back to full screen with a notice that locks input until its button.
 	[InlineData(800, 600, true)]
 	[InlineData(800, 768, false)]
 	[InlineData(1024, 600, false)]
-	public void J19_WindowedNotice(int w, int h, bool notice) {
+	public void WindowedNotice(int w, int h, bool notice) {
 		Enter();
 		Screen.currentResolution = new Resolution { width = w, height = h, refreshRate = 60 };
 		Screen.fullScreen = false;
@@ -200,8 +200,8 @@ public class MenuTests : GameTest {
 		Assert.False(G.panWindowed.gameObject.activeSelf || sC.noInput);
 	}
 
-	[Fact] // J19: the mask only on its two scenes: at once on entering with its token, fading in when the token is set there, fading out after leaving.
-	public void J19_ConspiratorMask() {
+	[Fact] // The mask only on its two scenes: at once on entering with its token, fading in when the token is set there, fading out after leaving.
+	public void ConspiratorMask() {
 		Enter();
 		G.scenaPreMaskCongiurato = "Antiquario_01"; G.scenaMaskCongiurato = "Orologiaio_01"; G.tokenMascheraAttiva = "maschera";
 		GameObject m = G.maskCongiuObj;
@@ -226,8 +226,8 @@ public class MenuTests : GameTest {
 		Assert.Equal(1f, ms.Opacity);
 	}
 
-	[Fact] // J34: StartSDK, then SurveyEnd, TutorialSkipped and SkipMinis reach the analytics stand-in with their data.
-	public void J34_AnalyticsEvents() {
+	[Fact] // StartSDK, then SurveyEnd, TutorialSkipped and SkipMinis reach the analytics stand-in with their data.
+	public void AnalyticsEvents() {
 		Enter();
 		EngineHost.Build(() => new GameObject("analytics", typeof(UnityAnalyticsIntegration), typeof(UnityAnalitycsEvent)));
 		EngineHost.Frame();

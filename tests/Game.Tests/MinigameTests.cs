@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// J22-J29: the minigames, built as their scene holds them, after a boot to the start scene.
+// The minigames, built as their scene holds them, after a boot to the start scene.
 public class MinigameTests : GameTest {
 	static int K(string k) { return UDEA.GameKeys.Valuei(k, "value"); }
 	static void Set(string k, object v, string f = "value") { UDEA.GameKeys.Set(k, v.ToString(), f); }
@@ -91,9 +91,9 @@ public class MinigameTests : GameTest {
 	}
 	int Lit() { return dial.statoStep.Count(s => s.activeSelf); }
 
-	// J22: three right numbers entered with the lever open the dial and set the token.
+	// Three right numbers entered with the lever open the dial and set the token.
 	[Fact]
-	public void J22_SafeOpensOnItsCombination() {
+	public void SafeOpensOnItsCombination() {
 		Safe(1, 12, 1);
 		Enter(1); Enter(1);
 		Assert.Equal(2, Lit());
@@ -102,7 +102,7 @@ public class MinigameTests : GameTest {
 		Assert.True(dial.statoOpen.activeSelf);
 	}
 
-	// J22 rules: a lever let go short of the limit, or dragged from nothing after it, enters nothing, a wrong combination clears, reset turns back, skip opens.
+	// A lever let go short of the limit, or dragged from nothing after it, enters nothing, a wrong combination clears, reset turns back, skip opens.
 	[Fact]
 	public void SafeWrongCombinationClearsResetAndSkip() {
 		Safe(1, 12, 2);
@@ -146,9 +146,9 @@ public class MinigameTests : GameTest {
 	}
 	static float Cover(Component t) { return t.GetComponent<SpriteRenderer>().color.a; }
 
-	// J23: taken pairs vanish, all taken sets the token.
+	// Taken pairs vanish, all taken sets the token.
 	[Fact]
-	public void J23_MemoryPairsTakenSetTheToken() {
+	public void MemoryPairsTakenSetTheToken() {
 		Memory();
 		Tap(tiles[0]); Tap(tiles[1]);
 		Assert.False(tiles[0].GetComponent<Collider2D>().enabled);
@@ -157,7 +157,7 @@ public class MinigameTests : GameTest {
 		Assert.Equal(1, K("memo_ok"));
 	}
 
-	// J23 rules: a mismatched pair hides again, reset covers the taken tiles, skip takes them all.
+	// A mismatched pair hides again, reset covers the taken tiles, skip takes them all.
 	[Fact]
 	public void MemoryMismatchHidesResetAndSkip() {
 		Memory();
@@ -204,15 +204,15 @@ public class MinigameTests : GameTest {
 	void Swap(int a, int b) { Drag(Scr(pegs[a]), Scr(pegs[b])); EngineHost.Run(0.8f); }
 	bool AtHome() { return Enumerable.Range(0, 6).All(i => Vector3.Distance(pegs[i].transform.localPosition, home[i]) < 0.1f); }
 
-	// J24: three swaps putting the pegs on the holes set the token.
+	// Three swaps putting the pegs on the holes set the token.
 	[Fact]
-	public void J24_PyramidThreeRightSwapsSetTheToken() {
+	public void PyramidThreeRightSwapsSetTheToken() {
 		Pyramid();
 		Swap(0, 3); Swap(1, 4); Swap(2, 5);
 		Assert.Equal(1, K("pira_ok"));
 	}
 
-	// J24 rules: three swaps leaving two pegs on holes send the pegs home; reset sends them home; skip solves.
+	// Three swaps leaving two pegs on holes send the pegs home; reset sends them home; skip solves.
 	[Fact]
 	public void PyramidPegCountResetAndSkip() {
 		Pyramid();
@@ -253,9 +253,9 @@ public class MinigameTests : GameTest {
 	}
 	float Level() { return tank.livello.localPosition.y; }
 
-	// J25: half A and half B poured to full completes.
+	// Half A and half B poured to full completes.
 	[Fact]
-	public void J25_TankFullWithTheTargetMixCompletes() {
+	public void TankFullWithTheTargetMixCompletes() {
 		Tank();
 		Pour(5, -2);
 		Assert.Equal(0f, Level(), 3);
@@ -264,7 +264,7 @@ public class MinigameTests : GameTest {
 		Assert.Equal(1f, Level(), 3);
 	}
 
-	// J25 rule: a full tank with any other mix drains, and the next pour starts from empty.
+	// A full tank with any other mix drains, and the next pour starts from empty.
 	[Theory]
 	[InlineData(0, 10, 0)]
 	public void TankWrongFullMixDrains(int a, int b, int c) {
@@ -276,7 +276,7 @@ public class MinigameTests : GameTest {
 		Assert.Equal(-0.8f, Level(), 3);
 	}
 
-	// J25 rules: a tap beside the tank or on nothing pours nothing, reset drains it, skip fills it with the target mix and completes, and the tank then takes no more taps.
+	// A tap beside the tank or on nothing pours nothing, reset drains it, skip fills it with the target mix and completes, and the tank then takes no more taps.
 	[Fact]
 	public void TankResetAndSkip() {
 		Tank();
@@ -309,9 +309,9 @@ public class MinigameTests : GameTest {
 		});
 	}
 
-	// J26: a flip kept in its key leaving no run sets the token, then the board is locked.
+	// A flip kept in its key leaving no run sets the token, then the board is locked.
 	[Fact]
-	public void J26_FountainWithNoRunSetsTheToken() {
+	public void FountainWithNoRunSetsTheToken() {
 		Fountain("000010", 3);
 		Tap(tl[1]);
 		Assert.Equal(1, K("f1"));
@@ -321,7 +321,7 @@ public class MinigameTests : GameTest {
 		Assert.Equal(0, K("f0"));
 	}
 
-	// J26 rules: a run of minVal equal tiles in any line keeps the fountain unsolved; a tap beside the tiles or on nothing flips none.
+	// A run of minVal equal tiles in any line keeps the fountain unsolved; a tap beside the tiles or on nothing flips none.
 	[Theory]
 	[InlineData("000000", 3, 0)]
 	public void FountainRunOfMinValFails(string states, int minVal, int solved) {
@@ -345,9 +345,9 @@ public class MinigameTests : GameTest {
 		});
 	}
 
-	// J27: taps on the right turn a ring and its slave the other way; both on their solutions set their keys.
+	// Taps on the right turn a ring and its slave the other way; both on their solutions set their keys.
 	[Fact]
-	public void J27_RingsOnTheirSolutionSetTheirKeys() {
+	public void RingsOnTheirSolutionSetTheirKeys() {
 		Glass();
 		Tap(r1, 1.6f, 0.2f);
 		Assert.Equal(45f, r1.transform.eulerAngles.z, 2);
@@ -357,7 +357,7 @@ public class MinigameTests : GameTest {
 		Assert.Equal(1, K("r2"));
 	}
 
-	// J27 rule: a ring turned off its solution resets its key (a tap on its left turns it back).
+	// A ring turned off its solution resets its key (a tap on its left turns it back).
 	[Fact]
 	public void RingOffItsSolutionResetsItsKey() {
 		Glass();
@@ -369,7 +369,7 @@ public class MinigameTests : GameTest {
 		Assert.Equal(0, K("r2"));
 	}
 
-	// J27 rule: a ring back on its solution after two whole turns sets its key.
+	// A ring back on its solution after two whole turns sets its key.
 	[Fact]
 	public void RingBackOnItsSolutionAfterWholeTurnsSetsItsKey() {
 		Glass();
@@ -406,9 +406,9 @@ public class MinigameTests : GameTest {
 	void Listen() { Assert.True(RunUntil(() => !nd.isPlayer, 5) && RunUntil(() => nd.isPlayer, 10)); }
 	void Play(int r) { FingerGestures.FingerDown(Scr(rc[r])); EngineHost.Run(0.2f); FingerGestures.FingerUp(Scr(rc[r])); EngineHost.Run(0.1f); }
 
-	// J28: nothing plays until the starter key; both tunes repeated set the token.
+	// Nothing plays until the starter key; both tunes repeated set the token.
 	[Fact]
-	public void J28_RepeatedTunesSetTheToken() {
+	public void RepeatedTunesSetTheToken() {
 		Notes();
 		EngineHost.Run(3);
 		Assert.False(nd.GetComponent<Animation>().isPlaying);
@@ -422,7 +422,7 @@ public class MinigameTests : GameTest {
 		Assert.Equal(1, K("note_ok"));
 	}
 
-	// J28 rule: a wrong note plays the error run and the same tune again, to be repeated from its start; a note tapped during the run plays nothing.
+	// A wrong note plays the error run and the same tune again, to be repeated from its start; a note tapped during the run plays nothing.
 	[Fact]
 	public void WrongNoteReplaysTheTune() {
 		Notes();
@@ -466,9 +466,9 @@ public class MinigameTests : GameTest {
 	bool At(int node) { return wk.All(w => Vector3.Distance(w.transform.position, w.waypath.wp[node].position) < 0.1f); }
 	void Press(string name) { Tap(GameObject.Find(name).transform, 0.1f); }
 
-	// J29: started walkers arriving together complete.
+	// Started walkers arriving together complete.
 	[Fact]
-	public void J29_WalkersArrivingTogetherComplete() {
+	public void WalkersArrivingTogetherComplete() {
 		Altar();
 		Press("start");
 		EngineHost.Run(3);
@@ -476,7 +476,7 @@ public class MinigameTests : GameTest {
 		Assert.Equal(1, K("minigame_altare_completato"));
 	}
 
-	// J29 rules: a walker arriving after tempoMinimo sends all back and reopens the start; reset sends them back; skip completes.
+	// A walker arriving after tempoMinimo sends all back and reopens the start; reset sends them back; skip completes.
 	[Fact]
 	public void LateWalkerSendsAllBackResetAndSkip() {
 		Altar(0.4f);
@@ -494,7 +494,7 @@ public class MinigameTests : GameTest {
 		Assert.Equal(1, K("minigame_altare_completato"));
 	}
 
-	// J29 rule: a blocked walker dragged shakes with the blocked sound and ends at its start.
+	// A blocked walker dragged shakes with the blocked sound and ends at its start.
 	[Fact]
 	public void BlockedWalkerShakes() {
 		Altar();

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J6: the saveme library, on files and through the saveme.php stand-in.
+// The saveme library, on files and through the saveme.php stand-in.
 public class SavemeTests : GameTest {
 	class Runner : MonoBehaviour { }
 

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using dt;
 
-// J7-J9: scene entry, taps on each entity kind, drag and drop onto each drop kind, on a scene the test builds.
+// Scene entry, taps on each entity kind, drag and drop onto each drop kind, on a scene the test builds.
 public class SceneTests : GameTest {
 	static gC G { get { return gC.gControl; } }
 	static int V(string k, string f = "value") { return UDEA.GameKeys.Valuei(k, f); }
@@ -71,8 +71,8 @@ public class SceneTests : GameTest {
 
 	static void Held(string id) { G.inventoryCreate(UDEA.GameKeys.GetFirstNodeOfType(id)); }
 
-	[Fact] // J7: the scene is fitted, its act runs before entities are shown or hidden (a trigger moves away), the entry text counts down, it fades in.
-	public void J7_SceneEntry() {
+	[Fact] // The scene is fitted, its act runs before entities are shown or hidden (a trigger moves away), the entry text counts down, it fades in.
+	public void SceneEntry() {
 		Scene("Antiquario_01; act=+ visite 1,= vetro 1; txt=l000100; txc=1\nvetro; value=0\nnascosto; value=0\ngrilletto; value=0",
 			() => { E("vetro", tp.oggetto, -3); E("nascosto", tp.oggetto, 3); E("grilletto", tp.trigger, 0, 3); });
 		Assert.Equal(1024f / (20 * 76.8f), GameObject.Find("plane").transform.localScale.x, 3);
@@ -85,19 +85,19 @@ public class SceneTests : GameTest {
 		Assert.Equal(0f, G.bigBlack.Opacity);
 	}
 
-	[Theory] // J7: back follows the day or night destination, the clock its scene field, the clock face the day state.
+	[Theory] // Back follows the day or night destination, the clock its scene field, the clock face the day state.
 	[InlineData(1, "Due_Canti_01", "", "", true, false, "")]
 	[InlineData(1, "", "Due_Canti_01", "x", false, true, "day")]
 	[InlineData(0, "", "Due_Canti_01", "x", true, true, "night")]
-	public void J7_BackAndClock(int day, string destd, string destn, string clock, bool back, bool clk, string face) {
+	public void BackAndClock(int day, string destd, string destn, string clock, bool back, bool clk, string face) {
 		Scene($"daystate; value={day}\norologio_completo; value=1\nAntiquario_01; destd={destd}; destn={destn}; clock={clock}", () => { });
 		Assert.Equal(back, G.backBtn.IsEnabled);
 		Assert.Equal(clk, G.clockBtn.IsEnabled && G.clockBtn.IsVisible);
 		if (clk) Assert.Equal(face, G.statu.SpriteName);
 	}
 
-	[Fact] // J8: tapping an item takes it into the inventory (its slot arrives), runs its act and hides it.
-	public void J8_TapTakesItem() {
+	[Fact] // Tapping an item takes it into the inventory (its slot arrives), runs its act and hides it.
+	public void TapTakesItem() {
 		Scene("chiave; value=1; dest=chiaveitem; act=+ preso 1\nchiaveitem; type=item; value=0; icon=ic", () => E("chiave", tp.the_alenabled));
 		int inv = V("inventory");
 		Tap(At("chiave"));
@@ -106,7 +106,7 @@ public class SceneTests : GameTest {
 		Assert.NotNull(Slot("chiaveitem"));
 	}
 
-	[Theory] // J8: each tap kind's branch: lock with and without an item, text with action (brqr), a blocked item, tap-only actions (trqr/tact).
+	[Theory] // Each tap kind's branch: lock with and without an item, text with action (brqr), a blocked item, tap-only actions (trqr/tact).
 	[InlineData(tp.the_lock, "", 1, null)]
 	[InlineData(tp.the_lock, "; itr=k; txt=l000100", 0, "l000100")]
 	[InlineData(tp.the_venabls, "; brqr=a; txt=l000100; btxt=l000101\na; value=1", 1, "l000100")]
@@ -114,29 +114,29 @@ public class SceneTests : GameTest {
 	[InlineData(tp.the_alenabled, "; dest=xi; brqr=a; txt=l000101\na; value=0", 0, "l000101")]
 	[InlineData(tp.trigger, "; trqr=a=2; tact=+ r 1\na; value=2", 1, null)]
 	[InlineData(tp.trigger, "; trqr=a=2; tact=+ r 1\na; value=1", 0, null)]
-	public void J8_TapKinds(tp kind, string keys, int r, string txt) {
+	public void TapKinds(tp kind, string keys, int r, string txt) {
 		Scene("x; value=1; act=+ r 1" + keys, () => E("x", kind));
 		Tap(At("x"));
 		Assert.Equal(r, V("r"));
 		Assert.Equal(txt == null ? "" : babel.trd(txt), Shown());
 	}
 
-	[Theory] // J8: requirement strings "key=value,...": all must hold, a bare key means key=1, a bad number 0, empty passes.
+	[Theory] // Requirement strings "key=value,...": all must hold, a bare key means key=1, a bad number 0, empty passes.
 	[InlineData("a=1,b=2", 1, 2, true)]
 	[InlineData("a=1,b=2", 1, 1, false)]
 	[InlineData("a,b", 1, 1, true)]
 	[InlineData("a, b", 0, 1, false)]
 	[InlineData("a=x", 0, 0, true)]
 	[InlineData("", 0, 0, true)]
-	public void J8_Requirements(string brqr, int a, int b, bool taken) {
+	public void Requirements(string brqr, int a, int b, bool taken) {
 		Scene($"a; value={a}\nb; value={b}\nx; value=1; dest=xi; brqr={brqr}\nxi; type=item; value=0; icon=ic", () => E("x", tp.the_alenabled));
 		Tap(At("x"));
 		Assert.Equal(taken, Slot("xi") != null);
 		Assert.Equal(taken ? 0 : 1, V("x"));
 	}
 
-	[Fact] // J8: a neutral entity opens its close-up (act, eact when erqr holds); a tap on area_chiusura closes it, eact again.
-	public void J8_CloseUp() {
+	[Fact] // A neutral entity opens its close-up (act, eact when erqr holds); a tap on area_chiusura closes it, eact again.
+	public void CloseUp() {
 		Scene("vetrina; value=1; dest=zoom; act=+ visto 1\nzoom; value=0; erqr=visto; eact=+ e 1", () => {
 			E("vetrina", tp.the_neutral, -4);
 			E("zoom", tp.trigger, order: 50);
@@ -155,10 +155,10 @@ public class SceneTests : GameTest {
 		Assert.Equal(100f, Pos("zoom").x);
 	}
 
-	[Theory] // J8: a gate runs its act and goes through "vuota" on to its dest, or through "tunnel" (3D gate).
+	[Theory] // A gate runs its act and goes through "vuota" on to its dest, or through "tunnel" (3D gate).
 	[InlineData(false, "vuota,Orologiaio_01", "vuotadest")]
 	[InlineData(true, "tunnel,Orologiaio_01", "tunneldest")]
-	public void J8_Gate(bool is3D, string levels, string destKey) {
+	public void Gate(bool is3D, string levels, string destKey) {
 		Scene("porta; value=1; dest=Orologiaio_01; act=+ passato 1", () => E("porta", tp.the_pass).isGate3D = is3D);
 		List<string> seen = new List<string>();
 		EngineHost.LevelLoaded += seen.Add;
@@ -168,8 +168,8 @@ public class SceneTests : GameTest {
 		Assert.Equal("Orologiaio_01", UDEA.GameKeys.Value(destKey));
 	}
 
-	[Fact] // J8: hidden objects: the list on entry (counter, found ones dimmed), each find counts, the last completes the scene's set.
-	public void J8_HiddenObjects() {
+	[Fact] // Hidden objects: the list on entry (counter, found ones dimmed), each find counts, the last completes the scene's set.
+	public void HiddenObjects() {
 		Scene("Antiquario_01; ho=coin\nmoneta; type=coin; name=l000100; value=0; max=2\nvaso; type=coin; name=l000101; value=1; max=1\nm1; value=1; dest=moneta\nm2; value=1; dest=moneta",
 			() => { E("m1", tp.the_hitem, -3); E("m2", tp.the_hitem, 3); });
 		dfLabel[] hl = G.hScrl.GetComponentsInChildren<dfLabel>(true).OrderBy(l => l.ZOrder).ToArray();
@@ -186,28 +186,28 @@ public class SceneTests : GameTest {
 		Assert.False(G.backBtn.IsEnabled);
 	}
 
-	[Theory] // J8: a rotswap piece turns a quarter on a tap, unless it is set not to.
+	[Theory] // A rotswap piece turns a quarter on a tap, unless it is set not to.
 	[InlineData(false, 90f)]
 	[InlineData(true, 0f)]
-	public void J8_Rotate(bool noRot, float z) {
+	public void Rotate(bool noRot, float z) {
 		Scene("ruota; value=1", () => E("ruota", tp.the_rotswap).rotaswapNoRot = noRot);
 		Tap(At("ruota"));
 		Assert.Equal(z, GameObject.Find("ruota").transform.localEulerAngles.z, 2);
 	}
 
-	[Fact] // J9: an entity dropped on a lock that wants it runs the lock's act and is used up.
-	public void J9_DragOntoLock() {
+	[Fact] // An entity dropped on a lock that wants it runs the lock's act and is used up.
+	public void DragOntoLock() {
 		Scene("porta; value=1; itr=chiave; act=+ aperta 1,- chiave 1\nchiave; value=1", () => { E("porta", tp.the_lock, 3); E("chiave", tp.oggetto, -3, 0, true); });
 		Drag(At("chiave"), At("porta"));
 		Assert.Equal(new[] { 1, 0 }, new[] { V("aperta"), V("chiave") });
 		Assert.Equal("", UDEA.GameKeys.Value("carrier"));
 	}
 
-	[Theory] // J9: lock: a slot with the right item opens it (the slot is taken); a wrong item runs actfail, shows txtfail and goes back.
+	[Theory] // Lock: a slot with the right item opens it (the slot is taken); a wrong item runs actfail, shows txtfail and goes back.
 	[InlineData(true, true)]
 	[InlineData(false, false)]
 	[InlineData(true, false)]
-	public void J9_Lock(bool fromSlot, bool right) {
+	public void Lock(bool fromSlot, bool right) {
 		Scene($"porta; value=1; itr={(right ? "chiave" : "altro")}; act=+ aperta 1,- chiave 1; actfail=+ fallito 1; txtfail=l000101\nchiave; type=item; value=1; icon=ic",
 			() => { E("porta", tp.the_lock, 3); if (!fromSlot) E("chiave", tp.oggetto, -3, 0, true); });
 		if (fromSlot) { Held("chiave"); SlotDrag("chiave", At("porta")); } else Drag(At("chiave"), At("porta"));
@@ -218,12 +218,12 @@ public class SceneTests : GameTest {
 		Assert.Null(sC.currentSlot);
 	}
 
-	[Theory] // J9: dropper: the right item (one-shot: by its id before '_') is marked dropped and used up; a wrong one goes back.
+	[Theory] // Dropper: the right item (one-shot: by its id before '_') is marked dropped and used up; a wrong one goes back.
 	[InlineData(false, false, true)]
 	[InlineData(true, false, true)]
 	[InlineData(false, true, true)]
 	[InlineData(true, false, false)]
-	public void J9_Dropper(bool fromSlot, bool oneShot, bool right) {
+	public void Dropper(bool fromSlot, bool oneShot, bool right) {
 		string c = oneShot ? "mela_1" : "mela";
 		Scene($"cesto; value=1; itr={(right ? "mela" : "pera")}\n{c}; type=item; value=1; icon=ic", () => {
 			E("cesto", tp.zz_dropper, 3).dropperOneShot = oneShot;
@@ -236,8 +236,8 @@ public class SceneTests : GameTest {
 		Assert.Equal("", UDEA.GameKeys.Value("carrier"));
 	}
 
-	[Fact] // J9: a container takes an item that has a crd (it lies there, the container holds its crd); a second item, or one with no crd, goes back.
-	public void J9_Container() {
+	[Fact] // A container takes an item that has a crd (it lies there, the container holds its crd); a second item, or one with no crd, goes back.
+	public void Container() {
 		Scene("scrigno; value=1\nmoneta; value=1; crd=oro\ngemma; value=1; crd=blu\nsasso; value=1",
 			() => { E("scrigno", tp.the_container, 3, order: 2); E("moneta", tp.oggetto, -3, 0, true); E("gemma", tp.oggetto, -3, -4, true); E("sasso", tp.oggetto, -3, 4, true); });
 		Drag(At("sasso"), At("scrigno"));
@@ -252,10 +252,10 @@ public class SceneTests : GameTest {
 		Assert.Equal("oro", UDEA.GameKeys.Value("scrigno_contained"));
 	}
 
-	[Theory] // J9: a pile takes pieces in order; full in the right order it completes (and stays so after the scene), in another it resets and the pieces come back.
+	[Theory] // A pile takes pieces in order; full in the right order it completes (and stays so after the scene), in another it resets and the pieces come back.
 	[InlineData(true)]
 	[InlineData(false)]
-	public void J9_Pile(bool right) {
+	public void Pile(bool right) {
 		Scene($"pila; value=1; sol=d0,d1; tstk=1; poc=-1; compltok=fatta; complelem=ok; bckelem=fondo; endelem=cima\nfatta; value=0\np0; value=1; post=0; dest={(right ? "d0" : "d1")}\np1; value=1; post=1; dest={(right ? "d1" : "d0")}",
 			() => { E("pila", tp.zz_pila, 3); E("p0", tp.oggetto, -3, 0, true); E("p1", tp.oggetto, -3, -4, true); });
 		Drag(At("p1"), At("pila"));
@@ -271,16 +271,16 @@ public class SceneTests : GameTest {
 		Assert.Equal(new[] { k, k, k, 1 - k }, new[] { V("fatta"), V("ok"), V("cima"), V("p0") });
 	}
 
-	[Theory] // J9: rotswap: a piece dropped on a partner that lists it swaps places with it; one it does not list goes back.
+	[Theory] // Rotswap: a piece dropped on a partner that lists it swaps places with it; one it does not list goes back.
 	[InlineData("pA", 3f, -3f)]
 	[InlineData("pC", -3f, 3f)]
-	public void J9_Swap(string itr, float a, float b) {
+	public void Swap(string itr, float a, float b) {
 		Scene($"pA; value=1\npB; value=1; itr={itr}", () => { E("pA", tp.the_rotswap, -3, 0, true); E("pB", tp.the_rotswap, 3, 0, true); });
 		Drag(At("pA"), At("pB"));
 		Assert.Equal(new[] { a, b }, new[] { Pos("pA").x, Pos("pB").x });
 	}
 
-	[Theory] // J9: a wrong drop (on no entity, on one that takes nothing, a slot on a container or pile, where nothing but the item lies, ended while a pinch starts) goes back, and input is free again; a drag from nothing moves nothing.
+	[Theory] // A wrong drop (on no entity, on one that takes nothing, a slot on a container or pile, where nothing but the item lies, ended while a pinch starts) goes back, and input is free again; a drag from nothing moves nothing.
 	[InlineData(false, tp.oggetto, false)]
 	[InlineData(false, tp.oggetto, true)]
 	[InlineData(true, tp.oggetto, false)]
@@ -289,7 +289,7 @@ public class SceneTests : GameTest {
 	[InlineData(true, tp.zz_pila, true)]
 	[InlineData(false, tp.oggetto, false, "bare")]
 	[InlineData(false, tp.oggetto, false, "pinch")]
-	public void J9_WrongDropGoesBack(bool fromSlot, tp kind, bool onEntity, string how = "") {
+	public void WrongDropGoesBack(bool fromSlot, tp kind, bool onEntity, string how = "") {
 		Scene("sasso; type=item; value=1; icon=ic; crd=c\nmuro; value=1; trqr=muro; tact=+ t 1", () => { E("muro", kind, 3); if (!fromSlot) E("sasso", tp.oggetto, -3, 0, true); });
 		Vector2 to = onEntity ? At("muro") : new Vector2(900, 600);
 		if (fromSlot) { Held("sasso"); SlotDrag("sasso", to); }

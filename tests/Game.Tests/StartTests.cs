@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// J1-J5: the title, its options, Play, the loader's boot, save and resume, played through the host's scenes.
+// The title, its options, Play, the loader's boot, save and resume, played through the host's scenes.
 public class StartTests : GameTest {
 	static mainTitle T { get { return Object.FindObjectOfType<mainTitle>(); } }
 	static dfControl Ctl(string name) { return GameObject.Find(name).GetComponent<dfControl>(); }
@@ -37,8 +37,8 @@ public class StartTests : GameTest {
 
 	T Pref<T>(string tag) { Saveme(); saveme.LoadFile("userprefsurvey", true); return saveme.GetData<T>(tag, 0); }
 
-	[Fact] // J1: the first run writes default prefs (encrypted), the logos start the intro, the menu's options open and close, quit quits.
-	public void J1_TitleFirstRun() {
+	[Fact] // The first run writes default prefs (encrypted), the logos start the intro, the menu's options open and close, quit quits.
+	public void TitleFirstRun() {
 		mainTitle t = Title();
 		Assert.DoesNotContain("musicvolume", File.ReadAllText(File_("userprefsurvey")));
 		Assert.Equal(new object[] { 0.5f, 1f, 1, 0, "English", false, false },
@@ -56,8 +56,8 @@ public class StartTests : GameTest {
 		Assert.True(EngineHost.QuitRequested);
 	}
 
-	[Fact] // J2: options changed and confirmed at the title are read back on the next start.
-	public void J2_OptionsAreKeptForTheNextStart() {
+	[Fact] // Options changed and confirmed at the title are read back on the next start.
+	public void OptionsAreKeptForTheNextStart() {
 		mainTitle t = Title();
 		Click("btnOptions", "audioOptBtn", "plusMusicBtn", "plusMusicBtn", "minusSfxBtn", "audioOptOkBtn", "sxLangBtn",
 			"gameOptBtn", "hardModeBtn", "playTutNoBtn", "gameOptOkBtn", "btnCloseOptionsPanel");
@@ -72,12 +72,12 @@ public class StartTests : GameTest {
 		Assert.True(Pref<bool>("options"));
 	}
 
-	[Theory] // J2: volumes step by 0.1 within 0..1, also before the music begins; the music volume reaches the music.
+	[Theory] // Volumes step by 0.1 within 0..1, also before the music begins; the music volume reaches the music.
 	[InlineData("plusMusicBtn", 1f)]
 	[InlineData("minusMusicBtn", 0f)]
 	[InlineData("plusSfxBtn", 1f)]
 	[InlineData("minusSfxBtn", 0f)]
-	public void J2_VolumesAreClamped(string button, float end) {
+	public void VolumesAreClamped(string button, float end) {
 		mainTitle t = Title();
 		Press("btnOptions", 1);
 		Press("audioOptBtn", 1);
@@ -89,11 +89,11 @@ public class StartTests : GameTest {
 		Assert.Equal(end, Pref<float>(button.Contains("Music") ? "musicvolume" : "sfxvolume"), 4);
 	}
 
-	[Theory] // J2: the language buttons wrap both ways; the flag follows and the choice is saved.
+	[Theory] // The language buttons wrap both ways; the flag follows and the choice is saved.
 	[InlineData("sxLangBtn", 1, "Russian")]
 	[InlineData("dxLangBtn", 5, "Russian")]
 	[InlineData("dxLangBtn", 6, "English")]
-	public void J2_LanguageWraps(string button, int times, string lang) {
+	public void LanguageWraps(string button, int times, string lang) {
 		mainTitle t = Title();
 		Click("btnOptions");
 		Press(button, times);
@@ -102,8 +102,8 @@ public class StartTests : GameTest {
 		Assert.Equal(lang, Pref<string>("language"));
 	}
 
-	[Fact] // J2: reset game asks first; yes deletes the save and shows the tutorial choice again, and the intro plays again.
-	public void J2_ResetGameDeletesTheSave() {
+	[Fact] // Reset game asks first; yes deletes the save and shows the tutorial choice again, and the intro plays again.
+	public void ResetGameDeletesTheSave() {
 		Prefs();
 		File.WriteAllText(File_("gamedatasurvey"), "x");
 		mainTitle t = Title();
@@ -118,8 +118,8 @@ public class StartTests : GameTest {
 		Assert.False(Pref<bool>("introvista"));
 	}
 
-	[Fact] // J3: the first Play asks the game options, fades to black and goes to "testa" (intro seen saved); later Play goes to "loader".
-	public void J3_PlayFirstToTheIntroThenToTheLoader() {
+	[Fact] // The first Play asks the game options, fades to black and goes to "testa" (intro seen saved); later Play goes to "loader".
+	public void PlayFirstToTheIntroThenToTheLoader() {
 		mainTitle t = Title();
 		Click("btnPlay");
 		Assert.True(t.gamePanel.IsVisible);
@@ -135,8 +135,8 @@ public class StartTests : GameTest {
 		Assert.Equal("loader", Application.loadedLevelName);
 	}
 
-	[Fact] // J3: the credits scroll and close themselves, giving the menu back.
-	public void J3_CreditsCloseThemselves() {
+	[Fact] // The credits scroll and close themselves, giving the menu back.
+	public void CreditsCloseThemselves() {
 		mainTitle t = Title();
 		Click("btnCredits");
 		Assert.True(t.creditsPanel.IsVisible && t.noclick);
@@ -146,8 +146,8 @@ public class StartTests : GameTest {
 		Assert.Equal("btnCredits_normal", ((dfButton)Ctl("btnCredits")).BackgroundSprite);
 	}
 
-	[Fact] // J4: the loader reads the prefs and the default tables, drops the headers, rebuilds the inventory and diary, resumes the music and loads the start scene.
-	public void J4_LoaderBootsTheStartScene() {
+	[Fact] // The loader reads the prefs and the default tables, drops the headers, rebuilds the inventory and diary, resumes the music and loads the start scene.
+	public void LoaderBootsTheStartScene() {
 		Prefs(sfx: 0.6f, diff: 2);
 		Play();
 		Assert.DoesNotContain(new CML[] { UDEA.GameKeys, aK.Actions, CMB.Combiner, HelpManager.Hints }, c => c.ContainsANodeOfType("CML Header"));
@@ -160,17 +160,17 @@ public class StartTests : GameTest {
 		Assert.Equal("English", sC.sysLang);
 	}
 
-	[Theory] // J4: the tutorial pref: off finishes the tutorial keys at boot, on keeps them.
+	[Theory] // The tutorial pref: off finishes the tutorial keys at boot, on keeps them.
 	[InlineData(0, 1, 0)]
 	[InlineData(1, 0, 1)]
-	public void J4_TutorialPrefAppliedToKeys(int tut, int done, int item) {
+	public void TutorialPrefAppliedToKeys(int tut, int done, int item) {
 		Prefs(tut: tut);
 		Play();
 		Assert.Equal(new[] { tut, done, done, item }, new[] { Key_("playtutorial"), Key_("tutCompleto"), Key_("giornalecombinato_inserito"), Key_("giornaleparte1_item") });
 	}
 
-	[Fact] // J4: with a saved game the loader takes its keys, actions and combinations instead of the defaults.
-	public void J4_LoaderResumesASave() {
+	[Fact] // With a saved game the loader takes its keys, actions and combinations instead of the defaults.
+	public void LoaderResumesASave() {
 		string state = File.ReadAllText(Path.Combine(Scenes.DefaultResources, "GameState.txt")).Replace("<CML Header>", "")
 			.Replace("value=Due_Canti_01", "value=Biblioteca_01").Replace("<giornaleparte2>; type=item; value=0", "<giornaleparte2>; type=item; value=1");
 		Prefs();
@@ -186,8 +186,8 @@ public class StartTests : GameTest {
 		Assert.Equal("c009", CMB.Combiner[0].String("id"));
 	}
 
-	[Fact] // J5: the menu's Save writes gamedatasurvey.dat (limbo items into the inventory); the next start resumes keys, actions, combinations and inventory.
-	public void J5_SaveAndResume() {
+	[Fact] // The menu's Save writes gamedatasurvey.dat (limbo items into the inventory); the next start resumes keys, actions, combinations and inventory.
+	public void SaveAndResume() {
 		Prefs();
 		Play();
 		UDEA.GameKeys.Seti("giornaleparte1_preso", 1);
@@ -206,8 +206,8 @@ public class StartTests : GameTest {
 		Assert.Equal(new[] { "giornaleparte1", "lanterna_accesa" }, Slots());
 	}
 
-	[Fact] // J5: Exit saves and quits.
-	public void J5_ExitSaves() {
+	[Fact] // Exit saves and quits.
+	public void ExitSaves() {
 		Prefs();
 		Play();
 		Click("menuBtn", "exitBtn");
